@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using MileTro.Views;
+
+namespace MileTro
+{
+    public partial class App : Application
+    {
+        public App()
+        {
+
+        }
+
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace MileTro
+{
+    public class AuthenticatingWebView : WebView
+    {
+        public ShouldTrustCertificate ShouldTrustUnknownCertificate { get; set; }
+    }
+}

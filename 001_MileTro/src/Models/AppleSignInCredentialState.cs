@@ -1,0 +1,13 @@
+/*
+ * The possible results of a credential state query: Authorized, Revoked, NotFound or Unknown.
+ */
+namespace MileTro.Models
+{
+    public enum AppleSignInCredentialState
+    {
+        Authorized,
+        Revoked,
+        NotFound,
+        Unknown
+    }
+}

@@ -1,0 +1,8 @@
+namespace MileTro.Views.Elements
+{
+    public class ElementChangedEventArgs<T> 
+       
+    {
+        public ElementChangedEventArgs() { }
+    }
+}

@@ -1,0 +1,21 @@
+using MileTro.ViewModels;
+using MileTro.ViewModels.Tablet;
+using FFImageLoading;
+using FFImageLoading.Cache;
+using FormsControls.Base;
+using System;
+using System.Web;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Image = Xamarin.Forms.Image;
+
+namespace MileTro.Views.Tablet
+{
+    public partial class OurNetwork : ContentPage, IAnimationPage
+    {
+        async void gfk()
+        {
+            await GetPageDetails();
+        }
+    }
+}

@@ -1,0 +1,114 @@
+using FFImageLoading.Forms;
+using Syncfusion.ListView.XForms;
+using Xamarin.CommunityToolkit.Extensions;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace MileTro.Views.TabletView
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LiveTvTabletView : ContentView
+    {
+        public LiveTvTabletView()
+		{
+            this.InitializeComponent();
+        }
+
+        private object FindResource(string key)
+        {
+            if (this.Resources != null && this.Resources.TryGetValue(key, out var value))
+                return value;
+            return Application.Current.Resources[key];
+        }
+
+        private Grid CreateVideoItemView()
+        {
+            var grid = new Grid
+            {
+                Padding = new Thickness(0),
+                RowSpacing = 0
+            };
+            grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+            grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(40) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+
+            var titleBackground = new BoxView
+            {
+                BackgroundColor = Color.FromHex("#3E3E3E")
+            };
+            Grid.SetRow(titleBackground, 1);
+            Grid.SetRowSpan(titleBackground, 1);
+            Grid.SetColumnSpan(titleBackground, 2);
+            grid.Children.Add(titleBackground);
+
+            var thumbnail = new CachedImage
+            {
+                Aspect = Aspect.Fill,
+                DownsampleHeight = 200,
+                DownsampleToViewSize = true,
+                HeightRequest = 200,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+            Grid.SetRow(thumbnail, 0);
+            Grid.SetColumnSpan(thumbnail, 2);
+            thumbnail.SetBinding(CachedImage.SourceProperty, "ImageUrl");
+            grid.Children.Add(thumbnail);
+
+            var premiumLabel = new Label
+            {
+                Margin = new Thickness(0, 10, 0, 0),
+                BackgroundColor = Color.Yellow,
+                FontAttributes = FontAttributes.Bold,
+                FontFamily = (string)FindResource("NormalFont"),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                HorizontalTextAlignment = TextAlignment.Center,
+                Text = "PREMIUM",
+                TextColor = Color.Red,
+                VerticalOptions = LayoutOptions.Start,
+                FontSize = (double)new OnIdiom<double> { Phone = 12, Tablet = 13 }
+            };
+            Grid.SetRow(premiumLabel, 0);
+            Grid.SetColumn(premiumLabel, 0);
+            premiumLabel.SetBinding(VisualElement.IsVisibleProperty, "IsPpv");
+            grid.Children.Add(premiumLabel);
+
+            var moreImage = new Image
+            {
+                Margin = new Thickness(0, 10, 0, 0),
+                ClassId = "popup",
+                HeightRequest = 25,
+                HorizontalOptions = LayoutOptions.EndAndExpand,
+                Source = ImageSource.FromFile("more.png"),
+                VerticalOptions = LayoutOptions.Start
+            };
+            Grid.SetRow(moreImage, 0);
+            Grid.SetColumn(moreImage, 1);
+            var moreTap = new TapGestureRecognizer();
+            moreTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+            moreTap.Tapped += this.ContentPartnersVideoShare_Tapped;
+            moreImage.GestureRecognizers.Add(moreTap);
+            grid.Children.Add(moreImage);
+
+            var titleLabel = new Label
+            {
+                Margin = new Thickness(3, 0),
+                FontAttributes = FontAttributes.Bold,
+                FontFamily = (string)FindResource("NormalFont"),
+                FontSize = 13,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                HorizontalTextAlignment = TextAlignment.Center,
+                LineBreakMode = LineBreakMode.WordWrap,
+                TextColor = Color.White,
+                VerticalTextAlignment = TextAlignment.Center
+            };
+            Grid.SetRow(titleLabel, 1);
+            Grid.SetColumnSpan(titleLabel, 2);
+            titleLabel.SetBinding(Label.TextProperty, "VideoTitle");
+            grid.Children.Add(titleLabel);
+
+            return grid;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using FormsVideoLibrary;
+using Plugin.MtAdmob;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace MileTro.Views.TabletView
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PlayLiveTvTabletView : ContentPage, FormsControls.Base.IAnimationPage
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using FormsControls.Base;
+using System.ComponentModel;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+namespace MileTro.Views
+{
+    public partial class VODVideoPage : ContentPage, INotifyPropertyChanged, FormsControls.Base.IAnimationPage
+    {
+    }
+}

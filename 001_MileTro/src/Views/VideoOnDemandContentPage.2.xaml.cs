@@ -1,0 +1,262 @@
+using MileTro.Services;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Syncfusion.ListView.XForms;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace MileTro.Views
+{
+    public partial class VideoOnDemandContentPage : ContentPage
+    {
+        async void GridContent_Tapped(object sender, EventArgs e)
+        {
+            if (Device.RuntimePlatform != "UWP")
+            {
+                if (Plugin.Connectivity.CrossConnectivity.Current.IsConnected)
+                {
+                    // Set Grid Background.
+                    var gg = (sender as Grid).GestureRecognizers[0] as TapGestureRecognizer;
+                    VideoOnDemandObject thisObject = gg.CommandParameter as VideoOnDemandObject;
+
+                    if (thisObject.VideoTitle == "SOON")
+                    {
+                        return;
+                    }
+
+                    switch (gg.ClassId)
+                    {
+                        case "1":
+                            this.ContentPartnersVideoGridView.SelectionBackgroundColor = Color.FromHex("#ff4040");
+                            this.MostWatchedVideoGridView.SelectionBackgroundColor = Color.Transparent;
+                            this.RecommendedVideoGridView.SelectionBackgroundColor = Color.Transparent;
+                            break;
+                        case "2":
+                            this.ContentPartnersVideoGridView.SelectionBackgroundColor = Color.Transparent;
+                            this.MostWatchedVideoGridView.SelectionBackgroundColor = Color.FromHex("#ff4040");
+                            this.RecommendedVideoGridView.SelectionBackgroundColor = Color.Transparent;
+                            break;
+                        case "3":
+                            this.ContentPartnersVideoGridView.SelectionBackgroundColor = Color.Transparent;
+                            this.MostWatchedVideoGridView.SelectionBackgroundColor = Color.Transparent;
+                            this.RecommendedVideoGridView.SelectionBackgroundColor = Color.FromHex("#ff4040");
+                            break;
+                        default:
+                            break;
+                    }
+
+                    if (authServices.CheckIfUserLoggedIn())
+                    {
+                        this.IsBusy.IsRunning = true;
+                        this.IsBusy.IsVisible = true;
+                        this.VODParentContent.IsEnabled = false;
+
+                        string data = Preferences.Get("UserData", "Empty");
+                        JContainer json = (JContainer)JsonConvert.DeserializeObject(data);
+
+                        if (thisObject.IsPpv)
+                        {
+                            if (json["IsSubscribed"].ToString().Equals("0"))
+                            {
+                                var isBought = await checkIfContentIsBought(json["Email"].ToString(), thisObject.MuviID);
+
+                                if (isBought)
+                                {
+                                    if (await drm.checkDrmStatus())
+                                    {
+                                        this.IsBusy.IsRunning = false;
+                                        this.IsBusy.IsVisible = false;
+                                        this.VODParentContent.IsVisible = true;
+                                        this.VODParentContent.IsEnabled = true;
+
+                                        drm.openGenericPrompt();
+                                    }
+                                    else
+                                    {
+                                        if (Application.Current.Properties.ContainsKey("VODGAVideoTitle"))
+                                        {
+                                            Application.Current.Properties.Remove("VODGAVideoTitle");
+
+                                        }
+                                        Application.Current.Properties.Add("VODGAVideoTitle", thisObject.VideoTitle);
+
+                                        var permalink = thisObject.Permalink;
+                                        Device.StartTimer(TimeSpan.FromSeconds(1), () =>
+                                        {
+                                            if (this.ViewModel.VODListInfo.Count > 0)
+                                            {
+                                                this.IsBusy.IsRunning = false;
+                                                this.IsBusy.IsVisible = false;
+                                                this.VODParentContent.IsVisible = true;
+                                                this.VODParentContent.IsEnabled = true;
+                                                processGAPlusPermalink(permalink);
+                                                return false;
+                                            }
+                                            return true;
+                                        });
+                                    }
+                                }
+                                else
+                                {
+                                    this.IsBusy.IsRunning = false;
+                                    this.IsBusy.IsVisible = false;
+                                    this.VODParentContent.IsVisible = true;
+                                    this.VODParentContent.IsEnabled = true;
+
+                                    openPremPrompt(json["Email"].ToString(), json["Name"].ToString(), "Alacarte", thisObject.MuviID, thisObject.VideoTitle);
+                                }
+                            }
+                            else
+                            {
+                                if (await drm.checkDrmStatus())
+                                {
+                                    this.IsBusy.IsRunning = false;
+                                    this.IsBusy.IsVisible = false;
+                                    this.VODParentContent.IsVisible = true;
+                                    this.VODParentContent.IsEnabled = true;
+
+                                    drm.openGenericPrompt();
+                                }
+                                else
+                                {
+                                    if (Application.Current.Properties.ContainsKey("VODGAVideoTitle"))
+                                    {
+                                        Application.Current.Properties.Remove("VODGAVideoTitle");
+
+                                    }
+                                    Application.Current.Properties.Add("VODGAVideoTitle", thisObject.VideoTitle);
+
+                                    var permalink = thisObject.Permalink;
+                                    Device.StartTimer(TimeSpan.FromSeconds(1), () =>
+                                    {
+                                        if (this.ViewModel.VODListInfo.Count > 0)
+                                        {
+                                            this.IsBusy.IsRunning = false;
+                                            this.IsBusy.IsVisible = false;
+                                            this.VODParentContent.IsVisible = true;
+                                            this.VODParentContent.IsEnabled = true;
+                                            processGAPlusPermalink(permalink);
+                                            return false;
+                                        }
+                                        return true;
+                                    });
+                                }
+                            }
+                        }
+                        else
+                        {
+                            if (await drm.checkDrmStatus())
+                            {
+                                this.IsBusy.IsRunning = false;
+                                this.IsBusy.IsVisible = false;
+                                this.VODParentContent.IsVisible = true;
+                                this.VODParentContent.IsEnabled = true;
+
+                                drm.openGenericPrompt();
+                            }
+                            else
+                            {
+                                if (Application.Current.Properties.ContainsKey("VODGAVideoTitle"))
+                                {
+                                    Application.Current.Properties.Remove("VODGAVideoTitle");
+
+                                }
+                                Application.Current.Properties.Add("VODGAVideoTitle", thisObject.VideoTitle);
+
+                                var permalink = thisObject.Permalink;
+                                Device.StartTimer(TimeSpan.FromSeconds(1), () =>
+                                {
+                                    if (this.ViewModel.VODListInfo.Count > 0)
+                                    {
+                                        this.IsBusy.IsRunning = false;
+                                        this.IsBusy.IsVisible = false;
+                                        this.VODParentContent.IsVisible = true;
+                                        this.VODParentContent.IsEnabled = true;
+                                        processGAPlusPermalink(permalink);
+                                        return false;
+                                    }
+                                    return true;
+                                });
+                            }
+                        }
+                    }
+                    else
+                    {
+                        await Application.Current.MainPage.Navigation.PushAsync(new Views.Account.Login());
+                    }
+                }
+                else
+                {
+                    await Application.Current.MainPage.Navigation.PushModalAsync(new NoConnectionPage());
+                }
+            }
+        }
+
+        private async Task<bool> checkIfContentIsBought(string email, string muviID)
+        {
+            var boughtContentResponse = await App.hTTPClient.GetAsync(App.apiLink + "/check/alacarte?email=" + Uri.EscapeDataString(email ?? string.Empty) + "&muviID=" + Uri.EscapeDataString(muviID ?? string.Empty));
+
+            if (boughtContentResponse.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        private async void processGAPlusPermalink(string permalink)
+        {
+        }
+
+        void ContentPartnersVideoGridView__SelectionChanged(object sender, ItemSelectionChangedEventArgs e)
+        {
+            var addedItems = e.AddedItems;
+            int index = ContentPartnersVideoGridView.DataSource.DisplayItems.IndexOf(addedItems[0]);
+            selected_index = index;
+        }
+
+        public void OpenSearch(object sender, EventArgs args)
+        {
+            Application.Current.MainPage.Navigation.PushAsync(new SearchPage());
+        }
+
+        public void BackCommand(object sender, EventArgs args)
+        {
+            Application.Current.MainPage.Navigation.PopAsync(true);
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            androidOpeningLogin = false;
+            App.currentOpenView = "VideoOnDemandContentPage";
+        }
+
+        private async void btnSubNow_Clicked(object sender, EventArgs e)
+        {
+            this.popupLoadingView.IsVisible = false;
+
+            if (Device.RuntimePlatform == "iOS")
+            {
+                await this.Navigation.PushModalAsync(new TempSubsUI());
+            }
+            else
+            {
+                await this.Navigation.PushModalAsync(new Subscription(false));
+            }
+            App.mustOpen = false;
+        }
+
+        private void btnNotNow_Clicked(object sender, EventArgs e)
+        {
+            this.popupLoadingView.IsVisible = false;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.ComponentModel;
+using Xamarin.Forms;
+
+namespace MileTro.Views
+{
+    public partial class ViewVideoOnDemand : ContentView, INotifyPropertyChanged
+    {
+    }
+}

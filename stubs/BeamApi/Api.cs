@@ -62,8 +62,12 @@ namespace BeamApi
             }
             ads = List(d, "ads");
             foreach (var a in ads)
+            {
+                Default(a, "ads_settings_status", "1");
+                Default(a, "ad_status", "1");
                 foreach (var f in AdFields)
                     Default(a, f, "");
+            }
             pages = ((JObject)d["pages"] ?? new JObject()).Properties().ToDictionary(p => p.Name, p => p.Value, StringComparer.OrdinalIgnoreCase);
             foreach (JObject u in List(d, "users"))
             {

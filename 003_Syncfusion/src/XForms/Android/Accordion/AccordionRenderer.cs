@@ -8,7 +8,6 @@
  */
 using System;
 using Android.Content;
-using Java.Util;
 using Syncfusion.XForms.Android.Accordion;
 using Syncfusion.Platform.Mapping;
 using Xamarin.Forms.Platform.Android;
@@ -171,13 +170,13 @@ namespace Syncfusion.XForms.Android.Accordion
 
                     break;
                 case NotifyCollectionChangedAction.Remove:
-                    this.Control.Items[e.OldStartingIndex].PropertyChanged -= this.AccordionItem_PropertyChanged;
+                    ((XForms.Accordion.AccordionItem)e.OldItems[0]).PropertyChanged -= this.AccordionItem_PropertyChanged;
                     // Removes the native item at the same index the shared item left.
                     this.Control.Items.RemoveAt(e.OldStartingIndex);
                     break;
                 case NotifyCollectionChangedAction.Replace:
                     // The outgoing shared item stops forwarding property changes; the incoming one
-                    // is built as a new native item and inserted at NewStartingIndex.
+                    // is built as a new native item and takes the old one's place at NewStartingIndex.
                     var oldItem = e.OldItems[0] as XForms.Accordion.AccordionItem;
 
                     if (oldItem != null)
@@ -193,7 +192,7 @@ namespace Syncfusion.XForms.Android.Accordion
                         var itemsToAdds = new Syncfusion.XForms.Android.Accordion.AccordionItem(this.Control);
                         itemsToAdds.FormsAccordionItem = newItem;
                         this.UpdateNativeAccordionItemProperties(itemsToAdds, newItem);
-                        this.Control.Items.Insert(e.NewStartingIndex, itemsToAdds);
+                        this.Control.Items[e.NewStartingIndex] = itemsToAdds;
                     }
 
                     break;

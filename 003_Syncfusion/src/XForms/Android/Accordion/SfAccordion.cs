@@ -404,11 +404,11 @@ namespace Syncfusion.XForms.Android.Accordion
             switch (this.ExpandMode)
             {
                 case Syncfusion.XForms.Accordion.ExpandMode.Single:
-                    // Example in Single mode: with none expanded, item 0 is opened; with items 1,
-                    // 3 and 4 expanded, items 1 and 3 are collapsed and item 4, the last in order,
-                    // stays open; with exactly one expanded and no mode change, that one is
-                    // collapsed.
-                    if (expandedItems.Count == 0)
+                    // Example in Single mode: with none expanded on a mode change or load, item 0
+                    // is opened (an item about to expand needs no other); with items 1, 3 and 4
+                    // expanded, items 1 and 3 are collapsed and item 4, the last in order, stays
+                    // open; with exactly one expanded and no mode change, that one is collapsed.
+                    if (expandedItems.Count == 0 && isExpandModeChanged)
                     {
                         this.UpdateIsExpandValueBasedOnIndex(0, true);
                     }
@@ -471,7 +471,7 @@ namespace Syncfusion.XForms.Android.Accordion
                 case XForms.Accordion.AutoScrollPosition.MakeVisible:
                     item.GetLocationOnScreen(items);
                     this.GetLocationOnScreen(accordionPosition);
-                    Rect displayFrame = new Rect();
+                    global::Android.Graphics.Rect displayFrame = new global::Android.Graphics.Rect();
                     AView view = this.Parent as AView;
                     view.GetWindowVisibleDisplayFrame(displayFrame);
                     int screenHeight = view.RootView.Height;
@@ -851,7 +851,7 @@ namespace Syncfusion.XForms.Android.Accordion
                         newItem.ItemIndex = e.NewStartingIndex;
                         if (this.itemContainer != null)
                         {
-                            this.itemContainer.AddChildInView(this.Items[e.NewStartingIndex].AccordionItemView, 0);
+                            this.itemContainer.AddChildInView(this.Items[e.NewStartingIndex].AccordionItemView, e.NewStartingIndex);
                         }
                     }
                     else

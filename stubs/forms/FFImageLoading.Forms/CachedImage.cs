@@ -16,6 +16,12 @@ namespace FFImageLoading.Work
 
 namespace FFImageLoading.Forms
 {
+    // Turns a XAML string into the image source, as Forms does for Image.
+    public class ImageSourceConverter : TypeConverter
+    {
+        public override object ConvertFromInvariantString(string value) => new Xamarin.Forms.ImageSourceConverter().ConvertFromInvariantString(value);
+    }
+
     public class CachedImage : Image
     {
         static BindableProperty P<T>(string name, T value = default) =>

@@ -2,8 +2,8 @@
 // signs in comes from the setting MILETRO_AUTH_USER: a JSON object of the provider's user fields, e.g.
 // {"id":"7","email":"ann@example.com","name":"Ann","picture":"https://..."}. Showing the sign-in
 // (OAuthLoginPresenter.Login, AuthenticatorPage) signs that person in; with no setting the person backs out
-// (Completed, not authenticated). The stand-in issues the codes and tokens itself, and answers an
-// OAuth1Request/OAuth2Request made with a token it issued with that person's JSON.
+// (Completed, not authenticated) where AllowCancel lets them. The stand-in issues the codes and tokens itself
+// and answers an OAuth1Request/OAuth2Request made with a token it issued with that person's JSON.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -90,8 +90,16 @@ namespace Xamarin.Auth
         public event EventHandler<AuthenticatorCompletedEventArgs> Completed;
         public event EventHandler<AuthenticatorErrorEventArgs> Error;
 
-        // What the person does on the sign-in screen.
-        internal abstract void SignIn(string person);
+        // What happens on the sign-in screen: the person signs in, or backs out where that is allowed.
+        internal void Show(string person)
+        {
+            if (person != null)
+                SignIn(person);
+            else if (AllowCancel)
+                OnCancelled();
+        }
+
+        private protected abstract void SignIn(string person);
 
         protected void OnSucceeded(Account account)
         {
@@ -140,11 +148,9 @@ namespace Xamarin.Auth
 
         // The provider sends the browser back to redirectUrl: with a code when there is a token address to trade
         // it at, else with the token itself.
-        internal override void SignIn(string person)
+        private protected override void SignIn(string person)
         {
-            if (person == null)
-                OnCancelled();
-            else if (accessTokenUrl != null)
+            if (accessTokenUrl != null)
                 OnPageLoading(new Uri(redirectUrl.OriginalString + "?code=" + Provider.NewCode(person)));
             else
                 OnPageLoading(new Uri(redirectUrl.OriginalString + "#access_token=" + Provider.NewToken(person) + "&token_type=Bearer&expires_in=3600"));
@@ -178,13 +184,8 @@ namespace Xamarin.Auth
         {
         }
 
-        internal override void SignIn(string person)
+        private protected override void SignIn(string person)
         {
-            if (person == null)
-            {
-                OnCancelled();
-                return;
-            }
             var fields = JsonNode.Parse(person);
             OnSucceeded(AccountOf(new Dictionary<string, string>
             {
@@ -239,7 +240,7 @@ namespace Xamarin.Auth.Presenters
         public void Login(Authenticator authenticator)
         {
             var person = Provider.Person;
-            Device.BeginInvokeOnMainThread(() => authenticator.SignIn(person));
+            Device.BeginInvokeOnMainThread(() => authenticator.Show(person));
         }
     }
 }

@@ -5,9 +5,10 @@ namespace MileTro
 {
     public partial class App : Application
     {
-        private void InitializeComponent()
+        // Adds the code-built resources to the ones App.xaml loads (XamlG writes InitializeComponent).
+        private void InitializeCodeResources()
         {
-            var resources = new ResourceDictionary();
+            var resources = Resources;
             Resources = resources;
 
             resources.Add("NavigationPrimary", Color.FromHex("#102541"));
@@ -21,14 +22,14 @@ namespace MileTro
             customFontStyle.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = "Times New Roman" });
             resources.Add("CustomFont", customFontStyle);
 
-            resources.Add("BerlinSans", CreatePlatformFont("brlnsr.ttf#Berlin Sans FB Regular", "BerlinSansFB-Reg"));
-            resources.Add("BerlinSansBold", CreatePlatformFont("brlnsb.ttf#Berlin Sans FB Regular", "BerlinSansFB-Bold"));
+            resources.Add("BerlinSans", (string)CreatePlatformFont("brlnsr.ttf#Berlin Sans FB Regular", "BerlinSansFB-Reg"));
+            resources.Add("BerlinSansBold", (string)CreatePlatformFont("brlnsb.ttf#Berlin Sans FB Regular", "BerlinSansFB-Bold"));
 
             var boldFont = CreatePlatformFont("OpenSans-Bold.ttf#Open Sans", "OpenSans-Bold");
-            resources.Add("BoldFont", boldFont);
+            resources.Add("BoldFont", (string)boldFont);
 
             var normalFont = CreatePlatformFont("OpenSans-Regular.ttf#Open Sans", "OpenSans-Regular");
-            resources.Add("NormalFont", normalFont);
+            resources.Add("NormalFont", (string)normalFont);
 
             var labelStyle = new Style(typeof(Label)) { BaseResourceKey = "TitleStyle" };
             var boldLabelTrigger = new Trigger(typeof(Label)) { Property = Label.FontAttributesProperty, Value = FontAttributes.Bold };
@@ -51,15 +52,15 @@ namespace MileTro
             entryStyle.Setters.Add(new Setter { Property = Entry.FontFamilyProperty, Value = (string)normalFont });
             resources.Add("CenturyGothicEntry", entryStyle);
 
-            resources.Add("CustomNavigationBar", new ControlTemplate(LoadCustomNavigationBar));
-            resources.Add("CustomModalNavTitle", new ControlTemplate(LoadCustomModalNavTitle));
-            resources.Add("CustomModalNavigationBar", new ControlTemplate(LoadCustomModalNavigationBar));
-            resources.Add("CustomHomeNavBar", new ControlTemplate(LoadCustomHomeNavBar));
-            resources.Add("TabletNavBar", new ControlTemplate(LoadTabletNavBar));
-            resources.Add("TabletLiveNavBar", new ControlTemplate(LoadTabletLiveNavBar));
-            resources.Add("TabletVODNavBar", new ControlTemplate(LoadTabletVODNavBar));
-            resources.Add("TabletTrailerNavBar", new ControlTemplate(LoadTabletTrailerNavBar));
-            resources.Add("SubscriptionModalModel", new ControlTemplate(LoadSubscriptionModalModel));
+            resources.Add("CustomNavigationBar", new ControlTemplate(CreateNavigationBarTemplate));
+            resources.Add("CustomModalNavTitle", CreateApplicationBasePageTemplate());
+            resources.Add("CustomModalNavigationBar", CreateApplicationBaseModalPageTemplate());
+            resources.Add("CustomHomeNavBar", new ControlTemplate(CreatePageTemplate));
+            resources.Add("TabletNavBar", new ControlTemplate(LoadNaviBarTemplate));
+            resources.Add("TabletLiveNavBar", new ControlTemplate(new NaviBarTemplate { root = this }.LoadLiveDataTemplate));
+            resources.Add("TabletVODNavBar", resources["BottomTabstemplate"]);
+            resources.Add("TabletTrailerNavBar", new ControlTemplate(new NaviBarTemplate { root = this }.LoadDataTemplate));
+            resources.Add("SubscriptionModalModel", CreateApplicationBasePageTemplate());
 
             SetValue(NavigationPage.HasNavigationBarProperty, false);
         }

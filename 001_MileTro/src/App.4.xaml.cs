@@ -7,7 +7,10 @@ namespace MileTro
     using Xamarin.Forms.Xaml;
     using global::System;
 
+#if ORIGINAL_DUPLICATE
+    // XamlG puts XamlFilePath on the class from App.xaml.
     [XamlFilePath("App.xaml")]
+#endif
     public partial class App : Application
     {
         /// <summary>

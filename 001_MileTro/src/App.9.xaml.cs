@@ -1,6 +1,4 @@
-using MileTro.Helpers;
 using MileTro.Models;
-using MileTro.Models.Deserializables;
 using MileTro.Services;
 using MileTro.Views;
 using Syncfusion.Licensing;

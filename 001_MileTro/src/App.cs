@@ -30,7 +30,8 @@ namespace MileTro
         /// </summary>
         public static HttpClient hTTPClient = new HttpClient(new HttpClientHandler());
 
-        public static string apiLink = "https://cdn.tvstream.example/api/v1";
+        // The setting MILETRO_API (e.g. http://127.0.0.1:5080/api/v1) points the app at another API server.
+        public static string apiLink = Environment.GetEnvironmentVariable("MILETRO_API") ?? "https://cdn.tvstream.example/api/v1";
 
         public static string website = "https://tvstream.example";
         public static string beamlink = "https://www.tvstream.example";
@@ -42,6 +43,15 @@ namespace MileTro
 
         public static string whitelist1 = "reviewer.list1@mail.example";
         public static string whitelist2 = "reviewer.list2@mail.example";
+
+        public static string shareUrl = "https://www.tvstream.example/share";
+        public static string apiKey = "YOUR_API_KEY";
+        public static string secretKey = "YOUR_SECRET_KEY";
+
+        // The VOD title last chosen on the tablet home (its permalink, name and id for analytics).
+        public static string VODVideoPermalink;
+        public static string VODVideoName;
+        public static string GAMuviID;
 
         private void __InitComponentRuntime()
         {

@@ -7,7 +7,7 @@ namespace MileTro {
             internal object[] parentValues;
             internal App root;
 
-            internal object LoadDataTemplate() {
+            internal object LoadLiveDataTemplate() {
                 global::Xamarin.Forms.OnIdiom<global::Xamarin.Forms.GridLength> naviBarRowHeight = new global::Xamarin.Forms.OnIdiom<global::Xamarin.Forms.GridLength>();
                 global::Xamarin.Forms.RowDefinition naviBarRow = new global::Xamarin.Forms.RowDefinition();
                 global::Xamarin.Forms.RowDefinition contentRow = new global::Xamarin.Forms.RowDefinition();

@@ -1,6 +1,6 @@
 using MileTro;
 using MileTro.Views;
-using MileTro.Views.Account.Login;
+using static MileTro.Views.Account.Login;
 using FormsControls.Base;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -49,6 +49,7 @@ namespace MileTro
             SyncfusionLicenseProvider.RegisterLicense("YOUR-SYNCFUSION-LICENSE-KEY");
 
             InitializeComponent();
+            InitializeCodeResources();
             hTTPClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
 
@@ -353,8 +354,11 @@ namespace MileTro
         {
             MainPage = new NavigationPage((Page)Activator.CreateInstance(typeof(HomeTabletView), 2));
         }
+#if ORIGINAL_DUPLICATE
+        // apiLink and hTTPClient are declared once, in App.cs (with the API address).
         public static string apiLink;
         public static HttpClient hTTPClient = new HttpClient();
+#endif
 
     }
 

@@ -221,6 +221,32 @@ namespace MileTro
 
         }
 
+        /// <summary>
+        /// Whether the signed-in user may use permalink in the way access names: only streaming
+        /// (CookieParams.asia_StreamingAccess) is known. It needs a subscription and a free session;
+        /// a guest, an unknown access, a failed check or a session in use elsewhere answer false.
+        /// </summary>
+        public async Task<bool> CanUseContent(string permalink, string access)
+        {
+            try
+            {
+                if (access != CookieParams.asia_StreamingAccess || !Xamarin.Essentials.Preferences.ContainsKey("UserData"))
+                {
+                    return false;
+                }
+                HttpResponseMessage responseMsg = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/auth/check_user_subscriptionV2?email=" + Uri.EscapeDataString(getEmail())));
+                if (!responseMsg.IsSuccessStatusCode || JObject.Parse(await responseMsg.Content.ReadAsStringAsync())["is_subscribed"]?.ToString() != "1")
+                {
+                    return false;
+                }
+                return !await checkDrmStatus();
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
         private string getUniqueID()
         {
             // If UserData is absent the fallback text is not JSON, so parsing throws; every caller
@@ -319,5 +345,13 @@ namespace MileTro
 
 
 
+    }
+
+    /// <summary>
+    /// The kinds of use DRM.CanUseContent answers for.
+    /// </summary>
+    public static class CookieParams
+    {
+        public const string asia_StreamingAccess = "streaming";
     }
 }

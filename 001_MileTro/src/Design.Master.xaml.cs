@@ -3,7 +3,6 @@
  * column.
  */
 using Xamarin.Forms;
-using Syncfusion.SfPopupLayout.XForms;
 using Syncfusion.XForms.Buttons;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;

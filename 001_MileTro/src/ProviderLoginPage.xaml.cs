@@ -3,7 +3,6 @@
  * in a public property.
  */
 using Xamarin.Forms;
-using Syncfusion.SfPopupLayout.XForms;
 using Syncfusion.XForms.Buttons;
 namespace MileTro
 {

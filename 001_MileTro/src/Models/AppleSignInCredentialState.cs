@@ -1,5 +1,5 @@
 /*
- * The possible results of a credential state query: Authorized, Revoked, NotFound or Unknown.
+ * The possible results of a credential state query: Authorized, Revoked, NotFound, Transferred or Unknown.
  */
 namespace MileTro.Models
 {
@@ -8,6 +8,7 @@ namespace MileTro.Models
         Authorized,
         Revoked,
         NotFound,
+        Transferred,
         Unknown
     }
 }

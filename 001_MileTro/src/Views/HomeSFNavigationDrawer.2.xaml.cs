@@ -1,4 +1,4 @@
-using MileTro.Views.Account.Login;
+using MileTro.Views.Account;
 using FFImageLoading.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -338,7 +338,7 @@ namespace MileTro.Views
                                     FontSize = Device.Idiom == TargetIdiom.Phone ? 16 : 25
                                 };
                                 var labelTappedGestureRecognizer = new TapGestureRecognizer();
-                                labelTappedGestureRecognizer.Tapped += TapGestureRecognizer_Tapped;
+                                labelTappedGestureRecognizer.Tapped += PushPushLiveTv;
                                 labelTappedGestureRecognizer.CommandParameter = chosenContent;
                                 label.GestureRecognizers.Add(labelTappedGestureRecognizer);
                                 liveTvChannelExpanderHeight.Children.Add(label);
@@ -403,7 +403,7 @@ namespace MileTro.Views
                                     FontSize = Device.Idiom == TargetIdiom.Phone ? 16 : 25
                                 };
                                 var labelTappedGestureRecognizer = new TapGestureRecognizer();
-                                labelTappedGestureRecognizer.Tapped += TapGestureRecognizer_Tapped;
+                                labelTappedGestureRecognizer.Tapped += PushPushLiveTv;
                                 labelTappedGestureRecognizer.CommandParameter = chosenContent;
                                 label.GestureRecognizers.Add(labelTappedGestureRecognizer);
                                 liveTvChannelExpanderHeight.Children.Add(label);

@@ -69,7 +69,7 @@ namespace MileTro.Views
 
                                 // Allows label to be clicked and display vod data
                                 TapGestureRecognizer chosenTap = new TapGestureRecognizer();
-                                chosenTap.Tapped += VODListMenu_Tapped;
+                                chosenTap.Tapped += PushViewVideoOnDemand;
                                 chosenTap.CommandParameter = chosenVOD;
 
                                 // Adds tap
@@ -155,7 +155,7 @@ namespace MileTro.Views
 
                                 // Allows label to be clicked and display vod data
                                 TapGestureRecognizer chosenTap = new TapGestureRecognizer();
-                                chosenTap.Tapped += VODListMenu_Tapped;
+                                chosenTap.Tapped += PushViewVideoOnDemand;
                                 chosenTap.CommandParameter = chosenVOD;
 
                                 // Adds tap
@@ -650,7 +650,10 @@ namespace MileTro.Views
         }
 
         public VODListViewModel ViewModel { get; set; }
+#if ORIGINAL_DUPLICATE
+        // NewViewModel is declared in HomeSFNavigationDrawer.xaml.cs.
         public VODNewContentPageViewModel NewViewModel { get; set; }
+#endif
         private async Task redirection(string title, string PermalinkCP, string Permalink)
         {
             try
@@ -843,7 +846,7 @@ namespace MileTro.Views
 
             Application.Current.Properties.Add("VODGATrackingID", VODGATrackingID);
 
-            await Application.Current.MainPage.Navigation.PushAsync(new VODVideoPage(title, SelectedContent, ViewModel.VODListInfo, Permalink.Replace("-", " "), PermalinkCP, ViewModel));
+            await Application.Current.MainPage.Navigation.PushAsync(new VODVideoPage(title, SelectedContent, null, Permalink.Replace("-", " "), PermalinkCP, ViewModel));
             loader.IsVisible = false;
             beam.resetData(beam.FULLVID());
         }

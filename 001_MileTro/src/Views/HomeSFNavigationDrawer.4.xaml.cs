@@ -1,11 +1,8 @@
 using System;
 using System.Net.Http;
 using MileTro.Models;
-using MileTro.V2_ViewModels;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Syncfusion.XForms.NavigationDrawer;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

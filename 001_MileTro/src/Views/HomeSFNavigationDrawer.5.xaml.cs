@@ -1,15 +1,12 @@
-using MileTro.Resx;
 using Plugin.Connectivity;
 using Syncfusion.SfNavigationDrawer.XForms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.CommunityToolkit.ObjectModel;
 using MileTro.Views.Account;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using MileTro.Helpers;
 using System.Collections.ObjectModel;
 using Xamarin.Auth;
 using System.Threading;
@@ -17,17 +14,16 @@ using Syncfusion.ListView.XForms;
 using System.ComponentModel;
 using MileTro.Models;
 using System.Net.Http;
-using MileTro.Views.Details;
 using MileTro.Services;
-using MileTro.Views.VideoOnDemand;
 using System.Data;
 using System.Globalization;
-using MileTro.Views.LiveTv;
 
 namespace MileTro.Views
 {    
     public partial class HomeSFNavigationDrawer : ContentPage
     {
+#if ORIGINAL_DUPLICATE
+        // The same class stands as ViewLiveTv.LiveNowObject, which the drawer's lists hold.
         public class LiveNowObject
         {
             public string ImageUrl { get; set; }
@@ -38,6 +34,7 @@ namespace MileTro.Views
             public string ChannelStatus { get; set; }
             public string ColorStatus { get; set; }
     }
+#endif
         async void PushPushLiveTv(System.Object sender, System.EventArgs e)
         {
             navigationDrawer.ToggleDrawer();

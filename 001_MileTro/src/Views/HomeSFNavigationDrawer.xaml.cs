@@ -1,13 +1,10 @@
-using MileTro.Helpers;
 using MileTro.Models;
 using MileTro.Services;
 using MileTro.ViewModels;
-using FFImageLoading.Extensions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.Connectivity;
 using Syncfusion.XForms.Buttons;
-using Syncfusion.XForms.ListView;
 using Syncfusion.XForms.PopupLayout;
 using Syncfusion.XForms.TabView;
 using System;
@@ -528,7 +525,7 @@ namespace MileTro.Views
             }
         }
 
-        private void Handle_Scrolled(object sender, CarouselView.FormsPlugin.Abstractions.ScrolledEventArgs e)
+        private void Handle_Scrolled(object sender, global::CarouselView.FormsPlugin.Abstractions.ScrolledEventArgs e)
         {
         }
         private async void Login_Pressed(object sender, EventArgs e)

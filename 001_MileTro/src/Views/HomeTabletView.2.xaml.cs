@@ -332,7 +332,7 @@ namespace MileTro.Views
                                 };
 
                                 var tapGestureRecognizer = new TapGestureRecognizer();
-                                tapGestureRecognizer.Tapped += TapGestureRecognizer_Tapped;
+                                tapGestureRecognizer.Tapped += LiveMenu_Tapped;
                                 tapGestureRecognizer.CommandParameter = chosenContent;
 
                                 channelLabel.GestureRecognizers.Add(tapGestureRecognizer);
@@ -406,7 +406,7 @@ namespace MileTro.Views
                             };
 
                             var tapGestureRecognizer = new TapGestureRecognizer();
-                            tapGestureRecognizer.Tapped += TapGestureRecognizer_Tapped;
+                            tapGestureRecognizer.Tapped += LiveMenu_Tapped;
                             tapGestureRecognizer.CommandParameter = chosenContent;
 
                             channelLabel.GestureRecognizers.Add(tapGestureRecognizer);
@@ -472,7 +472,7 @@ namespace MileTro.Views
                                 };
 
                                 var tapGestureRecognizer = new TapGestureRecognizer();
-                                tapGestureRecognizer.Tapped += VODListMenu_Tapped;
+                                tapGestureRecognizer.Tapped += VODMenu_Tapped;
                                 tapGestureRecognizer.CommandParameter = chosenVOD;
 
                                 channelLabel.GestureRecognizers.Add(tapGestureRecognizer);
@@ -541,7 +541,7 @@ namespace MileTro.Views
                             };
 
                             var tapGestureRecognizer = new TapGestureRecognizer();
-                            tapGestureRecognizer.Tapped += VODListMenu_Tapped;
+                            tapGestureRecognizer.Tapped += VODMenu_Tapped;
                             tapGestureRecognizer.CommandParameter = chosenVOD;
 
                             channelLabel.GestureRecognizers.Add(tapGestureRecognizer);

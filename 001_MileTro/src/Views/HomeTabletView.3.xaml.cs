@@ -74,6 +74,8 @@ namespace MileTro.Views
             }
         }
 
+#if ORIGINAL_DUPLICATE
+        // Joined into MileTro.Models.AlacarteDataStruct, which adsList holds.
         public class alacarteDataStruct
         {
             public string Email { get; set; }
@@ -82,5 +84,6 @@ namespace MileTro.Views
             public string MuviID { get; set; }
             public string MuviName { get; set; }
         }
+#endif
     }
 }

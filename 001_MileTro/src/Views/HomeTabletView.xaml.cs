@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using System.Threading;
 using Xamarin.Essentials;
 using MileTro.Services;
+using MileTro.Models;
 
 namespace MileTro.Views
 {
@@ -31,7 +32,7 @@ namespace MileTro.Views
 
         AuthServices authServices = new AuthServices();
         public static bool goingToSubs = false;
-        List<alacarteDataStruct> adsList = new List<alacarteDataStruct>();
+        List<AlacarteDataStruct> adsList = new List<AlacarteDataStruct>();
 
         public HomeTabletView()
         {
@@ -494,7 +495,7 @@ namespace MileTro.Views
                     }
                     btnPremium.Text = "BUY NOW! PHP " + Math.Floor(Convert.ToDouble(alacartePrice)).ToString();
                     adsList.Clear();
-                    adsList.Add(new Views.HomeTabletView.alacarteDataStruct
+                    adsList.Add(new AlacarteDataStruct
                     {
                         Email = email,
                         Name = name,

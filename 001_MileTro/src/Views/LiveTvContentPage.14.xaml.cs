@@ -52,7 +52,7 @@ namespace MileTro.Views
 
                 Label statusLabel = new Label
                 {
-                    FontFamily = (OnPlatform<string>)Application.Current.Resources["NormalFont"],
+                    FontFamily = (string)Application.Current.Resources["NormalFont"],
                     FontSize = new OnIdiom<double> { Phone = 14, Tablet = 25 },
                     Margin = new Thickness(0, 3, 0, 0)
                 };
@@ -63,7 +63,7 @@ namespace MileTro.Views
 
                 Label channelNameLabel = new Label
                 {
-                    FontFamily = (OnPlatform<string>)Application.Current.Resources["BoldFont"],
+                    FontFamily = (string)Application.Current.Resources["BoldFont"],
                     FontSize = new OnIdiom<double> { Phone = 14, Tablet = 25 },
                     Margin = new Thickness(0, -20, 0, 0),
                     FontAttributes = FontAttributes.Bold,
@@ -72,6 +72,13 @@ namespace MileTro.Views
                 channelNameLabel.SetBinding(Label.TextProperty, "LiveChannelName");
 
                 grid.Children.Add(channelNameLabel, 1, 1);
+
+                // Opens the description and schedule drawer for this channel (OnTappedSchedule2).
+                Image scheduleIcon = new Image { Source = "schedule_white.png", VerticalOptions = LayoutOptions.Center };
+                TapGestureRecognizer scheduleTap = new TapGestureRecognizer();
+                scheduleTap.Tapped += OnTappedSchedule2;
+                scheduleIcon.GestureRecognizers.Add(scheduleTap);
+                grid.Children.Add(scheduleIcon, 2, 1);
 
                 return new ViewCell { View = grid };
             });

@@ -145,7 +145,7 @@ namespace MileTro.Views
                             string my_response = await response.Content.ReadAsStringAsync();
                             if (!App.Current.Properties.ContainsKey("liveTvBannerCache"))
                             {
-                                App.Current.Properties.Add("liveTvBannerCache", my_response);
+                                App.Current.Properties.Add("liveTvBannerCache", JsonConvert.SerializeObject(new ViewLiveTv.CacheObject { Content = my_response, Timestamp = DateTime.Now.ToString() }));
                             }
 
 

@@ -1,4 +1,3 @@
-using MileTro.Helpers;
 using MileTro.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -21,7 +20,9 @@ using static MileTro.Views.ViewLiveTv;
 
 namespace MileTro.Views
 {
+#if ORIGINAL_DUPLICATE // the attribute stands on the main piece already
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class LiveTvContentPage : ContentPage, FormsControls.Base.IAnimationPage
     {
         async void VideoAdUpdateStatus(object sender, EventArgs args)
@@ -596,7 +597,7 @@ namespace MileTro.Views
             ShowNavBar = !value;
            
         }
-        private void OnImageTapped(LiveTvContentPage.LiveNowObject liveNowObject)
+        private void OnImageTapped(ViewLiveTv.LiveNowObject liveNowObject)
         {
           
         }

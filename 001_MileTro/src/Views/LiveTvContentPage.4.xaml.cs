@@ -1,11 +1,7 @@
-using Syncfusion.DataSource;
-using Syncfusion.DataSource.Extensions;
 using Syncfusion.SfNavigationDrawer.XForms;
 using FormsControls.Base;
 using System;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using FormsVideoLibrary;
@@ -15,9 +11,7 @@ using System.Timers;
 using Xamarin.Forms.PlatformConfiguration;
 using static Xamarin.Essentials.Permissions;
 using static MileTro.Views.ViewLiveTv;
-using static MileTro.Views.ViewVod;
 using System.Linq;
-using Syncfusion.SfPopupLayout.XForms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -1,4 +1,3 @@
-using AlvoTia.ViewModels;
 using FormsVideoLibrary;
 using System;
 using System.Diagnostics;
@@ -10,16 +9,13 @@ using Xamarin.Forms.Internals;
 using Xamarin.Forms.PlatformConfiguration;
 using static MileTro.Views.LiveTvContentPage;
 using Xamarin.Auth;
-using AlvoTia.Views;
 using Xamarin.Essentials;
 using Newtonsoft.Json;
-using MileTro.ViewModels.PopPages;
-using Xamarin.CommunityToolkit.Effects;
 using Newtonsoft.Json.Linq;
 
 namespace MileTro.Views
 {
-    public partial class LiveTvContentPage : ContentPage, IAnimationPage
+    public partial class LiveTvContentPage : ContentPage, FormsControls.Base.IAnimationPage
     {
         private async void OnShareVideoLink(object sender, EventArgs e)
         {
@@ -487,7 +483,9 @@ namespace MileTro.Views
             midRollWatch.Start();
             videoPlayer.Play();
         }
+#if ORIGINAL_DUPLICATE // SeeMoreIsClicked is the notifying property of the main piece
         bool SeeMoreIsClicked = false;
+#endif
         private async void SeeMoreClicked()
         {
             if (!SeeMoreIsClicked)

@@ -4,15 +4,12 @@ using Xamarin;
 using Xamarin.Forms;
 using Newtonsoft.Json;
 using Xamarin.Auth;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using FFImageLoading.Forms;
-using FFImageLoading.Transformations;
 using FormsControls.Base;
 using FormsVideoLibrary;
 using Plugin.InAppBilling;
 using Syncfusion.SfPullToRefresh.XForms;
-using Syncfusion.SfListView.XForms;
 
 namespace MileTro.Views
 {
@@ -32,6 +29,7 @@ namespace MileTro.Views
                 declaringType: typeof(LiveTvContentPage),
                 defaultValue: ShowNavBar);
 
+#if ORIGINAL_DUPLICATE // one row type with ViewLiveTv.LiveNowObject, so list rows and taps agree
         public class LiveNowObject
         {
             public string ImageUrl { get; set; }
@@ -44,6 +42,7 @@ namespace MileTro.Views
             public string ColorStatus { get; set; }
             public Color OutlineColor { get; set; }
         }
+#endif
 
         public class LiveNowObjectFromSearch
         {

@@ -1,5 +1,4 @@
 using MileTro.Models;
-using MileTro.PopPage;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -8,6 +7,16 @@ namespace MileTro.Views
 {
     public partial class LiveTvContentPage : ContentPage, FormsControls.Base.IAnimationPage
     {
+        // The channel rows (piece 14) and the seven schedule lists get their item templates here.
+        private void SetItemTemplates()
+        {
+            ChannelListView.ItemTemplate = LoadDataTemplate();
+            foreach (var list in new[] { MonSchedList, TueSchedList, WedSchedList, ThuSchedList, FriSchedList, SatSchedList, SunSchedList })
+            {
+                list.ItemTemplate = CreateScheduleItemTemplate();
+            }
+        }
+
         private DataTemplate CreateScheduleItemTemplate()
         {
             return new DataTemplate(() =>

@@ -15,7 +15,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using MileTro.Services;
 using Xamarin.Auth;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -196,7 +195,7 @@ namespace MileTro.Views
 
         private bool toSubscription;
 
-        ObservableCollection<LiveNowObject> liveChannels = new ObservableCollection<LiveNowObject>();
+        ObservableCollection<ViewLiveTv.LiveNowObject> liveChannels = new ObservableCollection<ViewLiveTv.LiveNowObject>();
         ObservableCollection<ViewLiveTv.LiveNowObject> liveChannelsFromSearch = new ObservableCollection<ViewLiveTv.LiveNowObject>();
         ObservableCollection<ScheduleObject> monSchedList = new ObservableCollection<ScheduleObject>();
         ObservableCollection<ScheduleObject> tueSchedList = new ObservableCollection<ScheduleObject>();
@@ -278,6 +277,7 @@ namespace MileTro.Views
                 Subtype = AnimationSubtype.FromBottom
             };
             InitializeComponent();
+            SetItemTemplates();
             SeeMoreCommand = new Command(SeeMoreClicked);
             ChannelListView.ItemsSource = liveChannels;
             BindingContext = this;
@@ -295,6 +295,7 @@ namespace MileTro.Views
                 Subtype = AnimationSubtype.FromBottom
             };
             InitializeComponent();
+            SetItemTemplates();
             SeeMoreCommand = new Command(SeeMoreClicked);
             videoViewIsActive = true;
             videoContainter.HeightRequest = (Application.Current.MainPage.Width / 1.78);
@@ -322,6 +323,7 @@ namespace MileTro.Views
                 Subtype = AnimationSubtype.FromBottom
             };
             InitializeComponent();
+            SetItemTemplates();
             SeeMoreCommand = new Command(SeeMoreClicked);
             videoViewIsActive = true;
             videoContainter.HeightRequest = (Application.Current.MainPage.Width / 1.78);

@@ -8,7 +8,6 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.Xaml;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
-using MileTro.Helpers;
 using MileTro.Models;
 using MileTro.Views.Account;
 using Newtonsoft.Json;
@@ -159,7 +158,7 @@ namespace MileTro.Views
             }
         }
 
-        private void Handle_Scrolled(object sender, CarouselView.FormsPlugin.Abstractions.ScrolledEventArgs e)
+        private void Handle_Scrolled(object sender, global::CarouselView.FormsPlugin.Abstractions.ScrolledEventArgs e)
         {
         }
         #endregion Handle Carousel Position Selected, ScrollChanged

@@ -1,6 +1,4 @@
-using MileTro.Views.Account.Login;
-using MileTro.Views.Bridge;
-using MileTro.Views.Home;
+using static MileTro.Views.Account.Login;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Syncfusion.SfRating.XForms;

@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Page = Xamarin.Forms.Page;
 
 namespace MileTro.Views
@@ -102,7 +101,7 @@ namespace MileTro.Views
                 }
                 else
                 {
-                    await Navigation.PushAsync(new Account.Subscribe());
+                    await Navigation.PushAsync(new Subscription(false));
                 }
             }
             else

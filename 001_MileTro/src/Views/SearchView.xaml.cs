@@ -10,9 +10,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion;
-using Syncfusion.Buttons.XForms;
 using Syncfusion.SfRating.XForms;
-using ViewLiveTv;
 using MileTro.Models;
 using Xamarin.Essentials;
 

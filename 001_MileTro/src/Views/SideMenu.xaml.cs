@@ -9,7 +9,6 @@ using MileTro.Views.Account;
 using MileTro.Views.Menus;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Plugin.MtAdmob;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -21,6 +20,8 @@ namespace MileTro.Views
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SideMenu : ContentPage
 	{
+#if ORIGINAL_DUPLICATE
+		// The same class stands as ViewLiveTv.LiveNowObject, which this menu's lists hold.
 		public class LiveNowObject
 		{
 			public string ImageUrl { get; set; }
@@ -34,6 +35,7 @@ namespace MileTro.Views
 
 			public string ColorStatus { get; set; }
 		}
+#endif
 
 		private ObservableCollection<ViewLiveTv.LiveNowObject> liveChannels = new ObservableCollection<ViewLiveTv.LiveNowObject>();
 		private ObservableCollection<VideoOnDemandObject> vodChannels = new ObservableCollection<VideoOnDemandObject>();
@@ -71,7 +73,7 @@ namespace MileTro.Views
                     {
 						try
 						{
-							JContainer res = (JContainer)JsonConvert.DeserializeObject((string)Application.Current.Properties["liveTvBannerCache"]);
+							JContainer res = (JContainer)JsonConvert.DeserializeObject((string)((JContainer)JsonConvert.DeserializeObject((string)Application.Current.Properties["liveTvBannerCache"]))["Content"]);
 							foreach (JToken data in res["data"])
 							{
 								chosenContent = new ViewLiveTv.LiveNowObject
@@ -118,7 +120,7 @@ namespace MileTro.Views
 							if (response.IsSuccessStatusCode)
 							{
 								string responseData = await response.Content.ReadAsStringAsync();
-								if (!Application.Current.Properties.ContainsKey("liveTvBannerCache")) Application.Current.Properties.Add("liveTvBannerCache", responseData);
+								if (!Application.Current.Properties.ContainsKey("liveTvBannerCache")) Application.Current.Properties.Add("liveTvBannerCache", JsonConvert.SerializeObject(new ViewLiveTv.CacheObject { Content = responseData, Timestamp = DateTime.Now.ToString() }));
 								JObject content = JObject.Parse(responseData);
 
 								JContainer res = (JContainer)JsonConvert.DeserializeObject(responseData);
@@ -179,7 +181,7 @@ namespace MileTro.Views
                     {
 						try
 						{
-							JContainer res = (JContainer)JsonConvert.DeserializeObject((string)Application.Current.Properties["vodContentCache"]);
+							JContainer res = (JContainer)JsonConvert.DeserializeObject((string)((JContainer)JsonConvert.DeserializeObject((string)Application.Current.Properties["vodContentCache"]))["Content"]);
 							foreach (JToken data in res["data"])
 							{
 								chosenVOD = new VideoOnDemandObject
@@ -222,7 +224,7 @@ namespace MileTro.Views
 							if (response.IsSuccessStatusCode)
 							{
 								string responseData = await response.Content.ReadAsStringAsync();
-								if (!Application.Current.Properties.ContainsKey("vodContentCache")) Application.Current.Properties.Add("vodContentCache", responseData);
+								if (!Application.Current.Properties.ContainsKey("vodContentCache")) Application.Current.Properties.Add("vodContentCache", JsonConvert.SerializeObject(new ViewLiveTv.CacheObject { Content = responseData, Timestamp = DateTime.Now.ToString() }));
 								JObject content = JObject.Parse(responseData);
 								JContainer res = (JContainer)JsonConvert.DeserializeObject(responseData);
 								foreach (JToken data in content["data"])

@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -50,6 +49,8 @@ namespace MileTro.Views
 
         public int VODMenuHeight { get; set; }
 
+#if ORIGINAL_DUPLICATE
+        // The same class stands as ViewLiveTv.LiveNowObject, which this menu's lists hold.
         public class LiveNowObject
         {
             public string ImageUrl { get; set; }
@@ -60,6 +61,7 @@ namespace MileTro.Views
             public string ChannelStatus { get; set; }
             public string ColorStatus { get; set; }
         }
+#endif
 
 
         async void GetLiveTvSideMenuList()
@@ -72,7 +74,7 @@ namespace MileTro.Views
                     {
                         try
                         {
-                            JContainer jsonToPopulateContent = (JContainer)JsonConvert.DeserializeObject(Application.Current.Properties["liveTvBannerCache"].ToString());
+                            JContainer jsonToPopulateContent = (JContainer)JsonConvert.DeserializeObject((string)((JContainer)JsonConvert.DeserializeObject(Application.Current.Properties["liveTvBannerCache"].ToString()))["Content"]);
 
                             foreach (JToken item in jsonToPopulateContent["data"])
                             {
@@ -129,7 +131,7 @@ namespace MileTro.Views
 
                                 if (!Application.Current.Properties.ContainsKey("liveTvBannerCache"))
                                 {
-                                    Application.Current.Properties.Add("liveTvBannerCache", content);
+                                    Application.Current.Properties.Add("liveTvBannerCache", JsonConvert.SerializeObject(new ViewLiveTv.CacheObject { Content = content, Timestamp = DateTime.Now.ToString() }));
                                 }
 
                                 var newJson = JObject.Parse(content);
@@ -196,7 +198,7 @@ namespace MileTro.Views
                     {
                         try
                         {
-                            JContainer jsonToPopulateContent = (JContainer)JsonConvert.DeserializeObject(Application.Current.Properties["vodContentCache"].ToString());
+                            JContainer jsonToPopulateContent = (JContainer)JsonConvert.DeserializeObject((string)((JContainer)JsonConvert.DeserializeObject(Application.Current.Properties["vodContentCache"].ToString()))["Content"]);
 
                             foreach (JToken item in jsonToPopulateContent["data"])
                             {
@@ -249,7 +251,7 @@ namespace MileTro.Views
 
                                 if (!Application.Current.Properties.ContainsKey("vodContentCache"))
                                 {
-                                    Application.Current.Properties.Add("vodContentCache", content);
+                                    Application.Current.Properties.Add("vodContentCache", JsonConvert.SerializeObject(new ViewLiveTv.CacheObject { Content = content, Timestamp = DateTime.Now.ToString() }));
                                 }
 
                                 var newJson = JObject.Parse(content);

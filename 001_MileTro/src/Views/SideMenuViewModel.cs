@@ -83,7 +83,7 @@ namespace MileTro.Views
                 case "home":
                     {
                         ((FlyoutPage)App.MasterDetail).IsPresented = false;
-                        ((FlyoutPage)App.MasterDetail).Master = new SideMenu();
+                        ((FlyoutPage)App.MasterDetail).Flyout = new SideMenu();
                         ((FlyoutPage)App.MasterDetail).Detail = new NavigationPage((Page)Activator.CreateInstance(typeof(MainPageCarousel)));
                         break;
                     };

@@ -1,4 +1,4 @@
-using App;
+using static MileTro.App;
 using MileTro.Models;
 using MileTro.Views.Account;
 using Newtonsoft.Json;
@@ -14,31 +14,25 @@ using System.Collections.ObjectModel;
 using FormsControls.Base;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms.Xaml;
-using Syncfusion.XForms.NavigationDrawer;
 using Syncfusion.SfRating.XForms;
 using Plugin.Permissions;
 using MileTro.Views;
 using Plugin.InAppBilling;
-using ViewTrailers;
+using static MileTro.Views.ViewTrailers;
 using FormsVideoLibrary;
 using Plugin.LatestVersion.Abstractions;
 using Plugin.LatestVersion;
-using MtAdmob;
-using MtAdmob.News;
-using MtAdmob.Views;
-using MtAdmob.Reward;
 using Xamarin.Forms.Maps;
 using Syncfusion.SfPullToRefresh.XForms;
-using Syncfusion.SfPopupLayout.XForms;
 using FFImageLoading;
-using Model.Podcast;
 using FFImageLoading.Forms;
-using Syncfusion.SfListView.XForms;
 using System.ComponentModel;
 
 namespace MileTro.Views
 {
+#if ORIGINAL_DUPLICATE // the attribute stands once, in TrailersContentPage.xaml.cs
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class TrailersContentPage : ContentPage, IAnimationPage
     {
         
@@ -417,7 +411,7 @@ namespace MileTro.Views
                         TrailerVideoName = res["data"]["name"].ToString();
 
 
-                        videoPlayer.UpdateStatus += a;
+                        videoPlayer.UpdateStatus += VideoPlayer_UpdateStatus;
 
                         await GetUserBandwidth();
 
@@ -502,7 +496,7 @@ namespace MileTro.Views
             }
         }
 
-        public async void a(object sender, EventArgs args)
+        public async void VideoPlayer_UpdateStatus(object sender, EventArgs args)
         {
             if (videoViewIsActive)
             {

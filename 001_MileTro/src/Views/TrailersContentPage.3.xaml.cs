@@ -294,7 +294,7 @@ namespace MileTro.Views
                                 {
                                     if (ViewModel.VODListInfo.Count > 0)
                                     {
-                                        int vod_index_settings = ViewModel.VODListInfo.IndexOf(((NewVideoOnDemandObject)ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault()));
+                                        int vod_index_settings = ViewModel.VODListInfo.IndexOf((ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault()));
                                         openVideoPage(title, Permalink.ToUpper(), PermalinkCP, title);
                                         return false;
                                     }
@@ -317,7 +317,7 @@ namespace MileTro.Views
                                     {
                                         if (ViewModel.VODListInfo.Count > 0)
                                         {
-                                            int vod_index_settings = ViewModel.VODListInfo.IndexOf(((NewVideoOnDemandObject)ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault()));
+                                            int vod_index_settings = ViewModel.VODListInfo.IndexOf((ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault()));
                                             openVideoPage(title, Permalink.ToUpper(), PermalinkCP, title);
                                             return false;
                                         }
@@ -343,7 +343,7 @@ namespace MileTro.Views
                             {
                                 if (ViewModel.VODListInfo.Count > 0)
                                 {
-                                    int vod_index_settings = ViewModel.VODListInfo.IndexOf(((NewVideoOnDemandObject)ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault()));
+                                    int vod_index_settings = ViewModel.VODListInfo.IndexOf((ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault()));
                                     openVideoPage(title, Permalink.ToUpper(), PermalinkCP, title);
                                     return false;
                                 }
@@ -417,7 +417,7 @@ namespace MileTro.Views
                     btnPremium.Text = "BUY NOW! PHP " + Math.Floor(Convert.ToDouble(amount)).ToString();
 
                     ADS.Clear();
-                    ADS.Add(new alacarteDataStruct { Email = email, Name = name, SubsName = subsName, MuviID = muviID, MuviName = muviName });
+                    ADS.Add(new AlacarteDataStruct { Email = email, Name = name, SubsName = subsName, MuviID = muviID, MuviName = muviName });
                     premPromptLoader.IsVisible = false;
                     premPromptLoader.IsRunning = false;
                     btnPremium.IsVisible = true;

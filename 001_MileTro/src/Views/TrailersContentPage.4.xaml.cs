@@ -19,11 +19,15 @@ using FormsControls.Base;
 
 namespace MileTro.Views
 {
+#if ORIGINAL_DUPLICATE // the attribute stands once, in TrailersContentPage.xaml.cs
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class TrailersContentPage : ContentPage, IAnimationPage
     {
+#if ORIGINAL_DUPLICATE // NavTitle and FormatedNavTitle stand, fuller, in TrailersContentPage.xaml.cs
         public FormattedString NavTitle { get; set; }
         public static FormattedString FormatedNavTitle { get; set; }
+#endif
         public static readonly BindableProperty NavTitleProperty = BindableProperty.Create("NavTitle", typeof(FormattedString), typeof(LiveTvContentPage), FormatedNavTitle, BindingMode.TwoWay);
         public class RedirectionStructure
         {
@@ -33,12 +37,14 @@ namespace MileTro.Views
             public string TrailerTitle { get; set; }
             public string SaveDateTime { get; set; }
         }
+#if ORIGINAL_DUPLICATE // shadowed ViewTrailers.TrailersObject, the row type this page's lists hold
         public class TrailersObject
         {
             public string ImageUrl { get; set; }
             public string VideoName { get; set; }
             public string VideoDuration { get; set; }
         }
+#endif
 
         public class TrailersObjectFromSearch
         {                                                                               //This structure is used when video is opened from search
@@ -58,6 +64,7 @@ namespace MileTro.Views
             public string Timestamp { get; set; }
         }
         
+#if ORIGINAL_DUPLICATE // one model for all pages: MileTro.Models.AlacarteDataStruct
         public class alacarteDataStruct
         {
             public string Email { get; set; }
@@ -66,6 +73,7 @@ namespace MileTro.Views
             public string MuviID { get; set; }
             public string MuviName { get; set; }
         }
+#endif
 
         private async void ShareTrailer(object sender, EventArgs e)
         {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using MileTro.ViewModels;
-using Xamarin.CommunityToolkit.Core;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -14,7 +13,6 @@ using Syncfusion.XForms.Buttons;
 using Syncfusion.ListView.XForms;
 using FormsControls.Base;
 using System.Runtime.CompilerServices;
-using static MileTro.Views.HomePage;
 using Syncfusion.XForms.PopupLayout;
 using MileTro.Services;
 using Syncfusion.SfNavigationDrawer.XForms;
@@ -44,7 +42,7 @@ namespace MileTro.Views
         private TrailersPage.TrailersObject trailersObject;
         private ViewTrailers.TrailersObject trailersListObject;
 
-        ObservableCollection<TrailersObject> ContentPartnersVideo = new ObservableCollection<TrailersObject>();
+        ObservableCollection<ViewTrailers.TrailersObject> ContentPartnersVideo = new ObservableCollection<ViewTrailers.TrailersObject>();
         ObservableCollection<ViewTrailers.TrailersObject> TrailerList = new ObservableCollection<ViewTrailers.TrailersObject>();
         ObservableCollection<ViewTrailers.TrailersObject> TrailerListFromSearch = new ObservableCollection<ViewTrailers.TrailersObject>();
         private ViewTrailers.TrailersObject trailersObject1;
@@ -104,7 +102,7 @@ namespace MileTro.Views
         #endregion
 
         ObservableCollection<NewVideoOnDemandObject> SelectedContent = new ObservableCollection<NewVideoOnDemandObject>();
-        List<alacarteDataStruct> ADS = new List<alacarteDataStruct>();
+        List<AlacarteDataStruct> ADS = new List<AlacarteDataStruct>();
 
         public string ContentPartnerName { get; set; }
 
@@ -178,6 +176,11 @@ namespace MileTro.Views
             LoadDefaults();
             NewViewModel = new VODNewContentPageViewModel();
             this.BindingContext = this;
+        }
+
+        public TrailersContentPage(string Permalink, ObservableCollection<ViewTrailers.TrailersObject> trailersList, bool isRedirectEnabled)
+            : this(Permalink, trailersList, !new AuthServices().CheckIfUserLoggedIn(), isRedirectEnabled)
+        {
         }
 
         public TrailersContentPage(ViewTrailers.TrailersObject trailersObject1)

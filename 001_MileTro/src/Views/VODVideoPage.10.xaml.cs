@@ -1,5 +1,4 @@
 using MileTro.Models;
-using MileTro.Views.Components;
 using FormsControls.Base;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -8,11 +7,13 @@ using System.ComponentModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using IGAService = App.IGAService;
+using IGAService = MileTro.App.IGAService;
 
 namespace MileTro.Views
 { 
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class VODVideoPage : ContentPage, INotifyPropertyChanged, IAnimationPage
     {
         private EventHandler Clicked(TapGestureRecognizer value, string Permalink)

@@ -14,10 +14,18 @@ using Xamarin.Forms.Xaml;
 
 namespace MileTro.Views
 {
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class VODVideoPage : ContentPage, INotifyPropertyChanged, FormsControls.Base.IAnimationPage
     {
-        public async void VideoPlayer_OnStop(object sender, EventArgs e)
+        // the video chosen in the share popup (ContentPartnersVideoShare_Tapped sets them)
+        string Permalink;
+        string title;
+        bool ThisIsPPV;
+        string ThisIsMuviID;
+
+        public async void popupLayout_CloseWatchNow()
         {
             popupLayout.Dismiss();
 
@@ -50,7 +58,7 @@ namespace MileTro.Views
                 if(title != "SOON")
                 {
                     videoPlayer.Pause();
-                    var user = Preferences.Get(nameof(ApiService.UserData), "Empty");
+                    var user = Preferences.Get("UserData", "Empty");
                     dynamic data = JsonConvert.DeserializeObject(user);
                     if (ThisIsPPV)
                     {

@@ -13,15 +13,15 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.LatestVersion;
 using MileTro.Models;
-using MileTro.Helpers;
 using MileTro.Services;
 using FormsControls.Base;
 using FFImageLoading.Forms;
-using MileTro.Services.Firebase.CloudMessaging;
 
 namespace MileTro.Views
 {
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class VODVideoPage : ContentPage, INotifyPropertyChanged, IAnimationPage
 	{
 		AuthServices authServices = new AuthServices();

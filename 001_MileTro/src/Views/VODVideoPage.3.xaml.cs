@@ -1,4 +1,3 @@
-using MileTro.CustomControls;
 using MileTro.Models;
 using FFImageLoading;
 using FormsControls.Base;
@@ -17,12 +16,11 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Internals;
-using static MileTro.Models.GetDeviceList;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using AppTrackingTransparency;
 using MileTro.Services;
-using static App;
+using static MileTro.App;
 
 namespace MileTro.Views
 {

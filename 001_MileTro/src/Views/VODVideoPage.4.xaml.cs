@@ -1,4 +1,3 @@
-using MileTro.Helpers;
 using MileTro.Models;
 using MileTro.ViewModels;
 using Newtonsoft.Json;

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Timers;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using MileTro.Controls;
 using MileTro.Models;

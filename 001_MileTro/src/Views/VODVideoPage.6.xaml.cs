@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Timers;
 
-using Plugin.MtAdmob;
 
 using Syncfusion.SfRating.XForms;
 
@@ -18,9 +17,6 @@ using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 
 using Syncfusion.XForms.PopupLayout;
 
-using Xamarin.CommunityToolkit.Effects;
-using Xamarin.CommunityToolkit.UI.Views;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms.Shapes;
 
 using FormsVideoLibrary;
@@ -31,7 +27,6 @@ using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 
 using MileTro.ViewModels;
-using MileTro.Views.Custom_Cells;
 using Syncfusion.XForms.Buttons;
 using MileTro.Models;
 
@@ -240,10 +235,10 @@ namespace MileTro.Views
 
             ContentToBeShared = (MileTro.Models.NewVideoOnDemandObject)value.CommandParameter;
 
-            string Permalink = ((MileTro.Models.NewVideoOnDemandObject)value.CommandParameter).Permalink;
-            string title = ((MileTro.Models.NewVideoOnDemandObject)value.CommandParameter).VideoTitle;
-            string ThisIsPPV = ((MileTro.Models.NewVideoOnDemandObject)value.CommandParameter).IsPpv;
-            string ThisIsMuviID = ((MileTro.Models.NewVideoOnDemandObject)value.CommandParameter).MuviID;
+            Permalink = ((MileTro.Models.NewVideoOnDemandObject)value.CommandParameter).Permalink;
+            title = ((MileTro.Models.NewVideoOnDemandObject)value.CommandParameter).VideoTitle;
+            ThisIsPPV = ((MileTro.Models.NewVideoOnDemandObject)value.CommandParameter).IsPpv;
+            ThisIsMuviID = ((MileTro.Models.NewVideoOnDemandObject)value.CommandParameter).MuviID;
 
             SelectedContent.Clear();
             SelectedContent.Add(new MileTro.Models.NewVideoOnDemandObject
@@ -353,9 +348,11 @@ namespace MileTro.Views
                 {
                     popupLayout_CloseWatchNow();
 
+#if ORIGINAL_DUPLICATE // popupLayout_CloseWatchNow plays the chosen video here, with the PPV and DRM gates
                     MessagingCenter.Send<VODVideoPage>(this, "vod");
 
                     App.Current.MainPage.Navigation.PushAsync(new VODVideoPage(SelectedContent, VODGATrackingID));
+#endif
                 };
                 watchFrame.GestureRecognizers.Add(gestureRecognizer);
 
@@ -399,7 +396,7 @@ namespace MileTro.Views
 
                 ShareTapped.Tapped += (s, ea) =>
                 {
-                    ShareContentInNewVersion(SelectedContent[0].MuviUniqueID, title);
+                    Clicked(value, Permalink)(shareLabel, ea);
                 };
                 ShareFrame.GestureRecognizers.Add(ShareTapped);
                 

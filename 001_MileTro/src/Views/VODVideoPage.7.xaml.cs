@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -25,12 +24,13 @@ using Plugin.InAppBilling;
 using Xamarin.Essentials;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using Plugin.MtAdmob;
 using Syncfusion.ListView.XForms;
 
 namespace MileTro.Views
 {
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class VODVideoPage : ContentPage, INotifyPropertyChanged, IAnimationPage
     {
         private async void VODLatestListView_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)

@@ -17,6 +17,7 @@ namespace MileTro.Views
 {
     public partial class VODVideoPage : ContentPage, INotifyPropertyChanged, IAnimationPage
     {
+#if ORIGINAL_DUPLICATE // one class for this: MileTro.Models.AlacarteDataStruct
         private struct alacarteDataStruct
         {
             public string Email;
@@ -25,6 +26,7 @@ namespace MileTro.Views
             public string MuviID;
             public string MuviName;
         }
+#endif
 
         public async void openPremPrompt(string email, string name, string subsName, string muviID, string muviName)
         {
@@ -50,7 +52,7 @@ namespace MileTro.Views
                         btnPremium.Text = "BUY NOW! PHP " + Math.Floor(Convert.ToDouble(alaCarte)).ToString();
                         
                         adsList.Clear();
-                        adsList.Add(new alacarteDataStruct
+                        adsList.Add(new Models.AlacarteDataStruct
                         {
                             Email = email,
                             Name = name,
@@ -94,7 +96,7 @@ namespace MileTro.Views
                     }
 
                     adsList.Clear();
-                    adsList.Add(new alacarteDataStruct
+                    adsList.Add(new Models.AlacarteDataStruct
                     {
                         Email = email,
                         Name = name,

@@ -13,7 +13,6 @@ using Syncfusion.SfRating.XForms;
 using Syncfusion.ListView.XForms;
 using System.IO;
 using Xamarin.Auth;
-using MileTro.CustomViews;
 using Plugin.Connectivity;
 
 using Syncfusion.XForms.Buttons;
@@ -28,13 +27,13 @@ using DLToolkit.Forms.Controls;
 using MileTro.Models;
 using FFImageLoading.Forms;
 using FFImageLoading;
-using MileTro.CustomComponents;
 using Xamarin.Essentials;
-using Xamarin.CommunityToolkit.Extensions;
 
 namespace MileTro.Views
 {
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class VODVideoPage : ContentPage, INotifyPropertyChanged, IAnimationPage
     {
         public class SelectedVideoObject
@@ -72,6 +71,7 @@ namespace MileTro.Views
             public string VideoLabel { get; set; }
         }
 
+#if ORIGINAL_DUPLICATE // one class for this: MileTro.Models.AlacarteDataStruct
         public class alacarteDataStruct
         {
             public string Email { get; set; }
@@ -84,6 +84,7 @@ namespace MileTro.Views
 
             public string MuviName { get; set; }
         }
+#endif
         public static readonly BindableProperty NavTitleProperty = BindableProperty.Create(
             "NavTitle",
             typeof(FormattedString),

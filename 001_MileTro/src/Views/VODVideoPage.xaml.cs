@@ -29,8 +29,8 @@ namespace MileTro.Views
 
         public string video_resolution { get; set; }
 
-        private DRM drm;
-        private BEAM beam;
+        private DRM drm = new DRM();
+        private BEAM beam = new BEAM();
 
         public MileTro.ViewModels.VODListViewModel ViewModel { get; set; }
         private bool noAds;
@@ -50,8 +50,10 @@ namespace MileTro.Views
         public bool isPortrait { get; set; }
         public bool isUpdated { get; set; }
         public string videoName { get; set; }
+#if ORIGINAL_DUPLICATE // declared with their initialisers in VODVideoPage.2
         private AuthServices authServices;
         private SfPopupLayout popupLayout;
+#endif
         private double width;
         private double height;
         GridLength grid_height;
@@ -69,7 +71,9 @@ namespace MileTro.Views
         private bool fromSearch;
 
 
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
         ObservableCollection<NewVideoOnDemandObject> _VODContentCollection;
+#endif
         public ObservableCollection<NewVideoOnDemandObject> VODContentCollection
         {
             get { return _VODContentCollection; }
@@ -82,7 +86,9 @@ namespace MileTro.Views
 
         }
 
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
         ObservableCollection<NewVideoOnDemandObject> _vodLatest;
+#endif
         public ObservableCollection<NewVideoOnDemandObject> VODLatest
         {
             get { return _vodLatest; }
@@ -95,7 +101,9 @@ namespace MileTro.Views
 
         }
 
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
         ObservableCollection<NewVideoOnDemandObject> _vodMostWatched;
+#endif
         public ObservableCollection<NewVideoOnDemandObject> VODMostWatched
         {
             get { return _vodMostWatched; }
@@ -108,7 +116,9 @@ namespace MileTro.Views
 
         }
 
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
         ObservableCollection<NewVideoOnDemandObject> _vodRecommended;
+#endif
         public ObservableCollection<NewVideoOnDemandObject> VODRecommended
         {
             get { return _vodRecommended; }
@@ -121,7 +131,9 @@ namespace MileTro.Views
 
         }
 
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
         ObservableCollection<NewVideoOnDemandObject> _vodPilipinasHDObjects;
+#endif
 
         public ObservableCollection<NewVideoOnDemandObject> VODPilipinasHDObjects
         {
@@ -135,7 +147,9 @@ namespace MileTro.Views
         }
 
 
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
         ObservableCollection<NewVideoOnDemandObject> _vodPilipinasHDLatest;
+#endif
         public ObservableCollection<NewVideoOnDemandObject> VODPilipinasHDLatest
         {
             get { return _vodPilipinasHDLatest; }
@@ -148,7 +162,9 @@ namespace MileTro.Views
 
         }
 
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
         ObservableCollection<NewVideoOnDemandObject> _vodPilipinasHDMostWatched;
+#endif
         public ObservableCollection<NewVideoOnDemandObject> VODPilipinasHDMostWatched
         {
             get { return _vodPilipinasHDMostWatched; }
@@ -161,7 +177,9 @@ namespace MileTro.Views
 
         }
 
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
         ObservableCollection<NewVideoOnDemandObject> _vodPilipinasHDRecommended;
+#endif
         public ObservableCollection<NewVideoOnDemandObject> VODPilipinasHDRecommended
         {
             get { return _vodPilipinasHDRecommended; }
@@ -174,7 +192,9 @@ namespace MileTro.Views
 
         }
 
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
         ObservableCollection<NewVideoOnDemandObject> _vodIslandLivingObjects;
+#endif
         public ObservableCollection<NewVideoOnDemandObject> VODIslandLivingObjects
         {
             get { return _vodIslandLivingObjects; }
@@ -187,7 +207,9 @@ namespace MileTro.Views
 
         }
 
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
         ObservableCollection<NewVideoOnDemandObject> _vodIslandLivingLatest;
+#endif
         public ObservableCollection<NewVideoOnDemandObject> VODIslandLivingLatest
         {
             get { return _vodIslandLivingLatest; }
@@ -200,7 +222,9 @@ namespace MileTro.Views
 
         }
 
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
         ObservableCollection<NewVideoOnDemandObject> _vodIslandLivingMostWatched;
+#endif
         public ObservableCollection<NewVideoOnDemandObject> VODIslandLivingMostWatched
         {
             get { return _vodIslandLivingMostWatched; }
@@ -213,7 +237,9 @@ namespace MileTro.Views
 
         }
 
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
         ObservableCollection<NewVideoOnDemandObject> _vodIslandLivingRecommended;
+#endif
         public ObservableCollection<NewVideoOnDemandObject> VODIslandLivingRecommended
         {
             get { return _vodIslandLivingRecommended; }
@@ -231,6 +257,7 @@ namespace MileTro.Views
         public string ContentPermalink { get; set; }
 
 
+#if ORIGINAL_DUPLICATE // NavTitleProperty is VODVideoPage.9's; these collections are VODVideoPage.2's, with initialisers
         public static readonly BindableProperty NavTitleProperty = BindableProperty.Create(nameof(NavTitle), typeof(FormattedString), typeof(VODVideoPage), default(FormattedString), propertyChanged: (bindable, oldValue, newValue) =>
         {
         });
@@ -241,6 +268,7 @@ namespace MileTro.Views
         ObservableCollection<VideoProfile> VideoProfiling;
         ObservableCollection<NewVideoOnDemandObject> SelectedContent;
         ObservableCollection<VODListInfo> SearchViewModel;
+#endif
 
         public FormattedString NavTitle
         {
@@ -270,7 +298,7 @@ namespace MileTro.Views
         string original_source;
 
 
-        Report report_data;
+        Report report_data = new Report();
 
         TimeSpan midRoll;
         TimeSpan postRoll;
@@ -283,7 +311,7 @@ namespace MileTro.Views
 
         bool ads_shown;
 
-        Stopwatch midRollWatch;
+        Stopwatch midRollWatch = new Stopwatch();
         bool midRollStarted;
         int mid_elements_count;
         int element_used_count;
@@ -313,18 +341,18 @@ namespace MileTro.Views
         int secs;
         bool LocalAdIsPlaying;
 
-        ObservableCollection<TestAds> ads_details;
+        ObservableCollection<TestAds> ads_details = new ObservableCollection<TestAds>();
 
-        ObservableCollection<TestAds> PrerollAds;
-        ObservableCollection<TestAds> MidrollAds;
-        ObservableCollection<TestAds> PostrollAds;
+        ObservableCollection<TestAds> PrerollAds = new ObservableCollection<TestAds>();
+        ObservableCollection<TestAds> MidrollAds = new ObservableCollection<TestAds>();
+        ObservableCollection<TestAds> PostrollAds = new ObservableCollection<TestAds>();
 
         int INDEX;
         bool ISPPV;
         TimeSpan POSITION;
         string SubsPlan;
         string AlacartePrice;
-        List<alacarteDataStruct> adsList;
+        List<AlacarteDataStruct> adsList = new List<AlacarteDataStruct>();
         bool androidOpeningLogin;
         bool overlayBlackScreen;
 
@@ -334,6 +362,7 @@ namespace MileTro.Views
         bool AdLinkIsClicked;
         bool toSubscription;
 
+#if ORIGINAL_DUPLICATE // the same properties stand in VODVideoPage.2
         //for more or less button
         public bool SeeMoreIsClicked
         {
@@ -384,6 +413,7 @@ namespace MileTro.Views
         {
             get; set;
         }
+#endif
 
     }
 }

@@ -4,6 +4,9 @@ using Newtonsoft.Json.Linq;
 using Syncfusion.ListView.XForms;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using MileTro.Models;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -21,7 +24,7 @@ namespace MileTro.Views
                 {
                     // Set Grid Background.
                     var gg = (sender as Grid).GestureRecognizers[0] as TapGestureRecognizer;
-                    VideoOnDemandObject thisObject = gg.CommandParameter as VideoOnDemandObject;
+                    NewVideoOnDemandObject thisObject = gg.CommandParameter as NewVideoOnDemandObject;
 
                     if (thisObject.VideoTitle == "SOON")
                     {
@@ -73,7 +76,7 @@ namespace MileTro.Views
                                         this.VODParentContent.IsVisible = true;
                                         this.VODParentContent.IsEnabled = true;
 
-                                        drm.openGenericPrompt();
+                                        drm.openGenericPrompt(false, false);
                                     }
                                     else
                                     {
@@ -119,7 +122,7 @@ namespace MileTro.Views
                                     this.VODParentContent.IsVisible = true;
                                     this.VODParentContent.IsEnabled = true;
 
-                                    drm.openGenericPrompt();
+                                    drm.openGenericPrompt(false, false);
                                 }
                                 else
                                 {
@@ -156,7 +159,7 @@ namespace MileTro.Views
                                 this.VODParentContent.IsVisible = true;
                                 this.VODParentContent.IsEnabled = true;
 
-                                drm.openGenericPrompt();
+                                drm.openGenericPrompt(false, false);
                             }
                             else
                             {
@@ -212,6 +215,79 @@ namespace MileTro.Views
 
         private async void processGAPlusPermalink(string permalink)
         {
+            var selected = new ObservableCollection<NewVideoOnDemandObject>(ContentPartnersVideo.Where(v => v.Permalink == permalink));
+            await Application.Current.MainPage.Navigation.PushAsync(new VODVideoPage(permalink, selected, ContentPartnersVideo, ContentPartnerName, RefreshPermalink, ViewModel), true);
+        }
+
+        // the cached list is stale or unreadable: fetch the partner's list again
+        void RefreshData()
+        {
+            Application.Current.Properties.Remove("VOD" + RefreshPermalink + "Cache");
+            ContentPartnersVideo.Clear();
+            vodListInfo.Clear();
+            GetVideoListAsync(RefreshPermalink);
+        }
+
+        // the "more" icon of a tile: remember the tile, then offer Share / Watch Now
+        void ContentPartnersVideoShare_Tapped(object sender, EventArgs e)
+        {
+            var item = ((TapGestureRecognizer)((Image)sender).GestureRecognizers[0]).CommandParameter as NewVideoOnDemandObject;
+            PopupPermalink = item.Permalink;
+            PopupVideoTitle = item.VideoTitle;
+            ThisIsPpv = item.IsPpv;
+            ThisIsMuviID = item.MuviID;
+            popupLayout.Show();
+        }
+
+        void GeneratePopupLayout()
+        {
+            var share = new TapGestureRecognizer();
+            share.Tapped += async (s, e) =>
+            {
+                popupLayout.Dismiss();
+                if (!authServices.CheckIfUserLoggedIn())
+                {
+                    await Application.Current.MainPage.Navigation.PushAsync(new Views.Account.Login(), true);
+                    return;
+                }
+                await Share.RequestAsync(new ShareTextRequest
+                {
+                    Text = "You should check out our Mobile App in Google Playstore and Appstore!",
+                    Uri = App.beamlink + "/vod/" + RefreshPermalink.Replace("cp-", string.Empty) + "/" + PopupPermalink,
+                    Title = "Share Web Link"
+                });
+                JContainer user = (JContainer)JsonConvert.DeserializeObject(Preferences.Get("UserData", "Empty"));
+                DependencyService.Get<App.IGAService>().Track_App_Event("Share", PopupVideoTitle, user["Email"].ToString());
+            };
+            var watchNow = new TapGestureRecognizer();
+            watchNow.Tapped += async (s, e) =>
+            {
+                popupLayout.Dismiss();
+                if (!authServices.CheckIfUserLoggedIn())
+                {
+                    await Application.Current.MainPage.Navigation.PushAsync(new Views.Account.Login(), true);
+                    return;
+                }
+                JContainer user = (JContainer)JsonConvert.DeserializeObject(Preferences.Get("UserData", "Empty"));
+                if (ThisIsPpv && user["IsSubscribed"].ToString().Equals("0") && !await checkIfContentIsBought(user["Email"].ToString(), ThisIsMuviID))
+                    openPremPrompt(user["Email"].ToString(), user["Name"].ToString(), "Alacarte", ThisIsMuviID, PopupVideoTitle);
+                else if (await drm.checkDrmStatus())
+                    drm.openGenericPrompt(false, false);
+                else
+                    processGAPlusPermalink(PopupPermalink);
+            };
+            popupLayout.PopupView.ShowHeader = false;
+            popupLayout.PopupView.ShowFooter = false;
+            popupLayout.PopupView.HeightRequest = 150;
+            popupLayout.PopupView.WidthRequest = 200;
+            popupLayout.PopupView.ContentTemplate = new DataTemplate(() =>
+            {
+                var shareLabel = new Label { Text = "Share", TextColor = Color.White, FontSize = 18 };
+                shareLabel.GestureRecognizers.Add(share);
+                var watchLabel = new Label { Text = "Watch Now", TextColor = Color.White, FontSize = 18 };
+                watchLabel.GestureRecognizers.Add(watchNow);
+                return new Frame { CornerRadius = 25, BorderColor = Color.Yellow, BackgroundColor = new Color(0, 0, 0, 0.65), Content = new StackLayout { Children = { shareLabel, watchLabel } } };
+            });
         }
 
         void ContentPartnersVideoGridView__SelectionChanged(object sender, ItemSelectionChangedEventArgs e)

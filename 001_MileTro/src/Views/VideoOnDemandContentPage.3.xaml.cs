@@ -1,12 +1,8 @@
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using MileTro.Common;
-using MileTro.Extensions;
-using MileTro.Helpers;
 using MileTro.Models;
 using MileTro.Services;
-using MileTro.Views.Modals;
 using Syncfusion.SfNavigationDrawer.XForms;
 using Syncfusion.SfRating.XForms;
 using Xamarin.Forms;
@@ -29,14 +25,16 @@ namespace MileTro.Views
         private StackLayout loadingIcon;
         private ActivityIndicator activityIndicator;
 
+#if ORIGINAL_DUPLICATE // the same constructor stands in VideoOnDemandContentPage.xaml.cs
         public VideoOnDemandContentPage()
         {
             InitializeComponent();
         }
+#endif
 
         private void InitializeComponent()
         {
-            SetBinding(TitleProperty, "ContentPartnerName");
+            this.SetBinding(TitleProperty, "ContentPartnerName");
             SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
             NavigationPage.SetHasNavigationBar(this, false);
 
@@ -61,9 +59,9 @@ namespace MileTro.Views
             };
             partnerImage.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, "ContentPartnerImageUrl");
 
-            ContentPartnersVideoGridView = CreateVideoGridView("1", Color.Transparent, new DataTemplate(LoadLatestVideoTemplate));
-            MostWatchedVideoGridView = CreateVideoGridView("2", Color.FromHex("#212121"), new DataTemplate(LoadMostWatchedVideoTemplate));
-            RecommendedVideoGridView = CreateVideoGridView("3", Color.FromHex("#FF4040"), new DataTemplate(LoadRecommendedVideoTemplate));
+            ContentPartnersVideoGridView = CreateVideoGridView("1", Color.Transparent, CreateVideoItemTemplate());
+            MostWatchedVideoGridView = CreateVideoGridView("2", Color.FromHex("#212121"), new DataTemplate(LoadVideoItemTemplate));
+            RecommendedVideoGridView = CreateVideoGridView("3", Color.FromHex("#FF4040"), LoadDataTemplate());
 
             var contentStack = new StackLayout
             {
@@ -343,7 +341,9 @@ namespace MileTro.Views
                 HeightRequest = new OnIdiom<double> { Phone = 230, Tablet = 350 },
                 ItemTemplate = itemTemplate
             };
+#if OTHER_PROGRAM // a tile tap reaches GridContent_Tapped through the tile templates
             gridView.ItemTapped += ContentPartnersVideoGridView_ItemTapped;
+#endif
             return gridView;
         }
 
@@ -384,6 +384,7 @@ namespace MileTro.Views
             view.GestureRecognizers.Add(tapGesture);
         }
 
+#if OTHER_PROGRAM // these handlers belong to another program (PartnerVideoDetails, MediaContentPage, AddLicensePage); this page's own stand in VideoOnDemandContentPage.xaml.cs and .2
         private async void ContentPartnersVideoGridView_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
 
@@ -491,5 +492,6 @@ namespace MileTro.Views
 
             Navigation.PushAsync(contentPage);
         }
+#endif
     }
 }

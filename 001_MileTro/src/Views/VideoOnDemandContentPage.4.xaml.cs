@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using Xamarin.CommunityToolkit.Extensions;
 using MileTro.ViewModels;
 using MileTro.Services;
 using MileTro.Models;
@@ -11,14 +10,16 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FormsControls.Base;
 using Plugin.Connectivity;
-using MileTro.Interface;
 using FFImageLoading.Forms;
 
 namespace MileTro.Views
 {
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class VideoOnDemandContentPage : ContentPage
     {
+#if OTHER_PROGRAM // belongs to another program (VideoOnDemandContentModel, BTTUtils, VideoDemandModel)
         public VideoOnDemandContentPage()
         {
             InitializeComponent();
@@ -70,6 +71,7 @@ namespace MileTro.Views
                 
         }
 
+#endif
         private DataTemplate CreateVideoItemTemplate()
         {
             return new DataTemplate(() =>
@@ -179,6 +181,7 @@ namespace MileTro.Views
         }
         
         
+#if OTHER_PROGRAM // belongs to another program (ContentVideoDemand, VideoDemandModel, BTTUtils, Shell)
         protected override void OnSizeAllocated(double width, double height)
         {
             base.OnSizeAllocated(width, height); //must be called
@@ -235,5 +238,6 @@ namespace MileTro.Views
 
 		
 		
+#endif
     }
 }

@@ -1,24 +1,23 @@
-using MileTro.Common;
-using MileTro.Model;
-using MileTro.ViewModel;
 using FFImageLoading.Forms;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfNavigationDrawer.XForms;
-using Syncfusion.SfPopupLayout.XForms;
-using Syncfusion.XForms.ListView;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace MileTro.Views
 {
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class VideoOnDemandContentPage : ContentPage
     {
+#if ORIGINAL_DUPLICATE // the same constructor stands in VideoOnDemandContentPage.xaml.cs
         public VideoOnDemandContentPage()
         {
             InitializeComponent();
         }
+#endif
 
         private object FindResource(string key)
         {

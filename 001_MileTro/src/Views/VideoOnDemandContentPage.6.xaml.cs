@@ -1,15 +1,7 @@
-using ApiManager.Common_Utils;
-using MileTro.Enums;
-using MileTro.Helpers;
-using MileTro.Services.Interface;
-using MileTro.ServiceEntities;
 using MileTro.ViewModels;
 using FFImageLoading.Forms;
-using Syncfusion.SfPopupLayout.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static ApiManager.PlayBackManager.VideoContinueWatching;
-using OrientationHandler;
 
 namespace MileTro.Views
 {
@@ -50,7 +42,7 @@ namespace MileTro.Views
                 transHeaderMenu.SetValue(Grid.ColumnProperty, 0);
                 transHeaderMenu.SetValue(Grid.RowSpanProperty, 1);
                 transHeaderMenu.SetValue(Grid.ColumnSpanProperty, 2);
-                transHeaderMenu.SetValue(BoxView.BackgroundColorProperty, ColorLibrary.COLORDICTIONARY["Color4"]);
+                transHeaderMenu.SetValue(BoxView.BackgroundColorProperty, Color.FromHex("#3E3E3E"));
                 gridContent.Children.Add(transHeaderMenu);
                 CachedImage imgContent = new CachedImage
                 {
@@ -70,7 +62,7 @@ namespace MileTro.Views
                 Label premiumTag = new Label { };
 
                 premiumTag.SetBinding(Grid.IsVisibleProperty,"IsPpv");
-                premiumTag.FontFamily = (OnPlatform<string>)Application.Current.Resources["NormalFont"];
+                premiumTag.FontFamily = (string)Application.Current.Resources["NormalFont"];
                 premiumTag.TextColor = Color.Red;
                 premiumTag.SetValue(Grid.RowProperty, 0);
                 premiumTag.SetValue(Grid.ColumnProperty, 0);
@@ -106,20 +98,26 @@ namespace MileTro.Views
 
                 Label txtContentTitle = new Label
                 {
+#if OTHER_PROGRAM // another program's font helper; the size is set below
                     FontSize = FontHelper.GetFontSizeForLandSubHeadingTitle()
+#endif
                 };
 
                 txtContentTitle.SetValue(Grid.ColumnSpanProperty, 2);
                 txtContentTitle.SetValue(Grid.RowProperty, 1);
                 txtContentTitle.SetValue(Label.LineBreakModeProperty, LineBreakMode.WordWrap);
+#if OTHER_PROGRAM // another program's font helper; the size is set below
                 txtContentTitle.SetValue(Label.FontSizeProperty, FontHelper.GetFontSizeForSmallTitle());
+#endif
                 txtContentTitle.SetValue(Label.TextColorProperty, Color.White);
                 txtContentTitle.SetBinding(Label.TextProperty, "VideoTitle");
                 txtContentTitle.SetValue(Label.HorizontalTextAlignmentProperty, TextAlignment.Center);
                 txtContentTitle.SetValue(Label.VerticalTextAlignmentProperty, TextAlignment.Center);
+#if OTHER_PROGRAM // another program's screen helpers
                 txtContentTitle.SetValue(WidthRequestProperty, GlobalFunctions.GetPercentageHeight(480, quabezaConstants.screenHeight));
-                txtContentTitle.SetValue(HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
-                txtContentTitle.FontFamily = (OnPlatform<string>)Application.Current.Resources["NormalFont"];
+#endif
+                txtContentTitle.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+                txtContentTitle.FontFamily = (string)Application.Current.Resources["NormalFont"];
                 txtContentTitle.SetValue(Label.MarginProperty, new Thickness(3.0, 0.0));
                 txtContentTitle.FontSize= Device.RuntimePlatform == "iOS" ? 12.0 : 20.0;
 

@@ -24,6 +24,18 @@ namespace MileTro.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VideoOnDemandContentPage : ContentPage
     {
+        public class VideoOnDemandObjectFromSearch
+        {
+            public string ImageUrl { get; set; }
+            public string ContentPartnerName { get; set; }
+            public string Permalink { get; set; }
+        }
+
+        // VODVideoPage keeps a (so far unused) list of these
+        public class VideoOnDemandObject
+        {
+        }
+
         private DRM drm = new DRM();
         private AuthServices authServices = new AuthServices();
         private ObservableCollection<VODListInfo> vodListInfo = new ObservableCollection<VODListInfo>();
@@ -43,7 +55,7 @@ namespace MileTro.Views
                 new ObservableCollection<NewVideoOnDemandObject>();
         private string SubsPlan = null;
         private string AlacartePrice = null;
-        private List<alacarteDataStruct> ads = new List<alacarteDataStruct>();
+        private List<AlacarteDataStruct> ads = new List<AlacarteDataStruct>();
 
 
         public VODListViewModel ViewModel { get; set; }
@@ -125,7 +137,7 @@ namespace MileTro.Views
                         btnPremium.Text = "BUY NOW! PHP " + Math.Floor(Convert.ToDouble(alacartePrice)).ToString();
 
                         ads.Clear();
-                        ads.Add(new alacarteDataStruct
+                        ads.Add(new AlacarteDataStruct
                         {
                             Email = email,
                             Name = name,
@@ -166,7 +178,7 @@ namespace MileTro.Views
 						};
 
                         ads.Clear();
-                        ads.Add(new alacarteDataStruct
+                        ads.Add(new AlacarteDataStruct
                         {
                             Email = email,
                             Name = name,
@@ -443,7 +455,16 @@ namespace MileTro.Views
                                     ViewCount = ViewCount,
                                     BorderColor = Color.Transparent,
                                     IsPpv = IsPpv,
-                                    MuviID = item["movie_id"].ToString()
+                                    MuviID = item["movie_id"].ToString(),
+                                    Genre = item["genre"][0].ToString(),
+                                    Name = item["name"].ToString(),
+                                    Description = item["story"]["desc"].ToString(),
+                                    Director = item["custom_meta_data"]["director1"].ToString(),
+                                    Cast = item["custom_meta_data"]["cast1"].ToString(),
+                                    EpisodeGenre = item["custom_meta_data"]["episode_genre"].ToString(),
+                                    VODGATrackingID = item["story"]["ga"].ToString(),
+                                    MuviUniqueID = item["muvi_uniq_id"].ToString(),
+                                    MovieStreamUniqueID = item["movie_stream_uniq_id"].ToString()
                                 });
 
                                 VODListInfo obj = new VODListInfo();
@@ -520,7 +541,16 @@ namespace MileTro.Views
                                     ViewCount = ViewCount,
                                     BorderColor = Color.Transparent,
                                     IsPpv = IsPpv,
-                                    MuviID = item["movie_id"].ToString()
+                                    MuviID = item["movie_id"].ToString(),
+                                    Genre = item["genre"][0].ToString(),
+                                    Name = item["name"].ToString(),
+                                    Description = item["story"]["desc"].ToString(),
+                                    Director = item["custom_meta_data"]["director1"].ToString(),
+                                    Cast = item["custom_meta_data"]["cast1"].ToString(),
+                                    EpisodeGenre = item["custom_meta_data"]["episode_genre"].ToString(),
+                                    VODGATrackingID = item["story"]["ga"].ToString(),
+                                    MuviUniqueID = item["muvi_uniq_id"].ToString(),
+                                    MovieStreamUniqueID = item["movie_stream_uniq_id"].ToString()
                                 });
 
                                 VODListInfo obj = new VODListInfo();

@@ -1,5 +1,3 @@
-using MileTro.Extensions;
-using MileTro.Helpers;
 using DLToolkit.Forms.Controls;
 using System;
 using System.Collections.ObjectModel;

@@ -1,7 +1,6 @@
 using Plugin.Connectivity;
 using System.ComponentModel;
 using Syncfusion.DataSource;
-using Syncfusion.DataSource.Helpers;
 using Plugin.LatestVersion;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -9,7 +8,9 @@ using FFImageLoading.Forms;
 
 namespace MileTro.Views
 {
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class ViewVideoOnDemand : ContentView, INotifyPropertyChanged
     {
         private View CreateVideoItemView()

@@ -14,21 +14,13 @@ using NavigationPage = Xamarin.Forms.NavigationPage;
 using Environment = System.Environment;
 using Application = Xamarin.Forms.Application;
 using Newtonsoft.Json;
-using MileTro.imageStack;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using System.Globalization;
 using Xamarin.Essentials;
 using MileTro.Models;
-using MileTro.Views.VOD;
 using Color = Xamarin.Forms.Color;
-using Xamarin.CommunityToolkit.UI.Views;
-using Xamarin.CommunityToolkit.Extensions;
-using CoreGraphics;
-using CoreFoundation;
-using static MileTro.Models.CommonFunction;
 using Plugin.InAppBilling;
-using MileTro.Views.Magazines;
 
 namespace MileTro.Views
 {

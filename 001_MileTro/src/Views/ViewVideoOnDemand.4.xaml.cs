@@ -8,7 +8,6 @@ using System.Net.Http.Headers;
 using Newtonsoft.Json.Linq;
 using System.Runtime.CompilerServices;
 using FFImageLoading.Forms;
-using Syncfusion.SfPopupLayout.XForms;
 using Syncfusion.SfRating.XForms;
 using Syncfusion.ListView.XForms;
 using FormsControls.Base;
@@ -17,7 +16,6 @@ using FFImageLoading.Transformations;
 using Syncfusion.XForms.Buttons;
 using System.ComponentModel;
 using Syncfusion.ListView.XForms.Control.Helpers;
-using Syncfusion.ListView.XForms.Control.Helpers.Internals;
 using Plugin.InAppBilling;
 
 namespace MileTro.Views

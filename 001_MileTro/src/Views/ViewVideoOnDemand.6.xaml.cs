@@ -10,8 +10,6 @@ using Xamarin.Essentials;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Net.Http.Headers;
-using Xamarin.CommunityToolkit.Extensions;
-using MileTro.UserControls;
 using MileTro.Models;
 using MileTro.Services;
 using MileTro.ViewModels;
@@ -21,7 +19,9 @@ using Plugin.InAppBilling;
 
 namespace MileTro.Views
 {
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class ViewVideoOnDemand : ContentView, INotifyPropertyChanged
     {
         public class VideoOnDemandObject
@@ -30,6 +30,16 @@ namespace MileTro.Views
             public string ContentPartnerName { get; set; }
             public string Permalink { get; set; }
             public string GATrackingId { get; set; }
+        }
+
+        public class CarouselObject
+        {
+            public string Banner { get; set; }
+            public string Permalink { get; set; }
+            public string title { get; set; }
+            public string VODGATrackingID { get; set; }
+            public string category { get; set; }
+            public string MuviID { get; set; }
         }
 
         public static  ObservableCollection<CarouselObject> carouselItems = new ObservableCollection<CarouselObject>();

@@ -1,9 +1,14 @@
 #pragma warning disable CS0108 // Member hides inherited member; missing new keyword
 #pragma warning disable CS0114 // Member hides inherited member; missing override keyword
+using Xamarin.Forms;
 namespace MileTro.Views
 {
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
 	[global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+#endif
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
 	[global::Xamarin.Forms.Xaml.XamlFilePath("Views/ViewVideoOnDemand.xaml")]
+#endif
 	public partial class ViewVideoOnDemand : global::Xamarin.Forms.ContentView
 	{
 		// Item layout: banner image with the title and a play button in the lower right corner.
@@ -55,7 +60,7 @@ namespace MileTro.Views
 				TextColor = global::Xamarin.Forms.Color.Black,
 				WidthRequest = 85d
 			};
-			playButton.Clicked += OnTapGestureRecognizerTapped;
+			playButton.Clicked += partnerPageLoad;
 			playButton.SetBinding(global::Xamarin.Forms.Button.CommandParameterProperty, ".");
 			overlay.Children.Add(playButton);
 

@@ -24,17 +24,13 @@ using Newtonsoft.Json.Linq;
 using Syncfusion.SfPullToRefresh.XForms;
 using System.Runtime.CompilerServices;
 using Syncfusion.ListView.XForms;
-using Syncfusion.DataSource.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Syncfusion.XForms.ComboBox;
 using DLToolkit.Forms.Controls;
 using Syncfusion.XForms.PopupLayout;
 using MileTro.Services;
 using Xamarin.Auth;
 using Xamarin.Essentials;
-using Xamarin.CommunityToolkit;
-using MileTro.Resources;
 using System.Globalization;
 using CarouselView.FormsPlugin.Abstractions;
 using static MileTro.Views.ViewLiveTv;
@@ -210,6 +206,10 @@ namespace MileTro.Views
         public ViewVideoOnDemand()
         {
             InitializeComponent();
+            // the banner item and the row tile are built in code (ViewVideoOnDemand.7 and .11)
+            VODCarouselList.ItemTemplate = new DataTemplate(CreateBannerItemView);
+            foreach (var row in new[] { VODLatestRow, VODMostWatchedRow, VODRecommendedRow, VODPilipinasHDRow, VODIslandLivingRow })
+                row.ItemTemplate = new DataTemplate(CreateVideoItemView);
 
             PilipinasHDGridButtonClickedCommand = new Command(PilipinasHDGridButtonClicked);
             IslandLivingGridButtonClickedCommand = new Command(IslandLivingGridButtonClicked);
@@ -346,7 +346,7 @@ namespace MileTro.Views
 
                         // The raw response text and the local fetch time are wrapped together. The
                         // same object feeds both the parsing below and the cache entry.
-                        var cacheObj = new CacheObject()
+                        var cacheObj = new ViewLiveTv.CacheObject()
                         {
                             Content = httpContent,
                             Timestamp = System.DateTime.Now.ToString()

@@ -5,9 +5,7 @@
  * reports that flag back.
  */
 using Android.Content;
-using Android.Database;
 using Android.Gms.Ads;
-using Android.Opengl;
 using MileTro;
 using MileTro.Droid;
 using Xamarin.Forms;

@@ -13,6 +13,7 @@ using Xamarin.Forms.Platform.Android;
 using static Xamarin.Forms.Stepper;
 
 
+[assembly: ExportRenderer(typeof(MileTro.Droid.CustomRenderer.DefaultEntry), typeof(MileTro.Droid.DefaultEntryRendererAndroid))]
 namespace MileTro.Droid
 {
     public class DefaultEntryRendererAndroid : EntryRenderer

@@ -6,6 +6,7 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(MileTro.CustomRenderer.DefaultLabel), typeof(MileTro.Droid.DefaultLabelRendererAndroid))]
 namespace MileTro.Droid
 {
     public class DefaultLabelRendererAndroid : LabelRenderer

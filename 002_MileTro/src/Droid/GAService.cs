@@ -18,6 +18,7 @@ using Xamarin.Forms;
 using App = MileTro.App;
 
 
+[assembly: Dependency(typeof(MileTro.Droid.GAService))]
 namespace MileTro.Droid
 {
     public class GAService : App.IGAService

@@ -3,6 +3,7 @@ using MileTro.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(MultiLineLabel), typeof(MileTro.Droid.MultiLineLabelRendererDroid))]
 namespace MileTro.Droid
 {
     public class MultiLineLabelRendererDroid : LabelRenderer

@@ -13,13 +13,11 @@ using MileTro.ViewModels;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Threading.Tasks;
-using MileTro.CustomRenders;
 using static Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 using System.Linq;
 using System.Diagnostics;
 using static Xamarin.Forms.Button;
 using FormsControls.Base;
-using MileTro.Utils;
 using Xamarin.Essentials;
 
 namespace MileTro.Views.Account
@@ -780,6 +778,16 @@ namespace MileTro.Views.Account
             else
             {
                DisplayAlert("Sorry", "Authentication failed", "Ok");
+            }
+        }
+
+        void Auth_Error(object sender, AuthenticatorErrorEventArgs e)
+        {
+            var auth = sender as OAuth2Authenticator;
+            if (auth != null)
+            {
+                auth.Completed -= Auth_Completed;
+                auth.Error -= Auth_Error;
             }
         }
 

@@ -15,7 +15,6 @@ using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using FormsControls.Base;
-using MileTro.CustomControls;
 
 namespace MileTro.Views.Menus
 {

@@ -4,7 +4,6 @@ using Plugin.Permissions.Abstractions;
 using Syncfusion.XForms.TextInputLayout;
 using System;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using MileTro.Classes;
 using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json;
@@ -11,17 +10,18 @@ using Newtonsoft.Json.Converters;
 using FFImageLoading.Transformations;
 using Xamarin.Essentials;
 using System.Net.Http.Headers;
-using Syncfusion.SfPopupLayout.XForms;
 using Plugin.InAppBilling;
 using Syncfusion.XForms.TabView;
 using System.Linq;
-using static MileTro.Classes.GlobalHelper;
+using static MileTro.App;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Auth;
 
 namespace MileTro.Views.Tablet
 {
+#if ORIGINAL_DUPLICATE // the attribute stands on LogInSignUp.cs
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class LogInSignUp : ContentPage, FormsControls.Base.IAnimationPage
     {
         public LogInSignUp ()

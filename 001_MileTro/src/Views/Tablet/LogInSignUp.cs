@@ -55,7 +55,7 @@ namespace MileTro.Views.Tablet
         /// Last account saved by OnAuthCompleted, kept so it can be removed from the store before
         /// its replacement is saved.
         /// </summary>
-        Account account;
+        Xamarin.Auth.Account account;
         AccountStore store;
         /// <summary>
         /// When true, PresentUILoginScreen pushes an AuthenticatorPage; when false it hands the
@@ -188,6 +188,8 @@ namespace MileTro.Views.Tablet
                     // across repeated sign-ins.
                     store.Delete(account, ServiceId);
                 }
+
+                store = store ?? AccountStore.Create();
 
                 store.Save(account = e.Account, ServiceId);
                 if (account.Properties.ContainsKey("expires_in"))
@@ -363,7 +365,7 @@ namespace MileTro.Views.Tablet
             if (url.Contains("access_token") && url.Contains("&expires_in="))
             {
                 var value = url.Replace("https://www.facebook.com/connect/login_success.html#access_token=", "");
-                if (Device.RuntimePlatform == Device.WinPhone || Device.RuntimePlatform == "")
+                if (Device.RuntimePlatform == "WinPhone" || Device.RuntimePlatform == "")
                 {
                     value = url.Replace("http://www.facebook.com/connect/login_success.html#access_token=", "");
                 }
@@ -451,6 +453,8 @@ namespace MileTro.Views.Tablet
                 // handler.
                 authenticator.Completed += OnAuthCompleted;
                 authenticator.Error += OnAuthError;
+                authenticator.Completed += OnSignInClicked;
+                authenticator.Error += OnSignInError;
 
                 // Kept in AuthenticationState.Authenticator so code outside this page can reach
                 // the running authenticator.
@@ -626,6 +630,16 @@ namespace MileTro.Views.Tablet
             else
             {
                 await DisplayAlert("Sorry", "Authentication failed", "Ok");
+            }
+        }
+
+        private void Auth_Error(object sender, AuthenticatorErrorEventArgs e)
+        {
+            var authenticator = sender as OAuth2Authenticator;
+            if (authenticator != null)
+            {
+                authenticator.Completed -= Auth_Completed;
+                authenticator.Error -= Auth_Error;
             }
         }
 

@@ -1,7 +1,5 @@
 using MileTro.ViewModels;
-using MileTro.ViewModels.Tablet;
 using FFImageLoading;
-using FFImageLoading.Cache;
 using FormsControls.Base;
 using System;
 using System.Web;

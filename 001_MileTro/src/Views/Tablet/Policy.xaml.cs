@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Net.Http;
 using MileTro.Models;
-using Syncfusion.DataSource.Extensions;
 using Syncfusion.ListView.XForms;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Net.Http;
 using MileTro.Services;
-using MileTro.CustomControls;
 using MileTro.Views.TabletView;
 using System.Collections.ObjectModel;
 using Syncfusion.DataSource;

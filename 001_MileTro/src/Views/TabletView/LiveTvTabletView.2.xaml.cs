@@ -6,18 +6,14 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using MileTro.Models;
-using MileTro.Popup;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.Connectivity;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfRating.XForms;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Channel = MileTro.Models.Channel;
-using Model = MileTro.Models.Model;
 using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace MileTro.Views.TabletView
@@ -341,7 +337,7 @@ namespace MileTro.Views.TabletView
             App.VODVideoName = vod.VideoTitle;
             App.GAMuviID = vod.MuviID;
             Xamarin.Essentials.Preferences.Set("IsPPV", vod.IsPpv);
-            await Navigation.PushAsync(new ViewContentPartnerTabletView(obj), true);
+            LiveTvListView_ItemTapped(e);
         }
 
         void ContentPartnersVideoShare_Tapped(object sender, EventArgs e)
@@ -436,6 +432,7 @@ namespace MileTro.Views.TabletView
                 watchNowPopupImageStacklayout.Children.Add(watchLabel);
                 watchNowPopup.Content = watchNowPopupImageStacklayout;
 
+                watchNowPopup.GestureRecognizers.Add(watchNowPopup_Tapped);
                 boxWatchNowPopup.Children.Add(watchNowPopup);
 
 
@@ -473,8 +470,10 @@ namespace MileTro.Views.TabletView
                 shareStacklayout.Children.Add(sharePopupImage);
                 shareStacklayout.Children.Add(shareLabel);
                 sharePopup.Content = shareStacklayout;
+                sharePopup.GestureRecognizers.Add(tapGestureRecognizer);
 
                 stackLayout.Children.Add(boxWatchNowPopup);
+                stackLayout.Children.Add(sharePopup);
                 frame.Content = stackLayout;
 
                 return frame;
@@ -511,7 +510,7 @@ namespace MileTro.Views.TabletView
                     ThisIsPpv = ThisIsPpv,
                     ThisIsMuviID = ThisIsMuviID
                 };
-                await Navigation.PushAsync(new ViewContentPartnerTabletView(JsonConvert.SerializeObject(obj)), true);
+                handleAdContinue(argSender, arg);
                 Xamarin.Essentials.Preferences.Set("IsPPV", ThisIsPpv);
             });
         }

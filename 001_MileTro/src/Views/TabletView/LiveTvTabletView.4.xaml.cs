@@ -119,6 +119,8 @@ namespace MileTro.Views.TabletView
             public string ChannelStatus { get; set; }
             public string ColorStatus { get; set; }
             public Xamarin.Forms.Color OutlineColor { get; set; }
+            public string Muvi_ID { get; set; }
+            public bool IsPremium { get; set; }
         }
 
         public class TrailersObject
@@ -139,6 +141,7 @@ namespace MileTro.Views.TabletView
             public string Permalink { get; set; }
             public string title { get; set; }
             public string desc { get; set; }
+            public string muvi_id { get; set; }
         }
         public class VideoOnDemandObject
         {

@@ -9,16 +9,11 @@ using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;
 using Plugin.InAppBilling;
 using Plugin.Permissions;
-using Syncfusion.Buttons.XForms;
 using Syncfusion.ListView.XForms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static MileTro.AllEnum;
-using MileTro.DataServices;
 using MileTro.Models;
-using MileTro.Views.Drm;
 using MileTro.Views.Tablet;
-using MileTro.Views.VodView;
 
 namespace MileTro.Views.TabletView
 {

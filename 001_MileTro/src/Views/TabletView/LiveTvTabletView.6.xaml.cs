@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MileTro.Services.DRM;
 using MileTro.Views.Tablet;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

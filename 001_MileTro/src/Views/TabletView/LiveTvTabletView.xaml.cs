@@ -21,16 +21,14 @@ using Newtonsoft.Json.Linq;
 using Syncfusion.XForms.Buttons;
 using FFImageLoading;
 using Newtonsoft.Json;
-using MileTro.Views.XMPP;
-using MileTro.Views.Movies;
 using Plugin.Connectivity;
 using MileTro.Models;
 using MileTro.Views.Account;
 using Syncfusion.XForms.PopupLayout;
-using MileTro.Views.TabletView.BeamFullVideo;
 
 namespace MileTro.Views.TabletView
 {
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class LiveTvTabletView : ContentView
 	{
         /// <summary>
@@ -195,7 +193,7 @@ namespace MileTro.Views.TabletView
                     LiveIndicator.IsVisible = true;
                     var seriesobject = e.ItemData as LiveNowObject;
                     setLiveObject(seriesobject.ImageUrl, seriesobject.VideoUrl, seriesobject.LiveChannelName, seriesobject.Permalink, false, seriesobject.Description);
-                    await webview.GoBack();
+                    webview.GoBack();
                     // Holds for four seconds after going back before showing and enabling the web
                     // view, so it stays hidden while the page changes.
                     await Task.Delay(4000);
@@ -261,7 +259,7 @@ namespace MileTro.Views.TabletView
                     var exo = asd.Url.Contains("https://www.tvportal.example/tv");
                     if (exo == true)
                     {
-                        await webview.GoBack();
+                        webview.GoBack();
                         await Task.Delay(2000);
                     }
 
@@ -277,7 +275,7 @@ namespace MileTro.Views.TabletView
                         LiveIndicator.IsVisible = true;
 
                         setLiveObject(tappedSeries.Banner, "https://cdn.tvportal.example/30004/hls-master.m3u8", "2022 NFL GAME", "nfl-2022", false, tappedSeries.desc);
-                        await webview.GoBack();
+                        webview.GoBack();
                         await Task.Delay(4000);
                         webview.IsVisible = true;
                         IsPageLoaded = true;
@@ -339,7 +337,7 @@ namespace MileTro.Views.TabletView
                     // banner.
                     var seriesobject = CarouselList.CurrentItem as CarouselObject;
                     setLiveObject(seriesobject.Banner, "", seriesobject.title, seriesobject.Permalink, false, seriesobject.desc);
-                    await webview.GoBack();
+                    webview.GoBack();
                     await Task.Delay(4000);
                     webview.IsVisible = true;
                     IsPageLoaded = true;

@@ -1,5 +1,4 @@
 using FormsVideoLibrary;
-using Plugin.MtAdmob;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

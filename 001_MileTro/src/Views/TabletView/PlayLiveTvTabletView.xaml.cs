@@ -24,7 +24,8 @@ using CarouselView.FormsPlugin.Abstractions;
 using Syncfusion.SfNavigationDrawer.XForms;
 using MarcTron.Plugin;
 using MarcTron.Plugin.Controls;
-using Xamarin.CommunityToolkit.UI.Views;
+using static MileTro.Views.TabletView.LiveTvTabletView;
+using static MileTro.Views.LiveTvContentPage;
 
 namespace MileTro.Views.TabletView
 {

@@ -1,4 +1,3 @@
-using MileTro.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,12 +12,9 @@ using Syncfusion.ListView.XForms;
 using Xamarin.Auth;
 using Xamarin.Essentials;
 using MileTro.Services;
-using VideoOnDemandPageRefactor.Services;
 using FormsControls.Base;
-using App;
 using DLToolkit.Forms.Controls;
 using Plugin.InAppBilling;
-using MileTro.Popup;
 using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace MileTro.Views.TabletView
@@ -36,13 +32,13 @@ namespace MileTro.Views.TabletView
                         var serializedInfo = Preferences.Get("UserData", "Empty");
                         JContainer mydata = (JContainer)JsonConvert.DeserializeObject(serializedInfo);
 
-                        ContentView.UpdateViewLog logInfoDetails = new ContentView.UpdateViewLog(MovieId, StreamId, videoPlayer.Position, videoPlayer.Duration, "complete");
+                        UpdateViewLog logInfoDetails = new UpdateViewLog(MovieId, StreamId, videoPlayer.Position, videoPlayer.Duration, "complete");
                         var jsonInfoDetails = JsonConvert.SerializeObject(logInfoDetails);
                         StringContent contentInfoDetails = new StringContent(jsonInfoDetails);
                         var responseInfoDetails = await App.hTTPClient.PostAsync(App.apiLink + "/content/update-view-logs", contentInfoDetails);
                         var resultInfoDetails = responseInfoDetails.IsSuccessStatusCode;
 
-                        ContentView.UpdateWatchHistory logInfoDetails2 = new ContentView.UpdateWatchHistory(MovieId, DateTime.Now.ToString("yyyy-MM-dd"), mydata["Email"].ToString());
+                        UpdateWatchHistory logInfoDetails2 = new UpdateWatchHistory(MovieId, DateTime.Now.ToString("yyyy-MM-dd"), mydata["Email"].ToString());
                         var jsonInfoDetails2 = JsonConvert.SerializeObject(logInfoDetails2);
                         StringContent contentInfoDetails2 = new StringContent(jsonInfoDetails2);
                         var responseInfoDetails2 = await App.hTTPClient.PostAsync(App.apiLink + "/content/update-watch-history", contentInfoDetails2);
@@ -188,7 +184,7 @@ namespace MileTro.Views.TabletView
                 try
                 {
                     await Task.WhenAll(
-                            UserPrefProcess()
+                            UserPrefProcess(permalink)
                        );
                 }
                 catch (Exception ex)
@@ -556,7 +552,7 @@ namespace MileTro.Views.TabletView
 
 
                 Permalink = (e.ItemData as LiveNowObject).Permalink;
-                int indexPos = LoggedInContentPartnersLive.IndexOf(LoggedInContentPartnersLive.Where(p => p.Permalink == Permalink).FirstOrDefault());
+                int indexPos = liveChannels.IndexOf(liveChannels.Where(p => p.Permalink == Permalink).FirstOrDefault());
                 
                 if (Preferences.ContainsKey("UserData"))
                 {
@@ -750,7 +746,7 @@ namespace MileTro.Views.TabletView
             catch (Exception ex)
             {}
 
-            videoPlayer.UpdateStatus -= OnVideoPlayerUpdateStatus;
+            videoPlayer.UpdateStatus -= OnStatusChanged;
             isFullscreen = false;
         }
 
@@ -784,7 +780,7 @@ namespace MileTro.Views.TabletView
         {
             base.OnAppearing();
 
-            videoPlayer.UpdateStatus += OnVideoPlayerUpdateStatus;
+            videoPlayer.UpdateStatus += OnStatusChanged;
 
             closing = false;
 

@@ -1,4 +1,3 @@
-using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms.Xaml;
 using Plugin.LatestVersion;
 using System;
@@ -11,8 +10,6 @@ using Newtonsoft.Json.Linq;
 using FormsVideoLibrary;
 using Plugin.Connectivity;
 using Xamarin.Essentials;
-using MileTro.Models.Analytics;
-using MileTro.Models.MParticle;
 
 using static Xamarin.Essentials.Permissions;
 using Device = Xamarin.Forms.Device;
@@ -66,6 +63,7 @@ namespace MileTro.Views.TabletView
             public string Timestamp { get; set; }
         }
 
+#if ORIGINAL_DUPLICATE // one model for all pages: MileTro.Models.AlacarteDataStruct
         public class alacarteDataStruct
         {
             public string Email { get; set; }
@@ -74,6 +72,7 @@ namespace MileTro.Views.TabletView
             public string MuviID { get; set; }
             public string MuviName { get; set; }
         }
+#endif
 
         async void ShareButtonTapped(object sender, EventArgs e)
         {
@@ -175,7 +174,7 @@ namespace MileTro.Views.TabletView
         }
 
 
-        private async void UpdateAVODList()
+        private async System.Threading.Tasks.Task UserPrefProcess(string permalink)
         {
             try
             {

@@ -8,18 +8,18 @@ using Xamarin.Essentials;
 using Syncfusion.ListView.XForms;
 using FormsControls.Base;
 using Newtonsoft.Json;
-using MileTro.Views.Popups;
 using MileTro.Services;
 using MileTro.Models;
 using MileTro.Views.Tablet;
-using Plugin.MtAdmob;
 using Syncfusion.SfRating.XForms;
 using Newtonsoft.Json.Linq;
 using Syncfusion.XForms.PopupLayout;
 
 namespace MileTro.Views.TabletView
 {
+#if ORIGINAL_DUPLICATE // the attribute stands once, in PlayTrailersTabletView.xaml.cs
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class PlayTrailersTabletView : ContentPage, IAnimationPage
     {
         #region Share Button

@@ -5,7 +5,9 @@ using Xamarin.Forms.Xaml;
 
 namespace MileTro.Views.TabletView
 {
+#if ORIGINAL_DUPLICATE // the attribute stands once, in PlayTrailersTabletView.xaml.cs
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class PlayTrailersTabletView : ContentPage, IAnimationPage
     {
         private static DataTemplate CreateTrailerItemTemplate()

@@ -1,15 +1,14 @@
-using MileTro.Helpers;
 using MarcTron.Plugin.Controls;
 using FormsControls.Base;
 using Xamarin.Forms;
 using FFImageLoading.Forms;
-using MileTro.ViewModels.PageModels;
-using MileTro.ViewModels.HelperItemClass;
 using Xamarin.Forms.Xaml;
 
 namespace MileTro.Views.TabletView
 {
+#if ORIGINAL_DUPLICATE // the attribute stands once, in PlayTrailersTabletView.xaml.cs
 	[XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
 	public partial class PlayTrailersTabletView : ContentPage, IAnimationPage
 	{
 		private Grid LoadTrailerItemTemplate()

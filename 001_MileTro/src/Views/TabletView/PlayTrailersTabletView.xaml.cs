@@ -14,7 +14,6 @@ using Newtonsoft.Json.Linq;
 using Xamarin.Essentials;
 using Plugin.InAppBilling;
 using Syncfusion.ListView.XForms;
-using Syncfusion.ListView.XForms.Control.Helper;
 using System.Threading;
 using Syncfusion.XForms.PopupLayout;
 using Color = Xamarin.Forms.Color;
@@ -68,6 +67,7 @@ namespace MileTro.Views.TabletView
         public PlayTrailersTabletView(TrailersTabletView.TrailersObject detail)
         {
             InitializeComponent();
+            SetItemTemplates();
 
             CheckIfUserLoggedIn();
             GeneratePopupLayout();
@@ -86,6 +86,7 @@ namespace MileTro.Views.TabletView
         public PlayTrailersTabletView(string permalink, string imgUrl)
         {
             InitializeComponent();
+            SetItemTemplates();
 
             CheckIfUserLoggedIn();
             GeneratePopupLayout();
@@ -114,7 +115,7 @@ namespace MileTro.Views.TabletView
         {
         }
 
-        List<alacarteDataStruct> adsList = new List<alacarteDataStruct>();
+        List<AlacarteDataStruct> adsList = new List<AlacarteDataStruct>();
         ObservableCollection<NewVideoOnDemandObject> vodContentCollection = new ObservableCollection<NewVideoOnDemandObject>();
         ObservableCollection<NewVideoOnDemandObject> vodPilipinasHDObjects = new ObservableCollection<NewVideoOnDemandObject>();
         ObservableCollection<NewVideoOnDemandObject> vodIslandLivingObjects = new ObservableCollection<NewVideoOnDemandObject>();

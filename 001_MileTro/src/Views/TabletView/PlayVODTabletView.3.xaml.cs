@@ -10,14 +10,15 @@ using Newtonsoft.Json;
 using MileTro.ViewModels;
 using System.Net.Http.Headers;
 using Newtonsoft.Json.Linq;
-using MileTro.Helpers;
 
 namespace MileTro.Views.TabletView
 {
     public partial class PlayVODTabletView : ContentPage, IAnimationPage
     {
+#if ORIGINAL_DUPLICATE // declared in PlayVODTabletView.xaml.cs (report_data with its initialiser)
         public string videoName { get; set; }
         Report report_data;
+#endif
 
         /// <summary>
         /// Description: Save Reports to analyze.

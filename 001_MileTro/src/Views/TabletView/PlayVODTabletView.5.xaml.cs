@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using MileTro.Views.Tablet;
 using static MileTro.Views.TrailersContentPage;
 
 namespace MileTro.Views.TabletView
@@ -140,6 +141,12 @@ namespace MileTro.Views.TabletView
             });
             BindingContext = this;
         }
+        // the video chosen in the popup, and the popup's Share and Watch Now rows
+        string Permalink, VideoTitle;
+        StackLayout shareLayout = new StackLayout(), watchLayout = new StackLayout();
+        HttpResponseMessage httpStatusCode;
+        bool IsUserLoggedIn => authServices.CheckIfUserLoggedIn();
+
         void ContentPartnersVideoShare_Tapped(object sender, EventArgs e)
         {
             var tapGestureRecognizer = new TapGestureRecognizer();
@@ -149,8 +156,8 @@ namespace MileTro.Views.TabletView
             Image img = (Image)sender;
             var value = (TapGestureRecognizer)img.GestureRecognizers[0];
 
-            var Permalink = ((NewVideoOnDemandObject)value.CommandParameter).Permalink;
-            var VideoTitle = ((NewVideoOnDemandObject)value.CommandParameter).VideoTitle;
+            Permalink = ((NewVideoOnDemandObject)value.CommandParameter).Permalink;
+            VideoTitle = ((NewVideoOnDemandObject)value.CommandParameter).VideoTitle;
             this.ThisIsPpv = ((NewVideoOnDemandObject)value.CommandParameter).IsPpv;
             this.ThisIsMuviID = ((NewVideoOnDemandObject)value.CommandParameter).MuviID;
 
@@ -182,8 +189,10 @@ namespace MileTro.Views.TabletView
 
                 shareLabel.HorizontalTextAlignment = TextAlignment.Center;
                 shareLayout.Children.Add(shareLabel);
-                shareBtnCP.GestureRecognizers.Add(tapGestureRecognizer);
+                shareLabel.GestureRecognizers.Add(tapGestureRecognizer);
+#if ORIGINAL_DUPLICATE // the tap is the label's: its handler reads the tapped Label
                 shareLayout.GestureRecognizers.Add(tapGestureRecognizer);
+#endif
 
                 watchLayout.Padding = new Thickness(10, 0, 10, 0);
                 watchLayout.Children.Clear();
@@ -193,10 +202,12 @@ namespace MileTro.Views.TabletView
                 watchLabel.TextColor = Color.White;
                 watchLabel.HorizontalTextAlignment = TextAlignment.Center;
                 watchLayout.Children.Add(watchLabel);
-                watchNowID.GestureRecognizers.Add(watchNowPopup_Tapped);
+                watchLabel.GestureRecognizers.Add(watchNowPopup_Tapped);
+#if ORIGINAL_DUPLICATE // the tap is the label's: its handler reads the tapped Label
                 watchLayout.GestureRecognizers.Add(watchNowPopup_Tapped);
+#endif
 
-                return popupLayout;
+                return new StackLayout { Children = { shareLayout, watchLayout } };
             });
 
             popupLayout.Show();
@@ -211,6 +222,8 @@ namespace MileTro.Views.TabletView
 
                 NewVideoOnDemandObject SelectedVideo = (NewVideoOnDemandObject)(value).CommandParameter;
                 this.chosenVideoPermalink = SelectedVideo.Permalink;
+                popupLayout.Dismiss();
+                OnShareVideoLink(s, ee);
             };
             watchNowPopup_Tapped.Tapped += async (s, ee) =>
             {
@@ -223,8 +236,10 @@ namespace MileTro.Views.TabletView
 
                 NewVideoOnDemandObject SelectedVideo = (NewVideoOnDemandObject)(value).CommandParameter;
                 this.chosenVideoPermalink = SelectedVideo.Permalink;
+#if OTHER_PROGRAM // the touch-effect buttons of another design
                 Xamarin.CommunityToolkit.Effects.TouchEffect.SetColor(shareBtnCP, Color.Transparent);
                 Xamarin.CommunityToolkit.Effects.TouchEffect.SetColor(watchNowID, Color.Transparent);
+#endif
                 IsBusy.IsRunning = true;
                 IsBusy.IsVisible = true;
                 this.Content.IsEnabled = false;
@@ -240,7 +255,7 @@ namespace MileTro.Views.TabletView
                         var orderUrlResult = await getOrderUrl.Content.ReadAsStringAsync();
                         JObject obj = JObject.Parse(orderUrlResult);
                     }
-                    Navigation.PopAsync();
+                    popupLayout.Dismiss();
                     if (IsUserLoggedIn)
                     {
                         videoPlayer.Source = VideoSource.FromUri(App.apiLink + "/play/movie/" + ((NewVideoOnDemandObject)value.CommandParameter).Permalink + "/" + App.apiKey + "/" + App.secretKey + "/Mobile");

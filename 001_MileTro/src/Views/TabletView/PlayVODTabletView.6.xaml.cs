@@ -123,7 +123,7 @@ namespace MileTro.Views.TabletView
 
                         adsListStruct.Clear();
 
-                        adsListStruct.Add(new alacarteDataStruct
+                        adsListStruct.Add(new Models.AlacarteDataStruct
                         {
                             Email = email,
                             Name = name,
@@ -176,7 +176,7 @@ namespace MileTro.Views.TabletView
 
                     adsListStruct.Clear();
 
-                    adsListStruct.Add(new alacarteDataStruct
+                    adsListStruct.Add(new Models.AlacarteDataStruct
                     {
                         Email = email,
                         Name = name,
@@ -690,8 +690,10 @@ namespace MileTro.Views.TabletView
         }
 
 
+#if ORIGINAL_DUPLICATE // declared in PlayVODTabletView.xaml.cs
         public ICommand PilipinasHDGridButtonClickedCommand { get; set; }
         public ICommand IslandLivingGridButtonClickedCommand { get; set; }
+#endif
 
         async void PilipinasHDGridButtonClicked()
         {

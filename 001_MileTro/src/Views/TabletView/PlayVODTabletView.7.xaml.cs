@@ -1,9 +1,5 @@
-using MileTro.AdsCode;
-using MileTro.CustomControls;
-using MileTro.Helpers;
 using MileTro.Models;
 using MileTro.Services;
-using MileTro.Views.TV_Views;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

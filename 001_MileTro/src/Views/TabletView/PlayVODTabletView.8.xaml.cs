@@ -1,9 +1,4 @@
-using MileTro.DependencyInterface;
-using MileTro.ErrorHandler;
-using MileTro.Helpers;
 using MileTro.Models;
-using MileTro.PassingObject;
-using MileTro.PopUps;
 using FormsVideoLibrary;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -17,7 +12,9 @@ using Xamarin.Forms.Xaml;
 
 namespace MileTro.Views.TabletView
 {
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class PlayVODTabletView : ContentPage, FormsControls.Base.IAnimationPage
     {
         /// <summary>
@@ -58,7 +55,7 @@ namespace MileTro.Views.TabletView
             description = this.FindByName<FFImageLoading.Forms.CachedImage>("description");
             genre = this.FindByName<FFImageLoading.Forms.CachedImage>("genre");
             _desc = this.FindByName<Xamarin.Forms.StackLayout>("_desc");
-            _LiveChannelName = this.FindByName<MileTro.Models.CustomLabel>("_LiveChannelName");
+            _LiveChannelName = this.FindByName<MileTro.CustomLabel>("_LiveChannelName");
             _genre = this.FindByName<Xamarin.Forms.StackLayout>("_genre");
             SelectedVideoDuration = this.FindByName<Xamarin.Forms.Span>("SelectedVideoDuration");
             SelectedVideoGenre = this.FindByName<Xamarin.Forms.Span>("SelectedVideoGenre");
@@ -130,6 +127,7 @@ namespace MileTro.Views.TabletView
             public string Content { get; set; }
             public string Timestamp { get; set; }
         }
+#if ORIGINAL_DUPLICATE // one class for this: MileTro.Models.AlacarteDataStruct
         public class alacarteDataStruct
         {
             public string Email { get; set; }
@@ -138,5 +136,6 @@ namespace MileTro.Views.TabletView
             public string MuviID { get; set; }
             public string MuviName { get; set; }
         }
+#endif
     }
 }

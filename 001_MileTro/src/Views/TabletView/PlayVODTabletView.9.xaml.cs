@@ -14,7 +14,9 @@ using Xamarin.Forms.Xaml;
 
 namespace MileTro.Views.TabletView
 {
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class PlayVODTabletView : ContentPage, IAnimationPage
     {
 
@@ -64,7 +66,7 @@ namespace MileTro.Views.TabletView
                     {
                         if (await drm.checkDrmStatus())
                         {
-                            drm.openGenericPrompt(true);
+                            drm.openGenericPrompt(true, false);
                         }
                         else
                         {
@@ -82,7 +84,7 @@ namespace MileTro.Views.TabletView
                 {
                     if (await drm.checkDrmStatus())
                     {
-                        drm.openGenericPrompt(true);
+                        drm.openGenericPrompt(true, false);
                     }
                     else
                     {
@@ -96,7 +98,7 @@ namespace MileTro.Views.TabletView
             {
                 if (await drm.checkDrmStatus())
                 {
-                    drm.openGenericPrompt(true);
+                    drm.openGenericPrompt(true, false);
                 }
                 else
                 {
@@ -129,7 +131,7 @@ namespace MileTro.Views.TabletView
                         Content.IsEnabled = true;
                         page.BackgroundColor = Color.FromHex("#102541");
 
-                        drm.openGenericPrompt(false);
+                        drm.openGenericPrompt(false, false);
                     }
                     else
                     {

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows.Input;
 using MileTro.Models;
-using MileTro.PageModels;
 using MileTro.Services;
 using CarouselView.FormsPlugin.Abstractions;
 using FFImageLoading.Forms;
@@ -20,16 +19,11 @@ using Newtonsoft.Json.Linq;
 using Plugin.LatestVersion;
 using Syncfusion.XForms.PopupLayout;
 using Syncfusion.XForms.TextInputLayout;
-using VideoPlayingPage;
 using Xamarin.Auth;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static MileTro.Models.VODComponent.Top10VODElement;
-using static MileTro.PageModels.LandingPage;
-using static MileTro.VideoOnDemandPopularPage;
-using static MileTro.XCC_Popup;
-using static TrailersContentPage;
+using static MileTro.Views.TrailersContentPage;
 
 namespace MileTro.Views.TabletView
 {
@@ -127,7 +121,7 @@ namespace MileTro.Views.TabletView
         TimeSpan POSITION = new TimeSpan(0);
         private string SubsPlan;
         private string AlacartePrice;
-        private List<alacarteDataStruct> adsListStruct = new List<alacarteDataStruct>();
+        private List<AlacarteDataStruct> adsListStruct = new List<AlacarteDataStruct>();
         bool recordAccumalation;
 
         public FormsControls.Base.IPageAnimation PageAnimation { get; }

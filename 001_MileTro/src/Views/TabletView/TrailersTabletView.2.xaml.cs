@@ -254,7 +254,7 @@ namespace MileTro.Views.TabletView
 
                 if (!passedData.IsPpv)
                 {
-                    await ((TabletMasterDetailPage)Application.Current.MainPage).Detail.Navigation.PushAsync(new TabletMoviePlayer(passedData.Permalink, passedData.VideoTitle, "VOD", "", passedData.VODGATrackingID));
+                    await Application.Current.MainPage.Navigation.PushAsync(new PlayVODTabletView(passedData.Permalink, passedData.Genre, passedData.ImageUrl, passedData.Genre.Replace("Cp-", "").Replace("-", " ").ToUpper()));
                 }
             }
             catch (Exception)
@@ -375,10 +375,10 @@ namespace MileTro.Views.TabletView
             };
             watchNowPopup_Tapped.Tapped += (s, e) =>
             {
-                PopupPermalink = ThisIsPpv.ToString().ToLower() + ":" + PopupPermalink;
+                // PlayVODTabletView takes the plain permalink (no "ppv:" prefix).
 
                 popupLayout.IsOpen = false;
-                ((TabletMasterDetailPage)Application.Current.MainPage).Detail.Navigation.PushAsync(new TabletMoviePlayer(PopupPermalink, PopupVideoTitle, "VOD", "", ImageUrl));
+                Application.Current.MainPage.Navigation.PushAsync(new PlayVODTabletView(PopupPermalink, CPPermalink, ImageUrl, ContentPartnerName));
             };
         }
 

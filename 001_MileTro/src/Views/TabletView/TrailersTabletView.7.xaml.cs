@@ -4,7 +4,9 @@ using Xamarin.Forms.Xaml;
 
 namespace MileTro.Views.TabletView
 {
+#if ORIGINAL_DUPLICATE // the attribute stands once, in TrailersTabletView.4.xaml.cs
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class TrailersTabletView : ContentView
 	{
         private static readonly Color TileBackground = Color.FromRgb(0x3E, 0x3E, 0x3E);

@@ -1,4 +1,3 @@
-using MileTro.Constant;
 using MileTro.Models;
 using MileTro.ViewModels;
 using FFImageLoading.Forms;
@@ -8,9 +7,12 @@ using Xamarin.Forms.Xaml;
 
 namespace MileTro.Views.TabletView
 {
+#if ORIGINAL_DUPLICATE // the attribute stands once, in TrailersTabletView.4.xaml.cs
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class TrailersTabletView : ContentView
     {
+#if ORIGINAL_DUPLICATE // constructor and OnSizeAllocated stand in TrailersTabletView.xaml.cs; OnPropertyChanged is another program's (Trailers, collection_trailers, TrailerDataModel)
        
         public TrailersTabletView()
         {
@@ -52,7 +54,9 @@ namespace MileTro.Views.TabletView
                 }
             }
         }
+#endif
 
+        // Live channel tile (ChannelListView1's item template).
         private DataTemplate CreateTrailerItemTemplate()
         {
             return new DataTemplate(() =>

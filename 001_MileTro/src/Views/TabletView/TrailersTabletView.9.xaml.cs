@@ -118,7 +118,7 @@ namespace MileTro.Views.TabletView
             }
         }
 
-        private sealed partial class abj
+        private sealed partial class abi
         {
             internal object[] parentValues;
 

@@ -32,21 +32,22 @@ using MileTro.Services;
 using System.Net.Http.Headers;
 using MileTro.Views.Account;
 using Newtonsoft.Json.Serialization;
-using MileTro.Helpers;
 using MileTro.Models;
-using MileTro.Helpers.Behaviors;
-using MileTro.FrontEndService;
 using System.Runtime;
 using MileTro.Views;
 using MileTro.Views.TabletView;
 
 namespace MileTro.Views.TabletView
 {
+#if ORIGINAL_DUPLICATE // the attribute stands once, in TrailersTabletView.4.xaml.cs
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
 
      public partial class TrailersTabletView : ContentView
     {
+#if ORIGINAL_DUPLICATE // ImageUrl stands in TrailersTabletView.2.xaml.cs
         public string ImageUrl { get; set; }
+#endif
         /// <summary>
         /// Replacing the whole collection raises PropertyChanged so bindings pick up the new
         /// instance; adds and removes inside the same instance are reported by ObservableCollection
@@ -155,6 +156,12 @@ namespace MileTro.Views.TabletView
         public TrailersTabletView()
         {
             InitializeComponent();
+            // The XAML lists' item templates are empty: the tiles are built by the pieces' code.
+            TrailerList.ItemTemplate = new DataTemplate(CreateTrailerItem);
+            TrailerList2.ItemTemplate = new DataTemplate(CreateTrailerItem);
+            ChannelListView1.ItemTemplate = CreateTrailerItemTemplate();
+            VODPilipinasHDRow.ItemTemplate = new DataTemplate(() => new abi { root = this }.LoadDataTemplate());
+            VODIslandLivingRow.ItemTemplate = VODPilipinasHDRow.ItemTemplate;
             LoadAsync();
             GeneratePopupLayout();
             pullToRefresh.Pulling += PullToRefresh_Pulling;

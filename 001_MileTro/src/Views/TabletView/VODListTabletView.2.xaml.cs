@@ -20,7 +20,6 @@ using MileTro.Services;
 using MileTro.Views.Tablet;
 using FFImageLoading.Forms;
 using System.Threading.Tasks;
-using MileTro.Views.StartupView;
 using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace MileTro.Views.TabletView
@@ -243,7 +242,7 @@ namespace MileTro.Views.TabletView
                         btnPremium.Text = "BUY NOW! PHP " + Math.Floor(Convert.ToDouble(subsValue)).ToString();
 
                         ads.Clear();
-                        ads.Add(new alacarteDataStruct
+                        ads.Add(new Models.AlacarteDataStruct
                         {
                             Email = email,
                             Name = name,
@@ -295,7 +294,7 @@ namespace MileTro.Views.TabletView
                     }
 
                     ads.Clear();
-                    ads.Add(new alacarteDataStruct
+                    ads.Add(new Models.AlacarteDataStruct
                     {
                         Email = email,
                         Name = name,

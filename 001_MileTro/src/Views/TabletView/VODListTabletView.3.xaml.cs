@@ -8,13 +8,14 @@ using System.Runtime.Serialization.Json;
 using Newtonsoft.Json;
 using MileTro.Models;
 using Syncfusion.XForms.Buttons;
-using MileTro.CustomClass;
 using Xamarin.Forms.Xaml;
 using Syncfusion.XForms.TextInputLayout;
 
 namespace MileTro.Views.TabletView
 {
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class VODListTabletView : ContentPage
     {
         private Grid page;
@@ -37,10 +38,12 @@ namespace MileTro.Views.TabletView
         private ActivityIndicator premPromptLoader;
         private Button btnPremium;
 
+#if ORIGINAL_DUPLICATE // the constructor is VODListTabletView.xaml.cs's
         public VODListTabletView()
         {
             InitializeComponent();
         }
+#endif
 
         private void InitializeComponent()
         {
@@ -164,7 +167,7 @@ namespace MileTro.Views.TabletView
 
             contentStack.Children.Add(CreateRowTitle("LATEST"));
             ContentPartnersVideoGridView = CreateVideoRow();
-            var latestLoader = new LatestItemTemplate { root = this };
+            var latestLoader = new VideoItemTemplateLoader { root = this };
             var latestTemplate = new DataTemplate(latestLoader.LoadDataTemplate);
             latestLoader.parentValues = new object[] { latestTemplate, ContentPartnersVideoGridView, contentStack, scrollContent, page, rootLayout, this };
             ContentPartnersVideoGridView.ItemTemplate = latestTemplate;
@@ -172,7 +175,7 @@ namespace MileTro.Views.TabletView
 
             contentStack.Children.Add(CreateRowTitle("MOST WATCHED"));
             MostWatchedVideoGridView = CreateVideoRow();
-            var mostWatchedLoader = new MostWatchedItemTemplate { root = this };
+            var mostWatchedLoader = new VideoItemTemplateLoader { root = this };
             var mostWatchedTemplate = new DataTemplate(mostWatchedLoader.LoadDataTemplate);
             mostWatchedLoader.parentValues = new object[] { mostWatchedTemplate, MostWatchedVideoGridView, contentStack, scrollContent, page, rootLayout, this };
             MostWatchedVideoGridView.ItemTemplate = mostWatchedTemplate;
@@ -180,7 +183,7 @@ namespace MileTro.Views.TabletView
 
             contentStack.Children.Add(CreateRowTitle("RECOMMENDED"));
             RecommendedVideoGridView = CreateVideoRow();
-            var recommendedLoader = new RecommendedItemTemplate { root = this };
+            var recommendedLoader = new VideoItemTemplateLoader { root = this };
             var recommendedTemplate = new DataTemplate(recommendedLoader.LoadDataTemplate);
             recommendedLoader.parentValues = new object[] { recommendedTemplate, RecommendedVideoGridView, contentStack, scrollContent, page, rootLayout, this };
             RecommendedVideoGridView.ItemTemplate = recommendedTemplate;
@@ -228,7 +231,7 @@ namespace MileTro.Views.TabletView
                 Orientation = Syncfusion.ListView.XForms.Orientation.Horizontal
             };
             Grid.SetRow(ChannelListView1, 1);
-            ChannelListView1.ItemTapped += ChannelListView1_ItemTapped;
+            ChannelListView1.ItemTapped += LiveNowList_ItemTapped;
             var channelLoader = new LiveChannelItemTemplate { root = this };
             var channelTemplate = new DataTemplate(channelLoader.LoadDataTemplate);
             channelLoader.parentValues = new object[] { channelTemplate, ChannelListView1, liveGrid, contentStack, scrollContent, page, rootLayout, this };

@@ -10,16 +10,12 @@ using System.Net.Http.Headers;
 using System.Collections.Generic;
 using Xamarin.Forms;
 
-using MileTro.Createjson_namespace;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 using Newtonsoft.Json.Serialization;
-using Xamarin.CommunityToolkit;
-using Xamarin.CommunityToolkit.Behaviors;
 
 using Xamarin.Forms.Xaml;
-using Xamarin.CommunityToolkit.Converters;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 using Xamarin.Auth;
@@ -27,12 +23,8 @@ using Xamarin.Essentials;
 using CarouselView.FormsPlugin.Abstractions;
 using Plugin.InAppBilling;
 using MileTro.Views;
-using MileTro.Views.Event;
 using Plugin.Connectivity;
-using Syncfusion.Buttons.XForms;
-using MileTro.APILibrary;
 
-using MileTro.Subscribe;
 
 namespace MileTro.Views.TabletView
 {
@@ -51,7 +43,7 @@ namespace MileTro.Views.TabletView
             public string Genre { get; set; }
         }
 
-        async void VODListView_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
+        async void ContentPartnersVideoGridView_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
           
 
@@ -188,12 +180,6 @@ namespace MileTro.Views.TabletView
 
         }
 
-        public class VideoOnDemandObjectFromSearch
-        {
-            public string ImageUrl { get; set; }
-            public string ContentPartnerName { get; set; }
-            public string Permalink { get; set; }
-        }
         public class VideoOnDemandListObject
         {
             public string ImageUrl { get; set; }
@@ -201,6 +187,7 @@ namespace MileTro.Views.TabletView
             public string Permalink { get; set; }
             public string GATrackingId { get; set; }
         }
+#if ORIGINAL_DUPLICATE // one class for this: MileTro.Models.AlacarteDataStruct
         public class alacarteDataStruct
         {
             public string Email { get; set; }
@@ -209,6 +196,7 @@ namespace MileTro.Views.TabletView
             public string MuviID { get; set; }
             public string MuviName { get; set; }
         }
+#endif
         
         private async void ShareTapped(object sender, EventArgs e)
         {
@@ -291,13 +279,13 @@ namespace MileTro.Views.TabletView
 
                 var tt = Navigation.NavigationStack;
 
-                if (await checkDrm.checkDrmStatus())
+                if (await drm.checkDrmStatus())
                 {
                     IsBusy.IsVisible = false;
                     IsBusy.IsRunning = false;
                     scrollContent.IsEnabled = true;
                     page.BackgroundColor = Color.FromHex("#102541");
-                    checkDrm.openGenericPrompt(false, false);
+                    drm.openGenericPrompt(false, false);
                 }
                 else
                 {

@@ -5,7 +5,6 @@ using MileTro.Models;
 using MileTro.Services;
 using MileTro.ViewModels;
 using MileTro.Views.Account;
-using MileTro.Views.Entertainment;
 using MileTro.Views.Tablet;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -17,7 +16,9 @@ using Xamarin.Forms.Xaml;
 
 namespace MileTro.Views.TabletView
 {
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
     [XamlCompilation(XamlCompilationOptions.Compile)]
+#endif
     public partial class VODListTabletView : ContentPage
     {
         private async void PlayPopupVideo()

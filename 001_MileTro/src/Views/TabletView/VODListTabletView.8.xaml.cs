@@ -2,8 +2,6 @@ using System.Net.NetworkInformation;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
 using FormsControls.Base;
-using MileTro.Interface;
-using MileTro.CustomCell;
 using MileTro.Services;
 using Syncfusion.SfNavigationDrawer.XForms;
 using Plugin.Connectivity;
@@ -113,7 +111,7 @@ namespace MileTro.Views.TabletView
 			}
 		}
 
-		private sealed partial class ItemTemplateLoader
+		private sealed partial class VideoItemTemplateLoader
 		{
 			internal object[] parentValues;
 			internal VODListTabletView root;

@@ -31,7 +31,7 @@ public partial class VODListTabletView : ContentPage
     private bool ThisIsPpv;
     private string ThisIsMuviID;
     private VODTabletView.VideoOnDemandObject videoOnDemandObject;
-    private List<alacarteDataStruct> ads = new List<alacarteDataStruct>();
+    private List<Models.AlacarteDataStruct> ads = new List<Models.AlacarteDataStruct>();
 
     public VODListTabletView()
 	{

@@ -14,6 +14,25 @@ namespace MileTro.Views.TabletView {
             return new DataTemplate(() => CreateTileCell("LiveChannelName", 300.0));
         }
 
+        // the item loaders InitializeComponent (VODListTabletView.3) gives the partner, channel and trailer lists
+        private sealed class VideoOnDemandItemTemplate {
+            internal object[] parentValues;
+            internal VODListTabletView root;
+            internal object LoadDataTemplate() => root.CreateTileCell("ContentPartnerName", null);
+        }
+
+        private sealed class LiveChannelItemTemplate {
+            internal object[] parentValues;
+            internal VODListTabletView root;
+            internal object LoadDataTemplate() => root.CreateTileCell("LiveChannelName", 300.0);
+        }
+
+        private sealed class TrailerItemTemplate {
+            internal object[] parentValues;
+            internal VODListTabletView root;
+            internal object LoadDataTemplate() => root.CreateTileCell("VideoName", 300.0);
+        }
+
         private ViewCell CreateTileCell(string captionPath, double? imageHeight) {
             var grid = new Grid {
                 RowSpacing = 0

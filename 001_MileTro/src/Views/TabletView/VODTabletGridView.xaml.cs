@@ -8,7 +8,6 @@ using MileTro.Services;
 using System.Linq;
 using Plugin.LatestVersion;
 using Xamarin.Essentials;
-using Plugin.MtAdmob;
 using Plugin.Connectivity;
 using Syncfusion.XForms.PopupLayout;
 using Newtonsoft.Json;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using MileTro.Models;
 using MileTro.ViewModels;
 using MileTro.Views;
-using MileTro.Views.LiveTV;
 using FFImageLoading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -20,6 +19,7 @@ namespace MileTro.Views.TabletView
 {
     public partial class VODTabletView : ContentView
     {
+#if ORIGINAL_DUPLICATE // VODTabletView.xaml.cs holds these properties (ImageUrl: VODTabletView.3)
         public ObservableCollection<NewVideoOnDemandObject> VODContentCollection { get; set; }
 
         public ObservableCollection<NewVideoOnDemandObject> VODPilipinasHDObjects { get; set; }
@@ -28,6 +28,7 @@ namespace MileTro.Views.TabletView
         public bool IsLoading { get; set; }
 
         public string ImageUrl { get; set; }
+#endif
 
         public async Task GetVODVideoList()
         {

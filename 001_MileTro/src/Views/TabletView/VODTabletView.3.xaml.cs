@@ -190,6 +190,7 @@ namespace MileTro.Views.TabletView
             popupLayout.PopupView.BackgroundColor = Color.Transparent;
             popupLayout.VerticalOptions = LayoutOptions.FillAndExpand;
             popupLayout.HorizontalOptions = LayoutOptions.FillAndExpand;
+#if OTHER_PROGRAM // another program's popup (VODTabletPlayerView, App_* preferences); this page's is VODTabletView.6's
             popupLayout.PopupView.ContentTemplate = new DataTemplate(() =>
             {
 
@@ -270,6 +271,10 @@ namespace MileTro.Views.TabletView
 
                 popupLayout.Hide();
             };
+#endif
+            popupLayout.PopupView.ContentTemplate = new DataTemplate(DataTemplate);
+            this.tapGestureRecognizer.Tapped += OnPopupImageClick;
+            this.watchNowPopup_Tapped.Tapped += OnImageClick;
         }
         private void PopupLayout_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {

@@ -11,18 +11,31 @@ using Syncfusion.ListView.XForms;
 using Syncfusion.SfPullToRefresh.XForms;
 
 using MileTro.Behaviors;
-using MileTro.Helpers;
-using MileTro.IunoHelpers;
 
 namespace MileTro.Views.TabletView
 {
     [XamlFilePath("Views/TabletView/VODTabletView.xaml")]
     public partial class VODTabletView : ContentView
     {
+#if ORIGINAL_DUPLICATE // the constructor is VODTabletView.xaml.cs's
         public VODTabletView()
         {
             InitializeComponent();
         }
+#endif
+
+        // the views InitializeComponent builds
+        private CarouselViewControl CarouselList;
+        private SfListView VODLatestRow, VODMostWatchedRow, VODRecommendedRow, VODPilipinasHDRow, VODIslandLivingRow;
+        private Image PilipinasHDGridButton, IslandLivingGridButton;
+        private ScrollView LiveContent;
+        private SfPullToRefresh pullToRefresh;
+        private ActivityIndicator premPromptLoader;
+        private Button btnPremium;
+        private ContentView premiumPrompt;
+        private ActivityIndicator IsBusy;
+        private Grid DimmedContentView;
+        private ContentView TransparentContentView;
 
         private void InitializeComponent()
         {
@@ -37,17 +50,17 @@ namespace MileTro.Views.TabletView
                 Orientation = CarouselViewOrientation.Horizontal,
                 ShowIndicators = true,
                 VerticalOptions = LayoutOptions.FillAndExpand,
-                ItemTemplate = new DataTemplate(LoadCarouselItemTemplate)
+                ItemTemplate = new DataTemplate(() => new BannerTemplateLoader { root = this }.LoadDataTemplate())
             };
             Grid.SetRow(CarouselList, 0);
             CarouselList.Behaviors.Add(new AutoscrollCarouselBehavior { Delay = 3000 });
 
             // Video rows
-            VODLatestRow = CreateVideoRow(new DataTemplate(LoadLatestItemTemplate), new Thickness(0, 0, 0, 0));
-            VODMostWatchedRow = CreateVideoRow(new DataTemplate(LoadMostWatchedItemTemplate), new Thickness(0, 0, 0, 0));
-            VODRecommendedRow = CreateVideoRow(new DataTemplate(LoadRecommendedItemTemplate), new Thickness(0, 0, 0, 0));
-            VODPilipinasHDRow = CreateVideoRow(new DataTemplate(LoadPilipinasHDItemTemplate), new Thickness(0, 0, 0, 0));
-            VODIslandLivingRow = CreateVideoRow(new DataTemplate(LoadIslandLivingItemTemplate), new Thickness(0, 0, 0, 20));
+            VODLatestRow = CreateVideoRow(new DataTemplate(LoadDataTemplate), new Thickness(0, 0, 0, 0));
+            VODMostWatchedRow = CreateVideoRow(new DataTemplate(LoadDataTemplate), new Thickness(0, 0, 0, 0));
+            VODRecommendedRow = CreateVideoRow(new DataTemplate(LoadDataTemplate), new Thickness(0, 0, 0, 0));
+            VODPilipinasHDRow = CreateVideoRow(new DataTemplate(LoadDataTemplate), new Thickness(0, 0, 0, 0));
+            VODIslandLivingRow = CreateVideoRow(new DataTemplate(LoadDataTemplate), new Thickness(0, 0, 0, 20));
 
             PilipinasHDGridButton = CreateGridButton("PilipinasHDGridButtonClickedCommand");
             IslandLivingGridButton = CreateGridButton("IslandLivingGridButtonClickedCommand");
@@ -305,7 +318,7 @@ namespace MileTro.Views.TabletView
                 SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Multiple,
                 ItemTemplate = itemTemplate
             };
-            row.ItemTapped += ContentPartnersVideoGridView_ItemTapped;
+            row.ItemTapped += VODGridButton_Tapped;
             return row;
         }
     }

@@ -1,4 +1,3 @@
-using MileTro.BL;
 using MileTro.Models;
 using MileTro.Services;
 using FFImageLoading;
@@ -69,6 +68,7 @@ namespace MileTro.Views.TabletView
 			public string Timestamp { get; set; }
 		}
 
+#if ORIGINAL_DUPLICATE // one class for this: MileTro.Models.AlacarteDataStruct
 		public class alacarteDataStruct
 		{
 			public String Email { get; set; }
@@ -77,6 +77,7 @@ namespace MileTro.Views.TabletView
 			public string MuviID { get; set; }
 			public string MuviName { get; set; }
 		}
+#endif
 
 		private async void VODPreview_Tapped(string title, string VODGATrackingID, string Permalink, string img, string cpName)
 		{

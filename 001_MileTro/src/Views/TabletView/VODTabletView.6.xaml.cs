@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using App;
+using static MileTro.App;
 using MileTro.Views.Tablet;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -27,7 +27,7 @@ namespace MileTro.Views.TabletView
 				{
 					PresentationSourceBounds = new System.Drawing.Rectangle((int)Application.Current.MainPage.Width / 2 - 200, (int)Application.Current.MainPage.Height / 2, 0, 0),
 					Text = "You should check out our Mobile App in Google Playstore and Appstore!",
-					Uri = App.beamlink + "/vod/" + videoOnDemandObject.Permalink.Replace("cp-", string.Empty) + "/" + PopupPermalink,
+					Uri = App.beamlink + "/vod/" + CPPermalink.Replace("Cp-", string.Empty) + "/" + PopupPermalink,
 					Title = "Nova Channel"
 				});
 				JContainer json = (JContainer)JsonConvert.DeserializeObject(Preferences.Get("UserData", "Empty"));
@@ -182,6 +182,12 @@ namespace MileTro.Views.TabletView
 				await Application.Current.MainPage.Navigation.PushModalAsync(new NoConnectionPage());
 			}
 		}
+
+		// the popup's Share and Watch Now labels and their taps (GeneratePopupLayout wires the taps)
+		TapGestureRecognizer tapGestureRecognizer = new TapGestureRecognizer();
+		TapGestureRecognizer watchNowPopup_Tapped = new TapGestureRecognizer();
+		Label shareLabel = new Label();
+		Label watchLabel = new Label();
 
 		object DataTemplate()
 		{

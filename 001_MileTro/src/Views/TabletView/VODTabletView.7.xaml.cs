@@ -1,19 +1,21 @@
 using MileTro.ViewModels;
 using FFImageLoading.Forms;
-using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.CommunityToolkit.Markup;
-using Xamarin.CommunityToolkit.Markup.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 
 namespace MileTro.Views.TabletView
 {
+#if ORIGINAL_DUPLICATE // the class carries this attribute once, in its main piece
     [XamlFilePathAttribute("Views/TabletView/VODTabletView.xaml")]
+#endif
     public partial class VODTabletView : Xamarin.Forms.ContentView
     {
         private sealed partial class BannerTemplateLoader
         {
+            internal object[] parentValues;
+            internal VODTabletView root;
+
             internal object LoadDataTemplate()
             {
                 var grid = new Grid();

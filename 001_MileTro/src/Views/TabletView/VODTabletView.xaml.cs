@@ -33,7 +33,7 @@ namespace MileTro.Views.TabletView
         private ObservableCollection<CarouselObject> carouselItems = new ObservableCollection<CarouselObject>();
         private VideoOnDemandObject videoOnDemandObject;
         AuthServices authServices = new AuthServices();
-        List<alacarteDataStruct> adsList = new List<alacarteDataStruct>();
+        List<AlacarteDataStruct> adsList = new List<AlacarteDataStruct>();
         private ObservableCollection<NewVideoOnDemandObject> vodContentCollection = new ObservableCollection<NewVideoOnDemandObject>();
         private ObservableCollection<NewVideoOnDemandObject> vodPilipinasHDObjects = new ObservableCollection<NewVideoOnDemandObject>();
         private ObservableCollection<NewVideoOnDemandObject> vodIslandLivingObjects = new ObservableCollection<NewVideoOnDemandObject>();
@@ -293,7 +293,7 @@ namespace MileTro.Views.TabletView
                                         else
                                         {
                                             adsList.Clear();
-                                            adsList.Add(new alacarteDataStruct()
+                                            adsList.Add(new AlacarteDataStruct()
                                             {
                                                 Email = json["Email"].ToString(),
                                                 Name = json["Name"].ToString(),
@@ -359,7 +359,7 @@ namespace MileTro.Views.TabletView
                             Preferences.Set("vod_partner_name", ContentPartnerName);
                         }
 
-                        await Application.Current.MainPage.Navigation.PushAsync(new MileTro.Views.Tablet.LogInSignUp(LogType.Register));
+                        await Application.Current.MainPage.Navigation.PushAsync(new MileTro.Views.Tablet.LogInSignUp(1));
                     }
                     IsBusy.IsRunning = false;
                     IsBusy.IsVisible = false;
@@ -385,7 +385,7 @@ namespace MileTro.Views.TabletView
 
         private async void gotoContent(string title, string Permalink, string img, string VODGATrackingID, string cpName)
         {
-            await Application.Current.MainPage.Navigation.PushAsync(new VODTvPlayerView(0, title, Permalink, VODGATrackingID, img, cpName), true);
+            await Application.Current.MainPage.Navigation.PushAsync(new PlayVODTabletView(title, Permalink, img, cpName), true);
         }
 
         private async void PullToRefresh_Refreshing(object sender, EventArgs args)

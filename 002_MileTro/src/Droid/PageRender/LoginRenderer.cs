@@ -15,6 +15,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Application = Xamarin.Forms.Application;
 
+[assembly: ExportRenderer(typeof(MileTro.ProviderLoginPage), typeof(MileTro.Droid.PageRender.LoginRenderer))]
 namespace MileTro.Droid.PageRender
 {
     public class LoginRenderer : PageRenderer

@@ -1,0 +1,22 @@
+/*
+ * The app's start on Android: sets up Forms and the analytics service, then loads the shared app.
+ */
+using Android.App;
+using Android.Content.PM;
+using Android.OS;
+using Xamarin.Forms.Platform.Android;
+
+namespace MileTro.Droid
+{
+    [Activity(Label = "MileTro", MainLauncher = true, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+    public class MainActivity : FormsAppCompatActivity
+    {
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            Xamarin.Forms.Forms.Init(this, savedInstanceState);
+            GAService.GetGASInstance().Initialize_NativeGAS(this);
+            LoadApplication(new App());
+        }
+    }
+}

@@ -1,16 +1,13 @@
-using System;
-using System.IO;
-using MileTro;
+using System.Threading.Tasks;
+using MileTro.Services;
+using Xamarin.Essentials;
 using Xunit;
 
 namespace MileTro.Tests
 {
     public class CoreTests
     {
-        static CoreTests()
-        {
-            Environment.SetEnvironmentVariable("MILETRO_DATA_DIR", Path.Combine(Path.GetTempPath(), "miletro-tests-" + Guid.NewGuid().ToString("N")));
-        }
+        static readonly BeamApi.Server Api = AppHost.Api;
 
         [Fact]
         public void BeamKeepsWatchSecondsAndFullVideoUntilReset()
@@ -28,6 +25,39 @@ namespace MileTro.Tests
             beam.resetData(beam.SECOND());
             Assert.Equal(0, beam.getAccumulatedSecs());
             Assert.Equal("movie-one", beam.getFullVid());
+        }
+
+        [Fact]
+        public async Task DrmRefusesASecondDeviceAndFreesTheSessionWhenReleased()
+        {
+            Preferences.Set("UserData", AppHost.UserData("free.viewer@mail.example"));
+            Api.SetSessionHolder("free.viewer@mail.example", "another-device");
+
+            var drm = new DRM();
+            Assert.True(await drm.checkDrmStatus());
+            Assert.True(await drm.checkDrmStatuS());
+
+            Api.SetSessionHolder("free.viewer@mail.example", null);
+            Assert.False(await drm.checkDrmStatus());
+            Assert.False(await new DRM().checkDrmStatuS());
+            Preferences.Remove("UserData");
+        }
+
+        [Fact]
+        public async Task AuthServicesAnswerLoggedInAndSubscribedFromTheStoredUser()
+        {
+            var auth = new AuthServices();
+            Preferences.Remove("UserData");
+            Assert.False(auth.CheckIfUserLoggedIn());
+            Assert.False(await auth.CheckIfUserSubscribed());
+
+            Preferences.Set("UserData", AppHost.UserData("paid.viewer@mail.example"));
+            Assert.True(auth.CheckIfUserLoggedInT());
+            Assert.True(await auth.CheckIfUserSubscribed());
+
+            Preferences.Set("UserData", AppHost.UserData("free.viewer@mail.example"));
+            Assert.False(await auth.CheckIfUserSubscribed());
+            Preferences.Remove("UserData");
         }
     }
 }

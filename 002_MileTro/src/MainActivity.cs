@@ -8,7 +8,9 @@ using Xamarin.Forms.Platform.Android;
 
 namespace MileTro.Droid
 {
-    [Activity(Label = "MileTro", MainLauncher = true, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+    // SingleTop: the sign-in redirect (CustomUrlSchemeInterceptorActivity, ClearTop) comes back to this running
+    // activity and its app instead of starting a new one.
+    [Activity(Label = "MileTro", MainLauncher = true, LaunchMode = LaunchMode.SingleTop, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
     public class MainActivity : FormsAppCompatActivity
     {
         protected override void OnCreate(Bundle savedInstanceState)

@@ -114,6 +114,9 @@ namespace BeamApi
 
         public string SessionHolder(string email) { lock (gate) return Find(email)?.SessionId; }
 
+        /// <summary>The banner-ads switch /cms/get-emba reports (on: "1").</summary>
+        public void SetBannerAds(bool on) { lock (gate) embaStatus = on ? "1" : "0"; }
+
         /// <summary>Replaces a static page's content (HTML, or JSON text for join-us/update).</summary>
         public void SetStaticPage(string permalink, string content) { lock (gate) pages[permalink] = content; }
 

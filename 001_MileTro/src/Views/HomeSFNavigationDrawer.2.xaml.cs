@@ -280,6 +280,7 @@ namespace MileTro.Views
                                     ProfileImage = JjsonUserData["ProfileImage"].ToString(),
                                     IsSubscribed = JjsonUserData["IsSubscribed"].ToString(),
                                     IsRated = $"1",
+                                    UniqueID = JjsonUserData["UniqueID"]?.ToString(),
                                     DateCache = JjsonUserData["DateCache"].ToString(),
                                 };
 

@@ -134,6 +134,7 @@ namespace MileTro.Views
                                     ProfileImage = ((JToken)userData)["ProfileImage"].ToString(),
                                     IsSubscribed = ((JToken)userData)["IsSubscribed"].ToString(),
                                     IsRated = "1",
+                                    UniqueID = ((JToken)userData)["UniqueID"]?.ToString(),
                                     DateCache = ((JToken)userData)["DateCache"].ToString(),
                                 });
                                 Preferences.Remove("UserData");

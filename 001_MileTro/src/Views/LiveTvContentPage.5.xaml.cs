@@ -204,6 +204,9 @@ namespace MileTro.Views
             if(!showingInterstitialAd && !toSubscription && !SearchIsOpened&& !BrowserIsOpened && !BannerAdIsClicked )
             {
                 closing = true;
+                // Stopped here, so the watch timer's last tick saves the seconds without counting one more
+                // (which could raise the subscribe prompt on the page being left).
+                recordAccumalation = false;
               
               videoPlayer.Stop();
             if (videoPlayer.Status == VideoStatus.Playing)

@@ -383,6 +383,7 @@ namespace MileTro.Views
                                 ProfileImage = json["ProfileImage"].ToString(),
                                 IsSubscribed = json["IsSubscribed"].ToString(),
                                 IsRated = "1",
+                                UniqueID = json["UniqueID"]?.ToString(),
                                 DateCache = json["DateCache"].ToString()
                             };
                             var jsonString = JsonConvert.SerializeObject(credentials);

@@ -425,7 +425,11 @@ namespace MileTro.Views
 
                 case "34048":
 
-                    if (IsPpv)
+                    if (IsPpv && !userIsLoggedIn)
+                    {
+                        await Navigation.PushAsync(new Account.Login());
+                    }
+                    else if (IsPpv)
                     {
                         var dataResult = Xamarin.Essentials.Preferences.Get("UserData", "Empty");
                         dynamic json = JsonConvert.DeserializeObject(dataResult);

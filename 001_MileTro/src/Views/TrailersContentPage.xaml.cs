@@ -324,7 +324,7 @@ namespace MileTro.Views
             videoPlayer.Stop();
             videoPlayer.Source = VideoSource.FromUri("");
 
-            TapGestureRecognizer tapGestureRecognizer = (TapGestureRecognizer)((CachedImage)sender).GestureRecognizers[0];
+            TapGestureRecognizer tapGestureRecognizer = (TapGestureRecognizer)((View)sender).GestureRecognizers[0];
 
             FullVideoLink = ((ViewTrailers.TrailersObject)tapGestureRecognizer.CommandParameter).FullVideoPermalink;
 

@@ -137,7 +137,7 @@ namespace MileTro.Views
 			SelectedContent = SelectedVODContent;
 			BindingContext = this;
 			if(VODContentCollection == null) {
-				GetVODVideoList("permalink");;
+				GetVODVideoList("permalink"); VODContentCollection = this.VODContentCollection;
 			}						
 			try {
 				videoViewIsActive = true;
@@ -151,7 +151,7 @@ namespace MileTro.Views
 				ContentPartnerName = contentPartnerName;
 				NaviBarText.Text = contentPartnerName;
 				ContentPartnerPermalink = contentPartnerPermalink;
-				ViewModel = new VODListViewModel(permalink);
+				ViewModel = new VODListViewModel(contentPartnerPermalink);
 				VODPilipinasHDLatest = new ObservableCollection<NewVideoOnDemandObject>(
 									   VODContentCollection.Where(VOD =>
 									   VOD.Genre.Contains("Cp-pilipinas-hd"))
@@ -245,6 +245,7 @@ namespace MileTro.Views
 			var TitleWithoutPrefix = selectedVideoObjectFromSearch.Genre.Replace("Cp-", "");
 			NaviBarText.Text = TitleWithoutPrefix.Replace("-", " ").ToUpper();
 			ContentPartnerPermalink = selectedVideoObjectFromSearch.Genre;
+			ViewModel = new VODListViewModel(ContentPartnerPermalink);
 			LoadDefaults();
 			BindingContext = this;
 		}

@@ -371,7 +371,9 @@ namespace MileTro.Views
             {
                 string link = "https://www.streaming-payments.example/alacarte-payment/" + adsList[0].Email + "/" + adsList[0].Name + "/" + adsList[0].SubsName + "/" + adsList[0].MuviID + "/" + adsList[0].MuviName;
 
-                await App.Current.MainPage.Navigation.PopModalAsync();
+                // the player is modal only when the tablet search opened it
+                if (App.Current.MainPage.Navigation.ModalStack.Count > 0)
+                    await App.Current.MainPage.Navigation.PopModalAsync();
                 await App.Current.MainPage.Navigation.PushAsync(new PaymentWebView(link));
             }
 

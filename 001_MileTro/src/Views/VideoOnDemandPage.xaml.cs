@@ -51,7 +51,7 @@ namespace MileTro.Views
             VODCarouselList.ItemsSource = carouselItems;
             ContentPartnersGridView.FlowItemTapped += async (sender, e) => {
 
-                await (App.MasterDetail.Detail).Navigation.PushAsync(new VideoOnDemandContentPage(new VideoOnDemandObject { ImageUrl = (e.Item as VideoOnDemandObject).ImageUrl, ContentPartnerName = (e.Item as VideoOnDemandObject).ContentPartnerName }));
+                await Navigation.PushAsync(new VideoOnDemandContentPage(new VideoOnDemandObject { ImageUrl = (e.Item as VideoOnDemandObject).ImageUrl, ContentPartnerName = (e.Item as VideoOnDemandObject).ContentPartnerName }));
             };
             BindingContext = this;
         }

@@ -61,6 +61,8 @@ namespace MileTro.Views
             ThisIsPpv = (tapImage.CommandParameter as Models.NewVideoOnDemandObject).IsPpv;
             ThisIsMuviID = (tapImage.CommandParameter as Models.NewVideoOnDemandObject).MuviID;
             SharedGATracking = (tapImage.CommandParameter as Models.NewVideoOnDemandObject).VODGATrackingID;
+            // a new choice: Watch Now may open the player (or Login) again
+            androidOpeningLogin = false;
 
             // Clearing first keeps SelectedContent at exactly one item, the one VODVideoPage
             // receives when Stream runs.
@@ -291,10 +293,10 @@ namespace MileTro.Views
                                         }
                                         else
                                         {
-                                            // androidOpeningLogin is a guard. Once it is true,
-                                            // this branch does nothing, so a second Watch Now tap
-                                            // cannot start another polling timer. The guest branch
-                                            // sets the same flag.
+                                            // androidOpeningLogin is a guard. Until the next share
+                                            // icon tap clears it, this branch does nothing, so a
+                                            // second Watch Now tap cannot start another polling
+                                            // timer. The guest branch sets the same flag.
                                             if (!androidOpeningLogin)
                                             {
                                                 androidOpeningLogin = true;

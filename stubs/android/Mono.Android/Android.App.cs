@@ -140,7 +140,14 @@ namespace Android.App
                     {
                         foreach (var above in Activities.SkipWhile(a => a != existing).Skip(1).Reverse())
                             Finish(above);
-                        existing.PerformNewIntent(intent);
+                        // ClearTop alone on an activity of the standard launch mode makes a new instance in place of the old.
+                        if ((intent.Flags & ActivityFlags.SingleTop) == 0 && intent.ActivityType.GetCustomAttribute<ActivityAttribute>()?.LaunchMode == LaunchMode.Multiple)
+                        {
+                            LaunchNow(intent.ActivityType, intent, null);
+                            Finish(existing);
+                        }
+                        else
+                            existing.PerformNewIntent(intent);
                     }
                     else
                         LaunchNow(intent.ActivityType, intent, null);

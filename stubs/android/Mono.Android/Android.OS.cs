@@ -91,7 +91,7 @@ namespace Android.OS
                     {
                         Monitor.PulseAll(queueLock);
                         if (queue.TryPeek(out _, out var key))
-                            Monitor.Wait(queueLock, key.Item1 > clock.Elapsed ? key.Item1 - clock.Elapsed : TimeSpan.Zero);
+                            Monitor.Wait(queueLock, key.Item1 - clock.Elapsed is var wait && wait > TimeSpan.Zero ? wait : TimeSpan.Zero);
                         else
                             Monitor.Wait(queueLock);
                     }

@@ -293,6 +293,9 @@ namespace Android.Views
     {
         public Window() { DecorView = new DecorFrame(); }
         public View DecorView { get; }
+        public WindowManagerFlags Flags { get; private set; }
+        public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
+        public void ClearFlags(WindowManagerFlags flags) => Flags &= ~flags;
 
         sealed class DecorFrame : Widget.FrameLayout
         {
@@ -315,6 +318,9 @@ namespace Android.Views
             }
         }
     }
+
+    [System.Flags]
+    public enum WindowManagerFlags { Fullscreen = 0x400, ForceNotFullscreen = 0x800 }
 
     public sealed partial class MotionEvent : Java.Lang.Object
     {

@@ -1,5 +1,5 @@
 // Stands in for Xamarin.Forms.Platform.Android.Platform: makes renderers for the elements on screen, follows the
-// visual tree (MainPage changes, pushes, modal pages, children added or removed), sends pages Appearing and
+// visual tree (MainPage changes, pushes, modal pages, children added or removed, list rows), sends pages Appearing and
 // Disappearing, and takes the alerts, action sheets and prompts that pages show (kept for the tests to answer).
 using System;
 using System.Collections.Generic;
@@ -115,6 +115,10 @@ namespace Xamarin.Forms.Platform.Android
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
+            // The pages on screen leave it with their views (Android's PageRenderer: detached from the window).
+            foreach (var page in Enumerable.Reverse(visible).ToList())
+                ((IPageController)page).SendDisappearing();
+            visible.Clear();
             if (app.MainPage != null)
                 Detach(app.MainPage);
             foreach (var modal in app.NavigationProxy.ModalStack)
@@ -165,7 +169,40 @@ namespace Xamarin.Forms.Platform.Android
                 page.PropertyChanged += OnPagePropertyChanged;
             foreach (var child in ((IElementController)element).LogicalChildren.OfType<VisualElement>().ToList())
                 Attach(child, (global::Android.Views.ViewGroup)renderer.View);
+            if (element is ListView list)
+                AttachRows(list, (global::Android.Views.ViewGroup)renderer.View);
             container.AddView(renderer.View);
+        }
+
+        // A list's rows, as its adapter makes them: each ViewCell's view gets its renderer in the list's view, and the
+        // rows follow the list's items.
+        readonly Dictionary<ListView, (System.Collections.Specialized.NotifyCollectionChangedEventHandler Handler, List<View> Views)> rows =
+            new Dictionary<ListView, (System.Collections.Specialized.NotifyCollectionChangedEventHandler, List<View>)>();
+
+        void AttachRows(ListView list, global::Android.Views.ViewGroup container)
+        {
+            System.Collections.Specialized.NotifyCollectionChangedEventHandler sync = null;
+            sync = (s, e) =>
+            {
+                var now = list.TemplatedItems.OfType<ViewCell>().Select(c => c.View).Where(v => v != null).ToList();
+                foreach (var gone in rows[list].Views.Except(now))
+                    Detach(gone);
+                rows[list] = (sync, now);
+                foreach (var view in now)
+                    Attach(view, container);
+            };
+            rows[list] = (sync, new List<View>());
+            list.TemplatedItems.CollectionChanged += sync;
+            sync(null, null);
+        }
+
+        void DetachRows(ListView list)
+        {
+            if (!rows.Remove(list, out var r))
+                return;
+            list.TemplatedItems.CollectionChanged -= r.Handler;
+            foreach (var view in r.Views)
+                Detach(view);
         }
 
         void Detach(VisualElement element)
@@ -175,6 +212,8 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             foreach (var child in ((IElementController)element).LogicalChildren.OfType<VisualElement>().ToList())
                 Detach(child);
+            if (element is ListView list)
+                DetachRows(list);
             if (element is Page page)
                 page.PropertyChanged -= OnPagePropertyChanged;
             (renderer.View.Parent as global::Android.Views.ViewGroup)?.RemoveView(renderer.View);

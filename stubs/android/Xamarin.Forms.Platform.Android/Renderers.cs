@@ -216,7 +216,8 @@ namespace Xamarin.Forms.Platform.Android
         {
             base.OnElementPropertyChanged(sender, e);
             if (Control != null && (e.PropertyName == Label.TextProperty.PropertyName || e.PropertyName == Label.FormattedTextProperty.PropertyName
-                || e.PropertyName == Label.FontSizeProperty.PropertyName || e.PropertyName == Label.TextColorProperty.PropertyName))
+                || e.PropertyName == Label.FontSizeProperty.PropertyName || e.PropertyName == Label.TextColorProperty.PropertyName
+                || e.PropertyName == Label.MaxLinesProperty.PropertyName))
                 UpdateText();
         }
 
@@ -226,6 +227,8 @@ namespace Xamarin.Forms.Platform.Android
             Control.TextSize = (float)Element.FontSize;
             if (!Element.TextColor.IsDefault)
                 Control.SetTextColor(Element.TextColor.ToAndroid());
+            if (Element.MaxLines != -1)
+                Control.SetMaxLines(Element.MaxLines);
         }
     }
 

@@ -53,6 +53,24 @@ namespace Android.Gms.Ads
         }
     }
 
+    // Interstitial: like the banner, a load ends in OnAdFailedToLoad(no fill); Show() shows nothing unloaded.
+    public partial class InterstitialAd : Java.Lang.Object
+    {
+        public InterstitialAd(Context context) { }
+        public string AdUnitId { get; set; }
+        public AdListener AdListener { get; set; }
+        public bool IsLoaded => false;
+        public List<AdRequest> Requests { get; } = new List<AdRequest>();
+
+        public void LoadAd(AdRequest request)
+        {
+            Requests.Add(request);
+            new Handler(Looper.MainLooper).Post(() => AdListener?.OnAdFailedToLoad(AdRequest.ErrorCodeNoFill));
+        }
+
+        public void Show() { }
+    }
+
     public static partial class MobileAds
     {
         public static bool IsInitialized { get; private set; }

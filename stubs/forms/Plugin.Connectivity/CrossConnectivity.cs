@@ -1,8 +1,11 @@
 // Stand-in for the Connectivity plugin (assembly Plugin.Connectivity): IsConnected asks this machine's network
-// interfaces (one that is up and not loopback); ConnectivityChanged follows the machine's network changes.
+// interfaces (one that is up and not loopback), unless the setting MILETRO_NETWORK (none|local|internet) says;
+// ConnectivityChanged follows the machine's network changes and the setting (re-read twice a second), raised on
+// the thread that first asked (the app's main thread).
 using System;
 using System.Linq;
 using System.Net.NetworkInformation;
+using System.Threading;
 using Plugin.Connectivity.Abstractions;
 
 namespace Plugin.Connectivity.Abstractions
@@ -29,6 +32,9 @@ namespace Plugin.Connectivity
 
         class MachineConnectivity : IConnectivity
         {
+            readonly SynchronizationContext raiseOn = SynchronizationContext.Current;
+            readonly object gate = new object();
+            readonly Timer poll;
             bool last;
 
             public MachineConnectivity()
@@ -36,20 +42,31 @@ namespace Plugin.Connectivity
                 last = IsConnected;
                 NetworkChange.NetworkAddressChanged += (s, e) => Check();
                 NetworkChange.NetworkAvailabilityChanged += (s, e) => Check();
+                poll = new Timer(_ => Check(), null, 500, 500);
             }
 
-            public bool IsConnected => NetworkInterface.GetAllNetworkInterfaces().Any(n =>
-                n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback);
+            public bool IsConnected => Environment.GetEnvironmentVariable("MILETRO_NETWORK")?.ToLowerInvariant() switch
+            {
+                "none" or "local" => false,
+                "internet" => true,
+                _ => NetworkInterface.GetAllNetworkInterfaces().Any(n =>
+                    n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback),
+            };
 
             public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
 
             void Check()
             {
                 bool now = IsConnected;
-                if (now == last)
-                    return;
-                last = now;
-                ConnectivityChanged?.Invoke(this, new ConnectivityChangedEventArgs { IsConnected = now });
+                lock (gate)
+                {
+                    if (now == last)
+                        return;
+                    last = now;
+                }
+                var args = new ConnectivityChangedEventArgs { IsConnected = now };
+                if (raiseOn != null) raiseOn.Post(_ => ConnectivityChanged?.Invoke(this, args), null);
+                else ConnectivityChanged?.Invoke(this, args);
             }
         }
     }

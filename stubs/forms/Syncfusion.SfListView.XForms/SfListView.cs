@@ -297,7 +297,8 @@ namespace Syncfusion.ListView.XForms
                 }
                 bounds = new Rectangle(bounds.X + s.Left, bounds.Y + s.Top,
                     Math.Max(0, bounds.Width - s.Left - s.Right), Math.Max(0, bounds.Height - s.Top - s.Bottom));
-                LayoutChildIntoBoundingRegion(itemViews[i], bounds);
+                if (itemViews[i] != null) // still being built (RefreshListViewItem adds them one at a time)
+                    LayoutChildIntoBoundingRegion(itemViews[i], bounds);
             }
         }
     }

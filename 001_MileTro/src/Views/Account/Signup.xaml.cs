@@ -211,6 +211,7 @@ namespace MileTro.Views.Account {
 						IsBusy = false;
 						await DisplayAlert("Success", "Registration Successfully", "OK");
 						ActivationCodeSubmit.IsEnabled = true;
+						await Application.Current.MainPage.Navigation.PopModalAsync(true);
 						await Application.Current.MainPage.Navigation.PopToRootAsync();
 					}
 					else

@@ -942,6 +942,9 @@ namespace MileTro.Views.TabletView
                         }
                         catch (Exception)
                         {
+                            // A cache another view is still writing (its per-trailer URL keys not
+                            // all stored yet) is fetched again, as GetVODVideoList does.
+                            await RequestTrailersContentDetails();
                         }
 
 

@@ -108,7 +108,7 @@ namespace MileTro.Views.TabletView
 
                         await GetUserBandwidth();
 
-                        String TrackingID = Application.Current.Properties["VODGATrackingID"] as string;
+                        String TrackingID = Application.Current.Properties.TryGetValue("VODGATrackingID", out var vodTracking) ? vodTracking as string : null;
 
                         string userData = Preferences.Get("UserData", "Empty");
                         JContainer json = (JContainer)JsonConvert.DeserializeObject(userData);

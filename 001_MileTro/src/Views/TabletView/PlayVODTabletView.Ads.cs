@@ -33,7 +33,9 @@ namespace MileTro.Views.TabletView
         public async Task RunPostrollAds()
         {
             PostrollIsPlaying = true;
-            await RunAd(PostrollAds[PostrollIndex++]);
+            // as on the phone: once every postroll has played, the end of the video runs none again
+            if (PostrollIndex < PostrollAds.Count())
+                await RunAd(PostrollAds[PostrollIndex++]);
         }
 
         async Task RunAd(TestAds ad)

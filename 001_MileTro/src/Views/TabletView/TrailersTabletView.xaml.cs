@@ -527,7 +527,7 @@ namespace MileTro.Views.TabletView
                             // On a cache hit, each trailer's video URL is read from
                             // trailerListCache1, trailerListCache2 and so on, matching the
                             // position of the trailer in "data". A missing key throws and is
-                            // caught below, which leaves the trailers added so far in the list.
+                            // caught below, which fetches the list again.
                             int counter = 1;
                             foreach (JToken jObj in Jobject["data"])
                             {
@@ -559,6 +559,9 @@ namespace MileTro.Views.TabletView
                     }
                     catch (Exception ex)
                     {
+                        // A cache another view is still writing (its per-trailer URL keys not all
+                        // stored yet) is fetched again.
+                        await RequestTrailersContentDetails();
                     }
                 }
                 else

@@ -78,7 +78,9 @@ namespace Xamarin.Forms
         {
             var handler = new Handler(Looper.MainLooper);
             long ms = (long)interval.TotalMilliseconds;
-            void Tick() { if (callback()) handler.PostDelayed(Tick, ms); }
+            // a timer ends with its application: once another one has started (a new process on a device), it stops
+            var app = Application.Current;
+            void Tick() { if (Application.Current == app && callback()) handler.PostDelayed(Tick, ms); }
             handler.PostDelayed(Tick, ms);
         }
     }

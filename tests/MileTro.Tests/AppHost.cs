@@ -31,6 +31,7 @@ namespace MileTro.Tests
             MainLoop.Drain();
             MainLoop.ClearErrors();
             Environment.SetEnvironmentVariable("MILETRO_IDIOM", idiom);
+            App.subsNowMustOpen = true; // a new process on a device starts with the app's statics fresh
             Preferences.Clear();
             File.Delete(Path.Combine(Environment.GetEnvironmentVariable("MILETRO_DATA_DIR"), "PropertyStore.forms"));
             if (userEmail != null)

@@ -50,8 +50,8 @@ namespace MileTro.Tests
             {
                 MainLoop.Invoke(() => Application.Current.MainPage.Navigation.PopToRootAsync());
                 page = OpenMenu(home, "JOIN US");
-                Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => page.FindByName<Label>("NoVacancyLabel").IsVisible), AppHost.Wait));
-                Assert.False(MainLoop.Invoke(() => page.FindByName<View>("vacancyCarouselList").IsVisible));
+                Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => page.FindByName<Label>("NoVacancyLabel").IsVisible
+                    && !page.FindByName<View>("vacancyCarouselList").IsVisible), AppHost.Wait));
             }
             finally { Api.SetStaticPage("join-us", original); }
         }

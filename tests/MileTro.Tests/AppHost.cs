@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using Android.App;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
 
@@ -29,6 +31,12 @@ namespace MileTro.Tests
         {
             ActivityThread.FinishAll();
             MainLoop.Drain();
+            for (int seen = -1, i = 0; seen != Api.Requests.Count && i < 25; i++)   // what the last run left in flight lands first
+            {
+                seen = Api.Requests.Count;
+                System.Threading.Thread.Sleep(200);
+                MainLoop.Drain();
+            }
             MainLoop.ClearErrors();
             Environment.SetEnvironmentVariable("MILETRO_IDIOM", idiom);
             App.subsNowMustOpen = true; // a new process on a device starts with the app's statics fresh
@@ -48,6 +56,22 @@ namespace MileTro.Tests
             Token = "token", UserId = "1", Email = email, Name = email.Split('@')[0], ProfileImage = "",
             IsSubscribed = subscribed ? "1" : "0", IsRated = "1", UniqueID = Guid.NewGuid().ToString("N"), DateCache = DateTime.Now.ToString()
         });
+
+        // Logs in on the tablet's LogInSignUp page and accepts the answer's alert.
+        public static void TabletLogIn(Page login, string email)
+        {
+            int seen = Platform.Alerts.Count;
+            MainLoop.Invoke(() =>
+            {
+                login.FindByName<Entry>("LoginEmail").Text = email;
+                login.FindByName<Entry>("LoginPassword").Text = "Password123";
+                var button = login.FindByName<Button>("LoginButton");
+                button.SendPressed(); button.SendReleased(); button.SendClicked();
+            });
+            AlertArguments alert = null;
+            Assert.True(MainLoop.WaitUntil(() => (alert = Platform.Alerts.Skip(seen).FirstOrDefault()) != null, Wait));
+            MainLoop.Invoke(() => alert.SetResult(true));
+        }
 
         public static T WaitFor<T>(Func<T> value) where T : class
         {

@@ -37,7 +37,7 @@ namespace MileTro.Tests
             var video = Player(page, "videoPlayer");
             Assert.True(Until(() => video.Status == VideoStatus.Playing && Uri(video) == Api.HostUrl + "/media/live/harbor-sports.m3u8"));
             Assert.True(Until(() => page.FindByName<Label>("ContentTitle").Text == "Harbor Sports"));
-            Assert.Contains("/api/v1/auth/create_user_session", Api.Requests.Select(r => r.Split(' ')[1]));
+            Assert.True(Until(() => Api.Requests.Any(r => r.Split(' ')[1] == "/api/v1/auth/create_user_session")));
             Assert.Empty(MainLoop.Errors);
         }
 
@@ -60,7 +60,7 @@ namespace MileTro.Tests
             Assert.True(Until(() => video.Status == VideoStatus.Playing && Uri(video) == Api.HostUrl + "/media/live/daybreak-news.m3u8"));
 
             Assert.True(MainLoop.WaitUntil(() => Api.ViewLogs.Skip(logs).Any(l => (string)l["contentId"] == "901"), TimeSpan.FromSeconds(15)));
-            Assert.Contains(Api.WatchHistory, h => (string)h["consumerEmail"] == "free.viewer@mail.example" && (string)h["contentId"] == "901");
+            Assert.True(Until(() => Api.WatchHistory.Any(h => (string)h["consumerEmail"] == "free.viewer@mail.example" && (string)h["contentId"] == "901")));
             Assert.Empty(MainLoop.Errors);
         }
 
@@ -148,7 +148,7 @@ namespace MileTro.Tests
             MainLoop.Invoke(() => skip.SendClicked());
             var video = Player(page, "videoPlayer");
             Assert.True(Until(() => video.Status == VideoStatus.Playing && Uri(video).EndsWith("/daybreak-news.m3u8")));
-            Assert.Contains(Api.Reports.Skip(reports), r => (string)r["action"] == "skip" && (string)r["ad_table_id"] == "11");
+            Assert.True(Until(() => Api.Reports.Skip(reports).Any(r => (string)r["action"] == "skip" && (string)r["ad_table_id"] == "11")));
             Assert.False(MainLoop.Invoke(() => skip.IsVisible));
             Assert.Empty(MainLoop.Errors);
         }

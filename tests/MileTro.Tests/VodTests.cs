@@ -432,17 +432,7 @@ namespace MileTro.Tests
             var login = AppHost.WaitFor(() => Platform.CurrentPage as Views.Tablet.LogInSignUp);
             Assert.Equal("mountain-trail", Preferences.Get("vod_permalink", ""));
 
-            int seen = Platform.Alerts.Count;
-            MainLoop.Invoke(() =>
-            {
-                login.FindByName<Entry>("LoginEmail").Text = "free.viewer@mail.example";
-                login.FindByName<Entry>("LoginPassword").Text = "Password123";
-                var button = login.FindByName<Button>("LoginButton");
-                button.SendPressed(); button.SendReleased(); button.SendClicked();
-            });
-            AlertArguments alert = null;
-            Assert.True(MainLoop.WaitUntil(() => (alert = Platform.Alerts.Skip(seen).FirstOrDefault()) != null, AppHost.Wait));
-            MainLoop.Invoke(() => alert.SetResult(true));
+            AppHost.TabletLogIn(login, "free.viewer@mail.example");
 
             var page = AppHost.WaitFor(() => Platform.CurrentPage as Views.TabletView.PlayVODTabletView);
             Assert.True(MainLoop.WaitUntil(() => PlayerUrl(page)?.EndsWith("/media/vod/mountain-trail/480.m3u8") == true, AppHost.Wait));

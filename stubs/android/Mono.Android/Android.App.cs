@@ -126,8 +126,8 @@ namespace Android.App
         public static Activity Launch(Type activityType, Intent intent = null, Bundle savedInstanceState = null) =>
             OnMain(() => LaunchNow(activityType, intent ?? new Intent(Application.Context, activityType), savedInstanceState));
 
-        /// <summary>Finishes every activity, top first (what happens when the app's task goes away).</summary>
-        public static void FinishAll() => OnMain(() => { foreach (var a in Activities.AsEnumerable().Reverse()) Finish(a); return 0; });
+        /// <summary>Finishes every activity, top first, and ends the process's pending awaits (what happens when the app's task goes away).</summary>
+        public static void FinishAll() => OnMain(() => { foreach (var a in Activities.AsEnumerable().Reverse()) Finish(a); Looper.EndProcess(); return 0; });
 
         internal static void StartActivity(Context from, Intent intent)
         {

@@ -76,6 +76,14 @@ namespace Android.OS
             }
         }
 
+        /// <summary>On the main thread: awaits begun before never resume, as when the app's process is gone.</summary>
+        internal static void EndProcess()
+        {
+            if (SynchronizationContext.Current is LooperSynchronizationContext old)
+                old.Ended = true;
+            SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext(MainLooper));
+        }
+
         bool HasDueWork() => queue.TryPeek(out _, out var key) && key.Item1 <= clock.Elapsed;
 
         void Loop()
@@ -113,8 +121,9 @@ namespace Android.OS
     sealed class LooperSynchronizationContext : SynchronizationContext
     {
         readonly Looper looper;
+        internal bool Ended;
         public LooperSynchronizationContext(Looper looper) { this.looper = looper; }
-        public override void Post(SendOrPostCallback d, object state) => looper.Enqueue(() => d(state), TimeSpan.Zero);
+        public override void Post(SendOrPostCallback d, object state) { if (!Ended) looper.Enqueue(() => d(state), TimeSpan.Zero); }
         public override void Send(SendOrPostCallback d, object state)
         {
             if (looper.IsCurrentThread) { d(state); return; }

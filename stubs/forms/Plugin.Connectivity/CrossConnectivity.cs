@@ -1,8 +1,9 @@
 // Stand-in for the Connectivity plugin (assembly Plugin.Connectivity): IsConnected asks this machine's network
 // interfaces (one that is up and not loopback), unless the setting MILETRO_NETWORK (none|local|internet) says;
-// ConnectivityChanged follows the machine's network changes and the setting (re-read twice a second), raised on
-// the thread that first asked (the app's main thread).
+// ConnectivityChanged follows the machine's network changes and the setting (re-read twice a second), raised for
+// each handler on the thread it was added from (the app's main thread).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Threading;
@@ -32,7 +33,8 @@ namespace Plugin.Connectivity
 
         class MachineConnectivity : IConnectivity
         {
-            readonly SynchronizationContext raiseOn = SynchronizationContext.Current;
+            readonly List<(EventHandler<ConnectivityChangedEventArgs> handler, SynchronizationContext on)> handlers =
+                new List<(EventHandler<ConnectivityChangedEventArgs>, SynchronizationContext)>();
             readonly object gate = new object();
             readonly Timer poll;
             bool last;
@@ -53,20 +55,27 @@ namespace Plugin.Connectivity
                     n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback),
             };
 
-            public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
+            public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged
+            {
+                add { lock (gate) handlers.Add((value, SynchronizationContext.Current)); }
+                remove { lock (gate) handlers.Remove(handlers.FirstOrDefault(h => h.handler == value)); }
+            }
 
             void Check()
             {
                 bool now = IsConnected;
+                (EventHandler<ConnectivityChangedEventArgs> handler, SynchronizationContext on)[] raise;
                 lock (gate)
                 {
                     if (now == last)
                         return;
                     last = now;
+                    raise = handlers.ToArray();
                 }
                 var args = new ConnectivityChangedEventArgs { IsConnected = now };
-                if (raiseOn != null) raiseOn.Post(_ => ConnectivityChanged?.Invoke(this, args), null);
-                else ConnectivityChanged?.Invoke(this, args);
+                foreach (var (handler, on) in raise)
+                    if (on != null) on.Post(_ => handler(this, args), null);
+                    else handler(this, args);
             }
         }
     }

@@ -92,6 +92,24 @@ namespace MileTro.Tests
             Assert.Empty(MainLoop.Errors);
         }
 
+        // Google (button 1) answers with Google+ people fields, Facebook (button 2) with the Graph's.
+        [Theory]
+        [InlineData("phone", 1)]
+        [InlineData("tablet", 1)]
+        [InlineData("phone", 2)]
+        public void A2_GoogleOrFacebookSignInLogsInThroughSocialAuth(string idiom, int button)
+        {
+            var home = AppHost.Start(idiom);
+            string email = "sam." + idiom + button + "@mail.example";
+            SignInWith(LoginPage(home), button, button == 1
+                ? new { id = "5150", emails = new[] { new { value = email } }, displayName = "Sam Social" }
+                : (object)new { id = "5150", email, name = "Sam Social" });
+            Until(() => StoredUser() != null && Platform.CurrentPage == home);
+            Assert.Equal(email, (string)StoredUser()["Email"]);
+            Assert.True(Api.HasUser(email));
+            Assert.Empty(MainLoop.Errors);
+        }
+
         [Fact]
         public void A2_SocialAccountWithoutEmailIsRefused()
         {

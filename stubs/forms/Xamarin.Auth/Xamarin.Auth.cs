@@ -3,13 +3,21 @@
 // {"id":"7","email":"ann@example.com","name":"Ann","picture":"https://..."}. Showing the sign-in
 // (OAuthLoginPresenter.Login, AuthenticatorPage) signs that person in; with no setting the person backs out
 // (Completed, not authenticated) where AllowCancel lets them. The stand-in issues the codes and tokens itself
-// and answers an OAuth1Request/OAuth2Request made with a token it issued with that person's JSON.
+// and answers an OAuth1Request/OAuth2Request made with a token it issued with that person's JSON; so does a
+// listener on this machine, to which an HttpClient request carrying such a token (access_token=...) is turned,
+// whatever provider address the app names.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
+using System.Web;
 using Xamarin.Forms;
 
 namespace Xamarin.Auth
@@ -67,12 +75,56 @@ namespace Xamarin.Auth
         public static string Person => Environment.GetEnvironmentVariable("MILETRO_AUTH_USER");
 
         public static string NewCode(string person) => Keep(codes, person);
-        public static string NewToken(string person) => Keep(tokens, person);
+        public static string NewToken(string person) { _ = listener.Value; return Keep(tokens, person); }
 
         public static string Exchange(string code) => code != null && codes.TryRemove(code, out var person) ? NewToken(person) : null;
 
         public static string Answer(string token) =>
             token != null && tokens.TryGetValue(token, out var person) ? person : "{\"error\":\"invalid_token\"}";
+
+        static readonly Lazy<int> listener = new Lazy<int>(Listen);
+
+        static int Listen()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var http = new HttpListener();
+            http.Prefixes.Add($"http://127.0.0.1:{port}/");
+            http.Start();
+            Task.Run(async () =>
+            {
+                while (true)
+                {
+                    var context = await http.GetContextAsync();
+                    var body = Encoding.UTF8.GetBytes(Answer(context.Request.QueryString["access_token"]));
+                    context.Response.ContentType = "application/json";
+                    await context.Response.OutputStream.WriteAsync(body);
+                    context.Response.Close();
+                }
+            });
+            DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(source =>
+            {
+                if (source.Name == "HttpHandlerDiagnosticListener")
+                    source.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
+                    {
+                        if (e.Value.GetType().GetProperty("Request")?.GetValue(e.Value) is HttpRequestMessage request
+                            && HttpUtility.ParseQueryString(request.RequestUri.Query)["access_token"] is string token && tokens.ContainsKey(token))
+                            request.RequestUri = new Uri($"http://127.0.0.1:{port}{request.RequestUri.PathAndQuery}");
+                    }), name => name == "System.Net.Http.Request");
+            }));
+            return port;
+        }
+
+        sealed class Observer<T> : IObserver<T>
+        {
+            readonly Action<T> next;
+            public Observer(Action<T> next) { this.next = next; }
+            public void OnNext(T value) => next(value);
+            public void OnError(Exception error) { }
+            public void OnCompleted() { }
+        }
 
         static string Keep(ConcurrentDictionary<string, string> into, string person)
         {

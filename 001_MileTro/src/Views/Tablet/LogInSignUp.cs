@@ -424,7 +424,7 @@ namespace MileTro.Views.Tablet
                 // No client secret is passed; the final true argument to the constructor selects
                 // Xamarin.Auth's native UI.
                 string clientSecret = null;
-                string redirectUri = Device.RuntimePlatform == Device.Android ? "com.googleusercontent.apps.YOUR_ANDROID_CLIENT_ID:/oauth2redirect" :
+                string redirectUri = Device.RuntimePlatform == Device.Android ? "com.googleusercontent.apps.YOUR-ANDROID-CLIENT-ID:/oauth2redirect" :
                     Device.RuntimePlatform == Device.iOS ? "com.googleusercontent.apps.YOUR_IOS_CLIENT_ID:/oauth2redirect" : null;
 
                 const string authorizeUrl = "https://accounts.google.com/o/oauth2/auth";

@@ -21,6 +21,11 @@ namespace MileTro.Tests
 
         static AppHost()
         {
+            // The device's clock reads early afternoon, away from the channels' 00:30-05:30 off-air hours, which
+            // only the off-air tests enter (by moving the window).
+            int offset = (14 - DateTime.UtcNow.Hour + 36) % 24 - 12;
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs(offset));
+            TimeZoneInfo.ClearCachedData();
             Environment.SetEnvironmentVariable("MILETRO_DATA_DIR", Path.Combine(Path.GetTempPath(), "miletro-tests-" + Guid.NewGuid().ToString("N")));
             Api = BeamApi.Server.Start(port: 0, dataFile: null);
             App.apiLink = Api.BaseUrl;

@@ -36,12 +36,6 @@ namespace MileTro.Tests
         {
             ActivityThread.FinishAll();
             MainLoop.Drain();
-            for (int seen = -1, i = 0; seen != Api.Requests.Count && i < 25; i++)   // what the last run left in flight lands first
-            {
-                seen = Api.Requests.Count;
-                System.Threading.Thread.Sleep(200);
-                MainLoop.Drain();
-            }
             MainLoop.ClearErrors();
             Environment.SetEnvironmentVariable("MILETRO_IDIOM", idiom);
             App.subsNowMustOpen = true; // a new process on a device starts with the app's statics fresh
@@ -62,16 +56,16 @@ namespace MileTro.Tests
             IsSubscribed = subscribed ? "1" : "0", IsRated = "1", UniqueID = Guid.NewGuid().ToString("N"), DateCache = DateTime.Now.ToString()
         });
 
-        // Logs in on the tablet's LogInSignUp page and accepts the answer's alert.
-        public static void TabletLogIn(Page login, string email)
+        // Logs in on the login page (phone Login, tablet LogInSignUp) and accepts the answer's alert.
+        public static void LogIn(Page login, string email)
         {
+            bool phone = login is Views.Account.Login;
             int seen = Platform.Alerts.Count;
             MainLoop.Invoke(() =>
             {
-                login.FindByName<Entry>("LoginEmail").Text = email;
-                login.FindByName<Entry>("LoginPassword").Text = "Password123";
-                var button = login.FindByName<Button>("LoginButton");
-                button.SendPressed(); button.SendReleased(); button.SendClicked();
+                login.FindByName<Entry>(phone ? "Email" : "LoginEmail").Text = email;
+                login.FindByName<Entry>(phone ? "Password" : "LoginPassword").Text = "Password123";
+                ((IButtonController)login.FindByName<Button>("LoginButton")).SendPressed();
             });
             AlertArguments alert = null;
             Assert.True(MainLoop.WaitUntil(() => (alert = Platform.Alerts.Skip(seen).FirstOrDefault()) != null, Wait));

@@ -195,16 +195,7 @@ namespace MileTro.Tests
                 SearchAndTap(home, choice == "search channel" ? "harbor sports" : "mountain trail");
             var login = AppHost.WaitFor(() => Platform.CurrentPage as Views.Account.Login);
 
-            int seen = Platform.Alerts.Count;
-            MainLoop.Invoke(() =>
-            {
-                login.FindByName<Entry>("Email").Text = "free.viewer@mail.example";
-                login.FindByName<Entry>("Password").Text = "Password123";
-                ((IButtonController)login.FindByName<Button>("LoginButton")).SendPressed();
-            });
-            AlertArguments alert = null;
-            Assert.True(MainLoop.WaitUntil(() => (alert = Platform.Alerts.Skip(seen).FirstOrDefault()) != null, AppHost.Wait));
-            MainLoop.Invoke(() => alert.SetResult(true));
+            AppHost.LogIn(login, "free.viewer@mail.example");
 
             if (choice == "search video")
             {
@@ -336,7 +327,7 @@ namespace MileTro.Tests
             MainLoop.Invoke(() => row.TapItem(((IEnumerable<Models.NewVideoOnDemandObject>)row.ItemsSource).Single(v => v.VideoTitle == "Reef Garden")));
             var login = AppHost.WaitFor(() => Platform.CurrentPage as Views.Tablet.LogInSignUp);
 
-            AppHost.TabletLogIn(login, "free.viewer@mail.example");
+            AppHost.LogIn(login, "free.viewer@mail.example");
 
             var page = AppHost.WaitFor(() => Platform.CurrentPage as Views.TabletView.PlayVODTabletView);
             Assert.True(MainLoop.WaitUntil(() => PlayerUrl(page)?.EndsWith("/reef-garden/480.m3u8") == true, AppHost.Wait));

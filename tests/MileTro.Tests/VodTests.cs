@@ -34,16 +34,7 @@ namespace MileTro.Tests
             Assert.Equal("mountain-trail", Preferences.Get("vod_permalink", ""));
             Assert.Equal("PILIPINAS HD", Preferences.Get("vod_partner_name", ""));
 
-            int seen = Platform.Alerts.Count;
-            MainLoop.Invoke(() =>
-            {
-                login.FindByName<Entry>("Email").Text = "free.viewer@mail.example";
-                login.FindByName<Entry>("Password").Text = "Password123";
-                ((IButtonController)login.FindByName<Button>("LoginButton")).SendPressed();
-            });
-            AlertArguments alert = null;
-            Assert.True(MainLoop.WaitUntil(() => (alert = Platform.Alerts.Skip(seen).FirstOrDefault()) != null, AppHost.Wait));
-            MainLoop.Invoke(() => alert.SetResult(true));
+            AppHost.LogIn(login, "free.viewer@mail.example");
 
             var page = AppHost.WaitFor(() => Platform.CurrentPage as VODVideoPage);
             Assert.True(MainLoop.WaitUntil(() => PlayerUrl(page)?.EndsWith("/media/vod/mountain-trail/480.m3u8") == true, AppHost.Wait));
@@ -432,7 +423,7 @@ namespace MileTro.Tests
             var login = AppHost.WaitFor(() => Platform.CurrentPage as Views.Tablet.LogInSignUp);
             Assert.Equal("mountain-trail", Preferences.Get("vod_permalink", ""));
 
-            AppHost.TabletLogIn(login, "free.viewer@mail.example");
+            AppHost.LogIn(login, "free.viewer@mail.example");
 
             var page = AppHost.WaitFor(() => Platform.CurrentPage as Views.TabletView.PlayVODTabletView);
             Assert.True(MainLoop.WaitUntil(() => PlayerUrl(page)?.EndsWith("/media/vod/mountain-trail/480.m3u8") == true, AppHost.Wait));

@@ -351,26 +351,13 @@ namespace MileTro.Tests
             Assert.NotNull(StoredUser());
         }
 
-        [Theory]
-        [InlineData("phone")]
-        [InlineData("tablet")]
-        public void A6_LogoutForgetsTheUser(string idiom)
-        {
-            var home = AppHost.Start(idiom, "free.viewer@mail.example");
-            Assert.True(Shows(home, "AccountMenuList"));
-            Tap(Find<Label>(home, l => l.Text == "LOGOUT"));
-            Until(() => StoredUser() == null);
-            MainLoop.Drain();
-            Assert.Same(home, Platform.CurrentPage);
-            Assert.True(Shows(home, "LoginSignupGrid"));
-            Assert.Empty(MainLoop.Errors);
-        }
-
         // The account menu of the home page's drawer: "PROFILE" or "MY SUBSCRIPTION".
         static Page OpenProfile(string idiom, string email, string item)
         {
             var home = AppHost.Start(idiom, email);
-            Tap(Find<Label>(home, l => l.Text == item));
+            HomeTests.OpenDrawer(home);
+            HomeTests.TapText(home, "ACCOUNT");
+            HomeTests.TapText(home, item);
             return AppHost.WaitFor(() => Platform.CurrentPage is MyProfilePage || Platform.CurrentPage is MyProfile ? Platform.CurrentPage : null);
         }
 

@@ -274,6 +274,8 @@ namespace MileTro.Tests
         {
             var home = AppHost.Start(idiom, "free.viewer@mail.example");
             OpenDrawer(home);
+            if (item == "PROFILE" || item == "MY SUBSCRIPTION")
+                TapText(home, "ACCOUNT");
             TapText(home, item);
             Assert.IsType(page, AppHost.WaitFor(() => Platform.CurrentPage != home ? Platform.CurrentPage : null));
             Assert.Empty(MainLoop.Errors);
@@ -367,20 +369,29 @@ namespace MileTro.Tests
         }
 
         [Theory]
-        [InlineData(null, "login")]
-        [InlineData("free.viewer@mail.example", "stay")]
-        [InlineData("paid.viewer@mail.example", "play")]
-        public void S7_TabletChannelTapKeepsTheLoginAndSubscriptionGates(string email, string expected)
+        [InlineData(null, "LIVE TV CHANNEL", "login")]
+        [InlineData("free.viewer@mail.example", "LIVE TV CHANNEL", "stay")]
+        [InlineData("paid.viewer@mail.example", "LIVE TV CHANNEL", "play")]
+        [InlineData("paid.viewer@mail.example", "VIDEO ON DEMAND", "vod")]
+        public void S7_TabletDrawerTapKeepsTheLoginAndSubscriptionGates(string email, string menu, string expected)
         {
             var home = AppHost.Start("tablet", email);
             var live = MainLoop.Invoke(() => home.FindByName<StackLayout>("liveTvChannelExpanderHeight"));
-            Assert.True(MainLoop.WaitUntil(() => live.Children.Count == 3, AppHost.Wait));
+            var vod = MainLoop.Invoke(() => home.FindByName<StackLayout>("videoOnDemandExpanderHeight"));
+            Assert.True(MainLoop.WaitUntil(() => live.Children.Count == 3 && vod.Children.Count == 2, AppHost.Wait));
             int requests = Api.Requests.Count;
-            MainLoop.Invoke(() => Tap(live.Children[1]));
+            OpenDrawer(home);
+            TapText(home, menu);
+            TapText(home, menu == "VIDEO ON DEMAND" ? "Coastal Living" : "Harbor Sports");
             if (expected == "login")
                 AppHost.WaitFor(() => Platform.CurrentPage as Views.Tablet.LogInSignUp);
             else if (expected == "play")
                 AppHost.WaitFor(() => Platform.CurrentPage as Views.TabletView.PlayLiveTvTabletView);
+            else if (expected == "vod")
+            {
+                Assert.True(MainLoop.WaitUntil(() => home.FindByName<SfTabView>("TabViewContent").SelectedIndex == 1, AppHost.Wait));
+                Assert.True(MainLoop.Invoke(() => Application.Current.Properties.ContainsKey("VODGATrackingID")));
+            }
             else
             {
                 Assert.True(MainLoop.WaitUntil(() => Api.Requests.Skip(requests).Any(r => r.Contains("/auth/check_user_subscriptionV2")), AppHost.Wait));
@@ -511,16 +522,24 @@ namespace MileTro.Tests
         static List<string> PopupTexts() => MainLoop.Invoke(() => SfPopupLayout.OpenPopups
             .Select(p => Find<Label>(p.PopupView, l => !string.IsNullOrEmpty(l.Text))?.Text).ToList());
 
-        static void OpenDrawer(Page home) => MainLoop.Invoke(() =>
+        internal static void OpenDrawer(Page home) => MainLoop.Invoke(() =>
             ((IButtonController)Find<ImageButton>(home, b => (b.Source as FileImageSource)?.File == "burger2.png")).SendClicked());
 
-        // Taps the label with text (or the nearest parent that takes taps).
-        static void TapText(Page home, string text) => MainLoop.Invoke(() =>
+        // Taps the label with text that is on screen (or the nearest parent that takes taps).
+        internal static void TapText(Page home, string text) => MainLoop.Invoke(() =>
         {
-            View view = Find<Label>(home, l => l.Text == text);
+            View view = Find<Label>(home, l => l.Text == text && OnScreen(l));
+            Assert.True(view != null, text + " is not on screen");
             while (view.GestureRecognizers.Count == 0) view = (View)view.Parent;
             Tap(view);
         });
+
+        static bool OnScreen(Element element)
+        {
+            for (; element is VisualElement view; element = element.Parent)
+                if (!view.IsVisible || view.HeightRequest == 0) return false;
+            return true;
+        }
 
         static void Tap(View view) => ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view);
 

@@ -203,6 +203,31 @@ namespace MileTro.Tests
             TapResult(search, "harbor sunrise trailer");
             var trailer = AppHost.WaitFor(() => Platform.CurrentPage as TrailersContentPage);
             Assert.True(MainLoop.WaitUntil(() => PlayingUrl(trailer).EndsWith("/media/vod/harbor-sunrise-trailer/480.m3u8"), AppHost.Wait));
+            Assert.False(MainLoop.Invoke(() => trailer.FindByName<View>("ads").IsVisible));   // a subscriber sees no ads
+        }
+
+        [Fact]
+        public void T4_AGuestsTrailerFromSearchLearnsMoreAndSwitchesToARelatedTrailer()
+        {
+            var search = PhoneSearch(null, "reef");
+            TapResult(search, "reef garden trailer");
+            var page = AppHost.WaitFor(() => Platform.CurrentPage as TrailersContentPage);
+            Assert.True(MainLoop.WaitUntil(() => PlayingUrl(page).EndsWith("/media/vod/reef-garden-trailer/480.m3u8"), AppHost.Wait));
+            EndTrailer(page);
+            MainLoop.Invoke(() => page.FindByName<Button>("btnOk").SendClicked());
+            AppHost.WaitFor(() => Platform.CurrentPage as Login);
+            var saved = JObject.Parse(Preferences.Get("Full Video", "{}"));
+            Assert.Equal("cp-island-living", (string)saved["PermalinkCP"]);
+            Assert.Equal("reef-garden", (string)saved["RedirectTitle"]);
+
+            MainLoop.Invoke(() => Platform.CurrentPage.Navigation.PopAsync(false));
+            MainLoop.Invoke(() =>
+            {
+                var tile = Find<CachedImage>(page.FindByName<SfListView>("TESTTEST"), i => i.BindingContext is ViewTrailers.TrailersObject t && t.Permalink == "harbor-sunrise-trailer");
+                ((TapGestureRecognizer)tile.GestureRecognizers[0]).SendTapped(tile);
+            });
+            Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => page.FindByName<Label>("ContentTitle").Text) == "Harbor Sunrise Trailer", AppHost.Wait));
+            Assert.Empty(MainLoop.Errors);
         }
 
         [Fact]

@@ -195,6 +195,7 @@ namespace MileTro.Views
             InitializeComponent();
             videoViewIsActive = true;
             SeeMoreCommand = new Command(SeeMoreClicked);
+            IsNotLoggedIn = !authServices.CheckIfUserLoggedIn();
             LoadTrailerPage(trailersObjectFromSearch.Permalink);
             this.BindingContext = this;
             NewViewModel = new VODNewContentPageViewModel();
@@ -204,9 +205,10 @@ namespace MileTro.Views
         {
             await GetTrailersContentListAsync();
 
-            await GetSelectedTrailerDetails(Permalink, true);
+            await GetSelectedTrailerDetails(Permalink, IsNotLoggedIn);
 
             TESTTEST.SelectedItem = ContentPartners.Where(p => p.Permalink == Permalink).FirstOrDefault();
+            FullVideoLink = ((ViewTrailers.TrailersObject)TESTTEST.SelectedItem).FullVideoPermalink;
 
             LoadDefaults();
 

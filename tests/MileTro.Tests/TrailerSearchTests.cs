@@ -244,6 +244,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("harbor sports", typeof(PlayLiveTvTabletView))]
         [InlineData("beach kitchen", typeof(PlayVODTabletView))]
+        [InlineData("coastal living", typeof(VODListTabletView))]   // a content partner
         public void T5_TabletSearchRoutesLiveAndVideoResultsToTheirPlayers(string title, Type player)
         {
             var search = TabletSearch(title);
@@ -280,7 +281,7 @@ namespace MileTro.Tests
             Items<MileTro.Views.Tablet.Search.SearchDataObject>(search.FindByName<SfListView>("SearchResultView"));
 
         // Opens the phone search from the home's search icon and searches for keyword.
-        static SearchPage PhoneSearch(string userEmail, string keyword, bool subscribed = false)
+        internal static SearchPage PhoneSearch(string userEmail, string keyword, bool subscribed = false)
         {
             FreeSessions();
             var home = AppHost.Start("phone");
@@ -302,7 +303,7 @@ namespace MileTro.Tests
             (search.FindByName<Xamarin.Forms.ListView>("SearchResultView").ItemsSource as IEnumerable<SearchPage.SearchDataObject>)?.ToList() ?? new List<SearchPage.SearchDataObject>();
 
         // Taps the result row whose title is title (any case), through the row's own template.
-        static void TapResult(SearchPage search, string title) => MainLoop.Invoke(() =>
+        internal static void TapResult(SearchPage search, string title) => MainLoop.Invoke(() =>
         {
             var list = search.FindByName<Xamarin.Forms.ListView>("SearchResultView");
             int index = Results(search).FindIndex(r => string.Equals(r.Title, title, StringComparison.OrdinalIgnoreCase));

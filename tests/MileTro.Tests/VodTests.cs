@@ -195,11 +195,8 @@ namespace MileTro.Tests
         [Fact]
         public void V2_PartnerPageFromSearchListsItsVideosAndATileOpensThePlayer()
         {
-            var home = StartAs("phone", "free.viewer@mail.example");
-            // what the search pages do with a content-partner result
-            MainLoop.Invoke(() => Application.Current.Properties["VODGATrackingID"] = "UA-000000-22");
-            MainLoop.Invoke(() => home.Navigation.PushAsync(new VideoOnDemandContentPage(new VideoOnDemandContentPage.VideoOnDemandObjectFromSearch
-            { ImageUrl = Api.HostUrl + "/media/posters/cp-island-living.jpg", ContentPartnerName = "Coastal Living", Permalink = "cp-island-living" })));
+            var search = TrailerSearchTests.PhoneSearch("free.viewer@mail.example", "coastal");
+            TrailerSearchTests.TapResult(search, "coastal living");
             var partner = AppHost.WaitFor(() => Platform.CurrentPage as VideoOnDemandContentPage);
             var rows = MainLoop.Invoke(() => Descendants(partner).OfType<SfListView>().ToList());
             Assert.True(MainLoop.WaitUntil(() => Titles(rows[0]).Length == 3, AppHost.Wait));

@@ -425,7 +425,11 @@ namespace MileTro.Views
 
                 case "34048":
 
-                    if (IsPpv && !userIsLoggedIn)
+                    if (ContentFormID != "10860")
+                    {
+                        await Navigation.PushAsync(new VideoOnDemandContentPage(new VideoOnDemandContentPage.VideoOnDemandObjectFromSearch { ImageUrl = ImageUrl, ContentPartnerName = LiveChannelName, Permalink = Permalink }));
+                    }
+                    else if (IsPpv && !userIsLoggedIn)
                     {
                         await Navigation.PushAsync(new Account.Login());
                     }

@@ -251,6 +251,14 @@ namespace MileTro.Views.Tablet
                                 Application.Current.Properties.Remove("VODGATrackingID");
                             }
                             Application.Current.Properties.Add("VODGATrackingID", dynObj["data"]["story"]["ga"].ToString());
+
+                            await Application.Current.MainPage.Navigation.PushAsync(new Views.TabletView.VODListTabletView(new Views.TabletView.VODTabletView.VideoOnDemandObject
+                            {
+                                ImageUrl = (e.ItemData as SearchDataObject).ImageUrl,
+                                ContentPartnerName = (e.ItemData as SearchDataObject).Title,
+                                Permalink = (e.ItemData as SearchDataObject).Permalink,
+                                GATrackingId = dynObj["data"]["story"]["ga"].ToString()
+                            }));
                         }
                         else
                         {

@@ -64,7 +64,7 @@ namespace MileTro.Tests
             Assert.Empty(MainLoop.Errors);
         }
 
-        public enum Gate { Guest, SecondDevice, OffAir }
+        public enum Gate { None, Guest, SecondDevice, OffAir }
 
         [Theory]
         [InlineData(Gate.Guest)]
@@ -360,25 +360,40 @@ namespace MileTro.Tests
         }
 
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void L3_TabletChannelTapPlaysForSubscribersAndOffersThePopupToOthers(bool subscribed)
+        [InlineData(Gate.None)]
+        [InlineData(Gate.Guest)]
+        [InlineData(Gate.SecondDevice)]
+        public void L3_TabletChannelTapPlaysTheChannelBehindItsGates(Gate gate)
         {
-            var tab = TabletLiveTab(subscribed ? "paid.viewer@mail.example" : "free.viewer@mail.example", subscribed);
+            var tab = TabletLiveTab(gate == Gate.Guest ? null : "paid.viewer@mail.example", gate != Gate.Guest);
             int popups = SfPopupLayout.OpenPopups.Count;
+            if (gate == Gate.SecondDevice)
+                Api.SetSessionHolder("paid.viewer@mail.example", "another-device");
             var channels = MainLoop.Invoke(() => tab.FindByName<Syncfusion.ListView.XForms.SfListView>("ChannelListView1"));
-            MainLoop.Invoke(() => channels.TapItem(((IEnumerable<object>)channels.ItemsSource).Cast<Views.TabletView.LiveTvTabletView.LiveNowObject>().Single(c => c.Permalink == "harbor-sports")));
-            var web = MainLoop.Invoke(() => tab.FindByName<WebView>("webview"));
-            if (subscribed)
+            void TapChannel(string permalink) => MainLoop.Invoke(() => channels.TapItem(Rows(tab, "ChannelListView1").Cast<Views.TabletView.LiveTvTabletView.LiveNowObject>().Single(c => c.Permalink == permalink)));
+            void Plays(string name) => Assert.True(Until(() => Platform.CurrentPage is Views.TabletView.PlayLiveTvTabletView page && page.FindByName<Label>("ChannelName").Text == name));
+            TapChannel("harbor-sports");
+            switch (gate)
             {
-                Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => web.IsVisible && web.IsEnabled), TimeSpan.FromSeconds(10)));
-                Assert.Equal("https://www.tvportal.example/tvphone", MainLoop.Invoke(() => ((UrlWebViewSource)web.Source).Url));
-                Assert.Equal(popups, SfPopupLayout.OpenPopups.Count);
-            }
-            else
-            {
-                Assert.True(Until(() => SfPopupLayout.OpenPopups.Count > popups));
-                Assert.False(MainLoop.Invoke(() => web.IsVisible));
+                case Gate.None:
+                    Plays("Harbor Sports");
+                    MainLoop.Invoke(() => Application.Current.MainPage.Navigation.PopAsync());
+                    Assert.True(Until(() => Platform.CurrentPage is Views.HomeTabletView));
+                    TapChannel("daybreak-news");
+                    Plays("Daybreak News");
+                    break;
+                case Gate.Guest:
+                    var login = AppHost.WaitFor(() => Platform.CurrentPage as Views.Tablet.LogInSignUp);
+                    Assert.Equal("harbor-sports", Preferences.Get("live_object", ""));
+                    Api.SetSessionHolder("paid.viewer@mail.example", null);
+                    AppHost.LogIn(login, "paid.viewer@mail.example");
+                    Plays("Harbor Sports");
+                    break;
+                case Gate.SecondDevice:
+                    Assert.True(Until(() => SfPopupLayout.OpenPopups.Count > popups));
+                    Assert.Equal("Your account is in use on another device. Please try again later.", MainLoop.Invoke(() => Find<Label>(SfPopupLayout.OpenPopups.Last().PopupView.Content).Text));
+                    Assert.IsType<Views.HomeTabletView>(Platform.CurrentPage);
+                    break;
             }
             Assert.Empty(MainLoop.Errors);
         }

@@ -4,9 +4,9 @@
  * a timestamp so it is reused for two hours. The constructor starts the loads in a fixed order:
  * banners, live channels, trailers, then the video-on-demand rows. Each loader checks its cache
  * key and calls the matching Request or get method when the key is missing or stale.
- * Pull-to-refresh deletes those keys and calls the same network methods directly. Taps on a
- * channel or a banner ask DRM for access, then either start playback in the web view or open the
- * purchase popup prepared by getAlaCarteDataStruct.
+ * Pull-to-refresh deletes those keys and calls the same network methods directly. A tap on a
+ * channel opens it through OnCarouselLiveNow_Tapped. A tap on a banner asks DRM for access, then
+ * either starts playback in the web view or opens the purchase popup prepared by getAlaCarteDataStruct.
  */
 using System;
 using System.Collections.Generic;
@@ -124,7 +124,7 @@ namespace MileTro.Views.TabletView
 
         VODTabletView.VideoOnDemandObject videoOnDemandObject;
         /// <summary>
-        /// Permalink and title of the item whose purchase popup is about to open. Both taps set
+        /// Permalink and title of the item whose purchase popup is about to open. A banner tap sets
         /// them before awaiting getAlaCarteDataStruct and opening the popup.
         /// </summary>
         string PopupPermalink = "",PopupVideoTitle = "";
@@ -162,6 +162,7 @@ namespace MileTro.Views.TabletView
             // loads run.
             LoadAsync();
             GeneratePopupLayout();
+#if OTHER_PROGRAM // another program's web-portal player (its portal page, access cookie and popup); a channel tap is this view's OnCarouselLiveNow_Tapped
             // A channel tap checks streaming access using the channel's permalink and the session
             // cookie parameter. If access is granted, the web view is pointed at a player page and
             // playback starts. If it is refused, the channel is recorded and the purchase popup
@@ -226,6 +227,8 @@ namespace MileTro.Views.TabletView
                     popupLayout.IsOpen = true;
                 }
             };
+#endif
+            ChannelListView1.ItemTapped += OnCarouselLiveNow_Tapped;
             // Pull events are wired after the list handler; Refreshing drives the full reload in
             // RefreshData.
             pullToRefresh.Pulling += PullToRefresh_Pulling;

@@ -83,7 +83,7 @@ namespace MileTro.Tests
         {
             var home = AppHost.Start(idiom);
             string email = "tweety." + idiom + "@mail.example";
-            var shown = SignInWith(LoginPage(home), 0, new { id = "4711", email, name = "Tweety Bird", screen_name = "tweety", profile_image_url = "https://pbs.example/tweety_normal.jpg" });
+            var shown = SignInWith(LoginPage(home), 0, JsonConvert.SerializeObject(new { id = "4711", email, name = "Tweety Bird", picture = "https://pbs.example/tweety_normal.jpg" }));
             Assert.Contains(shown, p => p is ProviderLoginPage);
             Until(() => StoredUser() != null && Platform.CurrentPage == home);
             Assert.Equal(email, (string)StoredUser()["Email"]);
@@ -92,7 +92,7 @@ namespace MileTro.Tests
             Assert.Empty(MainLoop.Errors);
         }
 
-        // Google (button 1) answers with Google+ people fields, Facebook (button 2) with the Graph's.
+        // Google (button 1) answers the person in Google+ people fields, Facebook (button 2) in the Graph's.
         [Theory]
         [InlineData("phone", 1)]
         [InlineData("tablet", 1)]
@@ -101,9 +101,7 @@ namespace MileTro.Tests
         {
             var home = AppHost.Start(idiom);
             string email = "sam." + idiom + button + "@mail.example";
-            SignInWith(LoginPage(home), button, button == 1
-                ? new { id = "5150", emails = new[] { new { value = email } }, displayName = "Sam Social" }
-                : (object)new { id = "5150", email, name = "Sam Social" });
+            SignInWith(LoginPage(home), button, JsonConvert.SerializeObject(new { id = "5150", email, name = "Sam Social" }));
             Until(() => StoredUser() != null && Platform.CurrentPage == home);
             Assert.Equal(email, (string)StoredUser()["Email"]);
             Assert.True(Api.HasUser(email));
@@ -115,7 +113,7 @@ namespace MileTro.Tests
         {
             var login = LoginPage(AppHost.Start("phone"));
             int shown = Android.App.Dialog.ShownDialogs.Count;
-            SignInWith(login, 0, new { id = "4712", name = "No Mail", screen_name = "nomail", profile_image_url = "https://pbs.example/nomail.jpg" });
+            SignInWith(login, 0, "{\"id\":\"4712\",\"name\":\"No Mail\"}");
             var failed = AppHost.WaitFor(() => Android.App.Dialog.ShownDialogs.Skip(shown).OfType<Android.App.AlertDialog>().FirstOrDefault());
             Assert.Equal("Failed: Your account has no email address [Ok]", failed.ToString());
             MainLoop.Invoke(failed.ClickPositive);
@@ -130,7 +128,7 @@ namespace MileTro.Tests
         public void A2_BackingOutOfGoogleOrFacebookKeepsTheUserLoggedOut(int button)
         {
             var login = LoginPage(AppHost.Start("phone"));
-            var shown = SignInWith(login, button, null);
+            var shown = SignInWith(login, button, "null");
             Assert.True(button == 1 ? AuthenticationState.Authenticator.HasCompleted : shown.Any(p => p is ProviderLoginPage));
             Until(() => Platform.CurrentPage == login);
             Assert.True(MainLoop.Invoke(() => login.FindByName<StackLayout>("SocialLoginButtons").IsEnabled));
@@ -147,14 +145,14 @@ namespace MileTro.Tests
             Assert.False(MainLoop.Invoke(() => page.FindByName<StackLayout>("SocialLoginButtons").Children[3].IsVisible));
         }
 
-        // Taps social button `index` with `person` as whoever signs in at the provider (null: the person backs out);
-        // hands back the modal pages pushed meanwhile.
-        static List<Page> SignInWith(Page page, int index, object person)
+        // Taps social button `index` with `person` (JSON) as whoever signs in at the provider (null: the stand-in's
+        // default person; "null": the person backs out); hands back the modal pages pushed meanwhile.
+        static List<Page> SignInWith(Page page, int index, string person)
         {
             var shown = new List<Page>();
             EventHandler<ModalPushedEventArgs> onShown = (s, e) => shown.Add(e.Modal);
             Application.Current.ModalPushed += onShown;
-            Environment.SetEnvironmentVariable("MILETRO_AUTH_USER", person == null ? null : JsonConvert.SerializeObject(person));
+            Environment.SetEnvironmentVariable("MILETRO_AUTH_USER", person);
             try
             {
                 MainLoop.Invoke(() => ((SfButton)page.FindByName<StackLayout>("SocialLoginButtons").Children[index]).SendClicked());

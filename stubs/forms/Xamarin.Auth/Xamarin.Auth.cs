@@ -1,11 +1,11 @@
 // Stand-in for Xamarin.Auth (assembly Xamarin.Auth): sign-in with no browser and no internet. The person who
-// signs in comes from the setting MILETRO_AUTH_USER: a JSON object of the provider's user fields, e.g.
-// {"id":"7","email":"ann@example.com","name":"Ann","picture":"https://..."}. Showing the sign-in
-// (OAuthLoginPresenter.Login, AuthenticatorPage) signs that person in; with no setting the person backs out
-// (Completed, not authenticated) where AllowCancel lets them. The stand-in issues the codes and tokens itself
-// and answers an OAuth1Request/OAuth2Request made with a token it issued with that person's JSON; so does a
-// listener on this machine, to which an HttpClient request carrying such a token (access_token=...) is turned,
-// whatever provider address the app names.
+// signs in comes from the setting MILETRO_AUTH_USER: a JSON object of the person's fields, e.g.
+// {"id":"7","email":"ann@example.com","name":"Ann","picture":"https://..."}; with no setting a default person.
+// Showing the sign-in (OAuthLoginPresenter.Login, AuthenticatorPage) signs that person in; with the setting
+// `null` the person backs out (Completed, not authenticated) where AllowCancel lets them. The stand-in issues
+// the codes and tokens itself and answers an OAuth1Request/OAuth2Request made with a token it issued with the
+// person's profile at the provider that issued it; so does a listener on this machine, to which an HttpClient
+// request carrying such a token (access_token=...) is turned, whatever provider address the app names.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -72,15 +72,32 @@ namespace Xamarin.Auth
         static readonly ConcurrentDictionary<string, string> codes = new ConcurrentDictionary<string, string>();
         static readonly ConcurrentDictionary<string, string> tokens = new ConcurrentDictionary<string, string>();
 
-        public static string Person => Environment.GetEnvironmentVariable("MILETRO_AUTH_USER");
+        public static string Person => Environment.GetEnvironmentVariable("MILETRO_AUTH_USER")
+            ?? "{\"id\":\"1001\",\"email\":\"alex.social@mail.example\",\"name\":\"Alex Social\",\"picture\":\"https://pbs.example/alex_normal.jpg\"}";
 
-        public static string NewCode(string person) => Keep(codes, person);
-        public static string NewToken(string person) { _ = listener.Value; return Keep(tokens, person); }
+        // The person's profile as the provider signing in at `authorizeUrl` answers it, in that provider's fields;
+        // Twitter's always has a picture, its default one where the person has none.
+        public static string Profile(Uri authorizeUrl, JsonNode person)
+        {
+            JsonNode Field(string name) => person[name]?.DeepClone();
+            return (authorizeUrl.Host switch
+            {
+                "api.twitter.com" => new JsonObject { ["id"] = Field("id"), ["email"] = Field("email"), ["name"] = Field("name"),
+                    ["profile_image_url"] = Field("picture") ?? "https://pbs.example/default_profile_normal.png" },
+                "accounts.google.com" => new JsonObject { ["id"] = Field("id"), ["displayName"] = Field("name"),
+                    ["emails"] = new JsonArray(new JsonObject { ["value"] = Field("email") }) },
+                "m.facebook.com" => new JsonObject { ["id"] = Field("id"), ["email"] = Field("email"), ["name"] = Field("name") },
+                _ => person
+            }).ToJsonString();
+        }
 
-        public static string Exchange(string code) => code != null && codes.TryRemove(code, out var person) ? NewToken(person) : null;
+        public static string NewCode(string profile) => Keep(codes, profile);
+        public static string NewToken(string profile) { _ = listener.Value; return Keep(tokens, profile); }
+
+        public static string Exchange(string code) => code != null && codes.TryRemove(code, out var profile) ? NewToken(profile) : null;
 
         public static string Answer(string token) =>
-            token != null && tokens.TryGetValue(token, out var person) ? person : "{\"error\":\"invalid_token\"}";
+            token != null && tokens.TryGetValue(token, out var profile) ? profile : "{\"error\":\"invalid_token\"}";
 
         static readonly Lazy<int> listener = new Lazy<int>(Listen);
 
@@ -126,16 +143,18 @@ namespace Xamarin.Auth
             public void OnCompleted() { }
         }
 
-        static string Keep(ConcurrentDictionary<string, string> into, string person)
+        static string Keep(ConcurrentDictionary<string, string> into, string profile)
         {
             var key = Guid.NewGuid().ToString("N");
-            into[key] = person;
+            into[key] = profile;
             return key;
         }
     }
 
     public abstract class Authenticator
     {
+        private protected Uri authorizeUrl;
+
         public bool AllowCancel { get; set; } = true;
         public bool HasCompleted { get; private set; }
 
@@ -145,13 +164,14 @@ namespace Xamarin.Auth
         // What happens on the sign-in screen: the person signs in, or backs out where that is allowed.
         internal void Show(string person)
         {
-            if (person != null)
-                SignIn(person);
+            var fields = JsonNode.Parse(person);
+            if (fields != null)
+                SignIn(fields, Provider.Profile(authorizeUrl, fields));
             else if (AllowCancel)
                 OnCancelled();
         }
 
-        private protected abstract void SignIn(string person);
+        private protected abstract void SignIn(JsonNode person, string profile);
 
         protected void OnSucceeded(Account account)
         {
@@ -188,6 +208,7 @@ namespace Xamarin.Auth
 
         public OAuth2Authenticator(string clientId, string scope, Uri authorizeUrl, Uri redirectUrl)
         {
+            this.authorizeUrl = authorizeUrl;
             this.redirectUrl = redirectUrl;
         }
 
@@ -200,12 +221,12 @@ namespace Xamarin.Auth
 
         // The provider sends the browser back to redirectUrl: with a code when there is a token address to trade
         // it at, else with the token itself.
-        private protected override void SignIn(string person)
+        private protected override void SignIn(JsonNode person, string profile)
         {
             if (accessTokenUrl != null)
-                OnPageLoading(new Uri(redirectUrl.OriginalString + "?code=" + Provider.NewCode(person)));
+                OnPageLoading(new Uri(redirectUrl.OriginalString + "?code=" + Provider.NewCode(profile)));
             else
-                OnPageLoading(new Uri(redirectUrl.OriginalString + "#access_token=" + Provider.NewToken(person) + "&token_type=Bearer&expires_in=3600"));
+                OnPageLoading(new Uri(redirectUrl.OriginalString + "#access_token=" + Provider.NewToken(profile) + "&token_type=Bearer&expires_in=3600"));
         }
 
         public override void OnPageLoading(Uri url)
@@ -234,17 +255,17 @@ namespace Xamarin.Auth
         public OAuth1Authenticator(string consumerKey, string consumerSecret, Uri requestTokenUrl, Uri authorizeUrl,
             Uri accessTokenUrl, Uri callbackUrl)
         {
+            this.authorizeUrl = authorizeUrl;
         }
 
-        private protected override void SignIn(string person)
+        private protected override void SignIn(JsonNode person, string profile)
         {
-            var fields = JsonNode.Parse(person);
             OnSucceeded(AccountOf(new Dictionary<string, string>
             {
-                ["oauth_token"] = Provider.NewToken(person),
+                ["oauth_token"] = Provider.NewToken(profile),
                 ["oauth_token_secret"] = Guid.NewGuid().ToString("N"),
-                ["user_id"] = fields?["id"]?.ToString(),
-                ["screen_name"] = (fields?["screen_name"] ?? fields?["name"])?.ToString()
+                ["user_id"] = person["id"]?.ToString(),
+                ["screen_name"] = person["name"]?.ToString()
             }));
         }
     }

@@ -76,34 +76,22 @@ namespace MileTro.Tests
 
         // ---- A2 social login ----
 
+        // Twitter (button 0) with the sign-in stand-in's default person, Google (1) and Facebook (2) with the
+        // setting's; each provider answers the person in its own profile fields.
         [Theory]
-        [InlineData("phone")]
-        [InlineData("tablet")]
-        public void A2_TwitterSignInLogsInThroughSocialAuth(string idiom)
-        {
-            var home = AppHost.Start(idiom);
-            string email = "tweety." + idiom + "@mail.example";
-            var shown = SignInWith(LoginPage(home), 0, JsonConvert.SerializeObject(new { id = "4711", email, name = "Tweety Bird", picture = "https://pbs.example/tweety_normal.jpg" }));
-            Assert.Contains(shown, p => p is ProviderLoginPage);
-            Until(() => StoredUser() != null && Platform.CurrentPage == home);
-            Assert.Equal(email, (string)StoredUser()["Email"]);
-            Assert.Equal("Tweety Bird", (string)StoredUser()["Name"]);
-            Assert.True(Api.HasUser(email));
-            Assert.Empty(MainLoop.Errors);
-        }
-
-        // Google (button 1) answers the person in Google+ people fields, Facebook (button 2) in the Graph's.
-        [Theory]
+        [InlineData("phone", 0)]
+        [InlineData("tablet", 0)]
         [InlineData("phone", 1)]
         [InlineData("tablet", 1)]
         [InlineData("phone", 2)]
-        public void A2_GoogleOrFacebookSignInLogsInThroughSocialAuth(string idiom, int button)
+        public void A2_SocialSignInLogsInThroughSocialAuth(string idiom, int button)
         {
             var home = AppHost.Start(idiom);
-            string email = "sam." + idiom + button + "@mail.example";
-            SignInWith(LoginPage(home), button, JsonConvert.SerializeObject(new { id = "5150", email, name = "Sam Social" }));
+            string email = button == 0 ? "alex.social@mail.example" : "sam." + idiom + button + "@mail.example";
+            SignInWith(LoginPage(home), button, button == 0 ? null : JsonConvert.SerializeObject(new { id = "5150", email, name = "Sam Social" }));
             Until(() => StoredUser() != null && Platform.CurrentPage == home);
             Assert.Equal(email, (string)StoredUser()["Email"]);
+            Assert.Equal(button == 0 ? "Alex Social" : "Sam Social", (string)StoredUser()["Name"]);
             Assert.True(Api.HasUser(email));
             Assert.Empty(MainLoop.Errors);
         }

@@ -63,7 +63,7 @@ namespace Accordion.Tests
                 items.Add(AccordionPage.MakeItem("Added"));
                 items.Insert(1, AccordionPage.MakeItem("Inserted"));
                 items.Remove(removed);
-                items[0] = AccordionPage.MakeItem("Replacement");
+                items[1] = AccordionPage.MakeItem("Replacement");
                 items.Move(0, 3);
                 removed.IsExpanded = true;
                 items[5].HeaderBackgroundColor = Color.Red;

@@ -3,6 +3,7 @@
 // and an item that opens is scrolled into sight. Each change of state is copied to the Forms item.
 namespace Syncfusion.XForms.Android.Accordion
 {
+    using System.ComponentModel;
     using System.Linq;
     using global::Android.Content;
     using global::Android.OS;
@@ -11,6 +12,8 @@ namespace Syncfusion.XForms.Android.Accordion
     [global::Android.Runtime.Preserve(AllMembers = true)]
     internal class AccordionItemView : Syncfusion.XForms.Android.Expander.SfExpander
     {
+        private AccordionItem watchedItem;
+
         public AccordionItemView(Context context)
             : base(context)
         {
@@ -25,13 +28,16 @@ namespace Syncfusion.XForms.Android.Accordion
                 return base.IsExpanded;
             }
 
+            // The item sets its view before it stores the state, which the expand mode reads; so the
+            // Forms item is told on the item's own IsExpanded change, once the state is stored.
             set
             {
                 base.IsExpanded = value;
-                var formsItem = this.Item?.FormsAccordionItem;
-                if (formsItem != null && formsItem.IsExpanded != value)
+                var item = this.Item;
+                if (item != null && item != this.watchedItem)
                 {
-                    formsItem.IsExpanded = value;
+                    this.watchedItem = item;
+                    item.PropertyChanged += this.Item_PropertyChanged;
                 }
             }
         }
@@ -99,6 +105,23 @@ namespace Syncfusion.XForms.Android.Accordion
 
             item.IsExpanded = false;
             this.Accordion.RaiseCollapsedEvent(item.ItemIndex);
+        }
+
+        /// <summary>
+        /// Copies the stored state to the Forms item as an internal change, so the renderer's echo of
+        /// it back to the item is applied as it is and not run through the expand mode again.
+        /// </summary>
+        private void Item_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            var item = (AccordionItem)sender;
+            var formsItem = item.FormsAccordionItem;
+            if (e.PropertyName == "IsExpanded" && formsItem != null && formsItem.IsExpanded != item.IsExpanded)
+            {
+                bool wasInternal = this.Accordion.IsInInternalChange;
+                this.Accordion.IsInInternalChange = true;
+                formsItem.IsExpanded = item.IsExpanded;
+                this.Accordion.IsInInternalChange = wasInternal;
+            }
         }
     }
 }

@@ -404,11 +404,11 @@ namespace Syncfusion.XForms.Android.Accordion
             switch (this.ExpandMode)
             {
                 case Syncfusion.XForms.Accordion.ExpandMode.Single:
-                    // Example in Single mode: with none expanded on a mode change or load, item 0
-                    // is opened (an item about to expand needs no other); with items 1, 3 and 4
-                    // expanded, items 1 and 3 are collapsed and item 4, the last in order, stays
-                    // open; with exactly one expanded and no mode change, that one is collapsed.
-                    if (expandedItems.Count == 0 && isExpandModeChanged)
+                    // Example in Single mode: with none expanded, item 0 is opened; with items 1,
+                    // 3 and 4 expanded, items 1 and 3 are collapsed and item 4, the last in order,
+                    // stays open; with exactly one expanded and no mode change, that one is
+                    // collapsed.
+                    if (expandedItems.Count == 0)
                     {
                         this.UpdateIsExpandValueBasedOnIndex(0, true);
                     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using Android.App;
@@ -81,6 +82,20 @@ namespace Accordion.Tests
             });
             Assert.Equal("5", Open(page));
             Assert.Empty(MainLoop.Errors);
+            MainLoop.Invoke(activity.Finish);
+        }
+
+        [Fact]
+        public void Y1_RendererFollowsANewItemsCollectionAndSingleModeKeepsOneOpen()
+        {
+            var (activity, page) = Show();
+            Set(() => page.Accordion.Items = new ObservableCollection<Syncfusion.XForms.Accordion.AccordionItem> { AccordionPage.MakeItem("Kettle") });
+            Set(() => page.Accordion.Items.Add(AccordionPage.MakeItem("Samovar")));
+
+            MainLoop.Invoke(() => Assert.Equal(new[] { "Kettle", "Samovar" }, ((NativeAccordion)page.Accordion.NativeObject).Items.Select(n => Title(n.FormsAccordionItem))));
+            Assert.Equal("0", Open(page));
+            Tap(activity, page, 1);
+            Assert.Equal("1", Open(page));
             MainLoop.Invoke(activity.Finish);
         }
 

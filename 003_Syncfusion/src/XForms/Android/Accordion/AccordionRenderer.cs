@@ -24,6 +24,11 @@ namespace Syncfusion.XForms.Android.Accordion
     internal class AccordionRenderer : ViewRenderer<XForms.Accordion.SfAccordion, SfAccordion>
     {
         /// <summary>
+        /// The shared Items collection whose changes this renderer follows.
+        /// </summary>
+        private ObservableCollection<XForms.Accordion.AccordionItem> items;
+
+        /// <summary>
         /// Instance of AccordionRenderer.
         /// </summary>
         /// <param name="context">Represents the <see cref="global::Android.Content.Context"/> instance.</param>
@@ -79,6 +84,7 @@ namespace Syncfusion.XForms.Android.Accordion
                 // Subscribed after conversion, so the initial items are not added a second time by
                 // collection events.
                 e.NewElement.Items.CollectionChanged += this.AccordionItems_CollectionChanged;
+                this.items = e.NewElement.Items;
             }
         }
 
@@ -243,6 +249,10 @@ namespace Syncfusion.XForms.Android.Accordion
             if (propertyName == "Items")
             {
                 this.Control.Items = this.ConvertFormsToNativeAccordionItems(this.Element.Items);
+                // The collection handler moves from the old collection to the new one.
+                this.items.CollectionChanged -= this.AccordionItems_CollectionChanged;
+                this.items = this.Element.Items;
+                this.items.CollectionChanged += this.AccordionItems_CollectionChanged;
             }
             else if (propertyName == "ItemSpacing")
             {

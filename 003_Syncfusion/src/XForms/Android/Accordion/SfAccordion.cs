@@ -830,6 +830,7 @@ namespace Syncfusion.XForms.Android.Accordion
             {
                 this.itemContainer.RemoveAllViews();
                 this.AddItemsIntoItemContainer();
+                this.UpdateAccordionItemsBasedOnExpandModes(true);
             }
         }
 

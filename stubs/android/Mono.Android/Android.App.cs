@@ -16,15 +16,10 @@ namespace Android.App
     public sealed partial class ActivityAttribute : Attribute
     {
         public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
-        public string Name { get; set; }
         public bool MainLauncher { get; set; }
         public bool NoHistory { get; set; }
-        public bool Exported { get; set; }
         public LaunchMode LaunchMode { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
-        public ScreenOrientation ScreenOrientation { get; set; } = ScreenOrientation.Unspecified;
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -33,14 +28,10 @@ namespace Android.App
         public IntentFilterAttribute(string[] actions) { Actions = actions; }
         public string[] Actions { get; }
         public string[] Categories { get; set; }
-        public string DataScheme { get; set; }
         public string[] DataSchemes { get; set; }
-        public string DataHost { get; set; }
         public string DataPath { get; set; }
-        public string DataPathPrefix { get; set; }
-        public string Label { get; set; }
-        public int Priority { get; set; }
     }
+
 
     public partial class Application : ContextWrapper
     {
@@ -63,8 +54,6 @@ namespace Android.App
         public string LifecycleState { get; private set; } = "Initialized";
         public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
         public Window Window { get; } = new Window();
-        public Application Application => (Application)Application.Context;
-        public string Title { get; set; }
 
         public void SetContentView(View view)
         {
@@ -74,17 +63,7 @@ namespace Android.App
                 decor.AddView(view);
         }
 
-        public void RunOnUiThread(Action action)
-        {
-            if (Looper.MainLooper.IsCurrentThread) action();
-            else new Handler(Looper.MainLooper).Post(action);
-        }
-
         public virtual void Finish() => ActivityThread.Finish(this);
-
-        public virtual void OnBackPressed() => Finish();
-
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [Runtime.GeneratedEnum] Permission[] grantResults) { }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
@@ -108,15 +87,13 @@ namespace Android.App
 
     /// <summary>
     /// Launches activities as Android does: on the main looper, OnCreate, OnStart, OnResume, with the activity below
-    /// paused and stopped; keeps the back stack and every intent started.
+    /// paused and stopped; keeps the back stack.
     /// </summary>
     public static partial class ActivityThread
     {
         static readonly List<Activity> stack = new List<Activity>();
-        static readonly List<Intent> started = new List<Intent>();
 
         public static IReadOnlyList<Activity> Activities { get { lock (stack) return stack.ToList(); } }
-        public static IReadOnlyList<Intent> StartedIntents { get { lock (started) return started.ToList(); } }
 
         /// <summary>The type marked [Activity(MainLauncher = true)] in the assembly, or null.</summary>
         public static Type FindMainLauncher(Assembly assembly) =>
@@ -131,7 +108,6 @@ namespace Android.App
 
         internal static void StartActivity(Context from, Intent intent)
         {
-            lock (started) started.Add(intent);
             if (intent.ActivityType != null && typeof(Activity).IsAssignableFrom(intent.ActivityType))
                 new Handler(Looper.MainLooper).Post(() =>
                 {
@@ -265,7 +241,6 @@ namespace Android.App
                 return this;
             }
             public AlertDialog Create() => dialog;
-            public AlertDialog Show() { dialog.Show(); return dialog; }
         }
     }
 }

@@ -10,7 +10,6 @@ namespace Android.Content
         public virtual Context ApplicationContext => Application.Context;
         public virtual Res.Resources Resources => Res.Resources.System;
         public virtual Res.AssetManager Assets => Res.AssetManager.Instance;
-        public virtual string PackageName => "com.miletro.app";
         public virtual void StartActivity(Intent intent) => ActivityThread.StartActivity(this, intent);
     }
 
@@ -21,20 +20,16 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags
     {
-        ClearTask = 0x8000,
         ClearTop = 0x4000000,
         SingleTop = 0x20000000,
         NewTask = 0x10000000,
-        NoHistory = 0x40000000,
     }
 
     public partial class Intent : Java.Lang.Object
     {
-        public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionView = "android.intent.action.VIEW";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
-        public const string CategoryLauncher = "android.intent.category.LAUNCHER";
 
         public Intent() { }
         public Intent(string action) { Action = action; }
@@ -60,23 +55,12 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+    public enum LaunchMode { Multiple = 0, SingleTop = 1 }
 
-    public enum ScreenOrientation
-    {
-        Unspecified = -1, Landscape = 0, Portrait = 1, User = 2, Behind = 3, Sensor = 4, Nosensor = 5,
-        SensorLandscape = 6, SensorPortrait = 7, ReverseLandscape = 8, ReversePortrait = 9, FullSensor = 10,
-    }
+    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
 
     [Flags]
-    public enum ConfigChanges
-    {
-        Mcc = 1, Mnc = 2, Locale = 4, Touchscreen = 8, Keyboard = 16, KeyboardHidden = 32, Navigation = 64,
-        Orientation = 128, ScreenLayout = 256, UiMode = 512, ScreenSize = 1024, SmallestScreenSize = 2048,
-        Density = 4096, LayoutDirection = 8192, FontScale = 0x40000000,
-    }
-
-    public enum Permission { Denied = -1, Granted = 0 }
+    public enum ConfigChanges { Orientation = 128, ScreenSize = 1024 }
 }
 
 namespace Android.Content.Res
@@ -125,7 +109,6 @@ namespace Android.Net
         readonly string text;
         Uri(string text) { this.text = text; }
         public static Uri Parse(string uriString) => new Uri(uriString);
-        public string Scheme => text.Contains(':') ? text.Substring(0, text.IndexOf(':')) : null;
         public override string ToString() => text;
     }
 }

@@ -20,7 +20,6 @@ namespace Android.Graphics
 
         public static Color Transparent => new Color(0);
         public static Color Black => new Color(0, 0, 0);
-        public static Color White => new Color(255, 255, 255);
 
         /// <summary>Parses #RRGGBB or #AARRGGBB.</summary>
         public static Color ParseColor(string colorString)
@@ -34,15 +33,12 @@ namespace Android.Graphics
         public bool Equals(Color other) => ToArgb() == other.ToArgb();
         public override bool Equals(object obj) => obj is Color c && Equals(c);
         public override int GetHashCode() => ToArgb();
-        public static bool operator ==(Color a, Color b) => a.Equals(b);
-        public static bool operator !=(Color a, Color b) => !a.Equals(b);
         public override string ToString() => $"#{ToArgb():X8}";
     }
 
     public partial class Rect : Java.Lang.Object
     {
         public Rect() { }
-        public Rect(int left, int top, int right, int bottom) { Set(left, top, right, bottom); }
         public int Left, Top, Right, Bottom;
         public void Set(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
     }

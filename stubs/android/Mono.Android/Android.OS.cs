@@ -9,9 +9,6 @@ namespace Android.OS
 {
     public partial class Bundle : Java.Lang.Object
     {
-        readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        public void PutString(string key, string value) => values[key] = value;
-        public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
     }
 
     public sealed partial class Looper
@@ -42,12 +39,6 @@ namespace Android.OS
 
         public bool IsCurrentThread => System.Threading.Thread.CurrentThread == Thread;
 
-        /// <summary>True when nothing is running and nothing is due now (delayed callbacks may be waiting).</summary>
-        public bool IsIdle
-        {
-            get { lock (queueLock) return !running && !HasDueWork(); }
-        }
-
         internal void Enqueue(Action action, TimeSpan delay)
         {
             lock (queueLock)
@@ -57,7 +48,7 @@ namespace Android.OS
             }
         }
 
-        /// <summary>Blocks until the looper is idle (see IsIdle) or the timeout passes; false on timeout.</summary>
+        /// <summary>Blocks until the looper is idle (nothing running, nothing due now; delayed callbacks may be waiting) or the timeout passes; false on timeout.</summary>
         public bool WaitForIdle(TimeSpan timeout)
         {
             if (IsCurrentThread)

@@ -7,9 +7,6 @@ namespace Android.Util
     {
         static int Write(string level, string tag, string msg) { Console.Error.WriteLine($"{level}/{tag}: {msg}"); return 0; }
         public static int Debug(string tag, string msg) => Write("D", tag, msg);
-        public static int Info(string tag, string msg) => Write("I", tag, msg);
-        public static int Warn(string tag, string msg) => Write("W", tag, msg);
-        public static int Error(string tag, string msg) => Write("E", tag, msg);
     }
 
     public sealed partial class Size : Java.Lang.Object
@@ -40,7 +37,7 @@ namespace Android.Util
 
 namespace Android.Text
 {
-    public enum JustificationMode { None = 0, InterWord = 1 }
+    public enum JustificationMode { InterWord = 1 }
 
     public partial class TextChangedEventArgs : EventArgs
     {

@@ -11,18 +11,14 @@ using Android.Util;
 
 namespace Android.Views
 {
-    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
-    public enum LayoutDirection { Ltr = 0, Rtl = 1, Inherit = 2, Locale = 3 }
-    public enum TextAlignment { Inherit = 0, Gravity = 1, TextStart = 2, TextEnd = 3, Center = 4, ViewStart = 5, ViewEnd = 6 }
+    public enum ViewStates { Visible = 0, Gone = 8 }
+    public enum LayoutDirection { Ltr = 0, Rtl = 1 }
+    public enum TextAlignment { Center = 4 }
 
     [Flags]
-    public enum GravityFlags
-    {
-        NoGravity = 0, Left = 3, Right = 5, Top = 48, Bottom = 80, CenterVertical = 16, CenterHorizontal = 1,
-        Center = 17, Start = 8388611, End = 8388613, FillHorizontal = 7, FillVertical = 112, Fill = 119,
-    }
+    public enum GravityFlags { Center = 17 }
 
-    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3 }
+    public enum MotionEventActions { Down = 0, Up = 1, Move = 2 }
 
     public partial interface IViewParent
     {
@@ -46,12 +42,10 @@ namespace Android.Views
         public Content.Res.Resources Resources => Context.Resources;
         public IViewParent Parent { get; internal set; }
         public View RootView { get { var v = this; while (v.Parent is View p) v = p; return v; } }
-        public int Id { get; set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
         public LayoutDirection LayoutDirection { get; set; }
         public TextAlignment TextAlignment { get; set; }
         public float Rotation { get; set; }
-        public float Alpha { get; set; } = 1;
         public bool Enabled { get; set; } = true;
         public bool VerticalScrollBarEnabled { get; set; }
         public Drawable Background { get; set; }
@@ -135,8 +129,6 @@ namespace Android.Views
             Parent?.RequestLayout();
         }
 
-        public void Invalidate() { }
-
         public int ScrollX { get; private set; }
         public int ScrollY { get; private set; }
         public virtual void ScrollTo(int x, int y) { ScrollX = x; ScrollY = y; }
@@ -194,7 +186,6 @@ namespace Android.Views
         public int IndexOfChild(View child) => children.IndexOf(child);
 
         public virtual void AddView(View child) => AddView(child, -1);
-        public void AddView(View child, LayoutParams @params) { child.LayoutParameters = @params; AddView(child, -1); }
 
         public virtual void AddView(View child, int index)
         {
@@ -269,7 +260,6 @@ namespace Android.Views
 
         public partial class LayoutParams : Java.Lang.Object
         {
-            public const int FillParent = -1;
             public const int MatchParent = -1;
             public const int WrapContent = -2;
             public LayoutParams(int width, int height) { Width = width; Height = height; }
@@ -284,7 +274,6 @@ namespace Android.Views
             public int TopMargin { get; set; }
             public int RightMargin { get; set; }
             public int BottomMargin { get; set; }
-            public void SetMargins(int left, int top, int right, int bottom) { LeftMargin = left; TopMargin = top; RightMargin = right; BottomMargin = bottom; }
         }
     }
 
@@ -320,7 +309,7 @@ namespace Android.Views
     }
 
     [System.Flags]
-    public enum WindowManagerFlags { Fullscreen = 0x400, ForceNotFullscreen = 0x800 }
+    public enum WindowManagerFlags { Fullscreen = 0x400 }
 
     public sealed partial class MotionEvent : Java.Lang.Object
     {

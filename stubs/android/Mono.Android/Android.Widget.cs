@@ -1,5 +1,5 @@
 // Stands in for Android.Widget: frame, linear and scroll layouts that measure and place their children,
-// and text, edit and image views that keep what they are given (text size in sp, lines, colours, images).
+// and text and edit views that keep what they are given (text size in sp, lines, colours).
 using System;
 using Android.Content;
 using Android.Graphics;
@@ -134,7 +134,6 @@ namespace Android.Widget
     public partial class ScrollView : FrameLayout
     {
         public ScrollView(Context context) : base(context) { }
-        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public bool FillViewport { get; set; }
 
@@ -163,8 +162,6 @@ namespace Android.Widget
         float textSize = 14;
 
         public TextView(Context context) : base(context) { }
-        public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public event EventHandler<Text.TextChangedEventArgs> TextChanged;
 
@@ -221,15 +218,5 @@ namespace Android.Widget
     public partial class EditText : TextView
     {
         public EditText(Context context) : base(context) { SetMinimumHeight((int)(48 * Resources.DisplayMetrics.Density)); }
-        public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { SetMinimumHeight((int)(48 * Resources.DisplayMetrics.Density)); }
-    }
-
-    public partial class ImageView : View
-    {
-        public ImageView(Context context) : base(context) { }
-        public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public Drawable Drawable { get; private set; }
-        public void SetImageDrawable(Drawable drawable) { Drawable = drawable; RequestLayout(); }
-        public void SetImageResource(int resId) => SetImageDrawable(Resources.GetDrawable(resId));
     }
 }

@@ -47,9 +47,7 @@ namespace Xamarin.Forms.Platform.Android
 
         public static void Post(Action action) => new Handler(Looper.MainLooper).Post(action);
 
-        public static Task InvokeAsync(Action action) => InvokeAsync(() => { action(); return Task.FromResult(true); });
         public static Task<T> InvokeAsync<T>(Func<T> func) => InvokeAsync(() => Task.FromResult(func()));
-        public static Task InvokeAsync(Func<Task> func) => InvokeAsync(async () => { await func(); return true; });
 
         /// <summary>Runs func on the main thread (its awaits continue there too); the task ends with func's.</summary>
         public static Task<T> InvokeAsync<T>(Func<Task<T>> func)

@@ -91,19 +91,6 @@ namespace Xamarin.Forms.Platform.Android
             ScheduleUpdate();
         }
 
-        /// <summary>The back key: the top page handles it, else a modal page is popped; false when nothing took it.</summary>
-        public bool SendBackButtonPressed()
-        {
-            var modal = app.NavigationProxy.ModalStack.LastOrDefault();
-            if (modal != null)
-            {
-                if (!modal.SendBackButtonPressed())
-                    app.NavigationProxy.PopModalAsync();
-                return true;
-            }
-            return app.MainPage?.SendBackButtonPressed() == true;
-        }
-
         public void Dispose()
         {
             app.DescendantAdded -= OnDescendantAdded;
@@ -275,9 +262,6 @@ namespace Xamarin.Forms.Platform.Android
         Xamarin.Forms.Application application;
         bool stopped;
 
-        public static int TabLayoutResource { get; set; }
-        public static int ToolbarResource { get; set; }
-
         /// <summary>Makes the app current, puts its pages on screen (renderers made now) and starts it with the activity.</summary>
         protected void LoadApplication(Xamarin.Forms.Application application)
         {
@@ -327,12 +311,6 @@ namespace Xamarin.Forms.Platform.Android
             base.OnDestroy();
             if (global::Android.App.ActivityThread.Activities.All(a => a == this || a.IsFinishing))
                 MainLoop.RequestQuit();
-        }
-
-        public override void OnBackPressed()
-        {
-            if (platform?.SendBackButtonPressed() != true)
-                base.OnBackPressed();
         }
     }
 }

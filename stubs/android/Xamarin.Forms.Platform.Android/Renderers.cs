@@ -273,15 +273,5 @@ namespace Xamarin.Forms.Platform.Android
     {
         public static AColor ToAndroid(this Color self) =>
             self.IsDefault ? AColor.Transparent : new AColor((int)(self.R * 255), (int)(self.G * 255), (int)(self.B * 255), (int)(self.A * 255));
-
-        public static AColor ToAndroid(this Color self, Color defaultColor) => self.IsDefault ? defaultColor.ToAndroid() : self.ToAndroid();
-
-        public static Color ToColor(this AColor color) => Color.FromRgba(color.R, color.G, color.B, color.A);
-    }
-
-    public static partial class ContextExtensions
-    {
-        public static float ToPixels(this Context self, double dp) => (float)(dp * self.Resources.DisplayMetrics.Density);
-        public static double FromPixels(this Context self, double pixels) => pixels / self.Resources.DisplayMetrics.Density;
     }
 }

@@ -12,7 +12,6 @@ namespace Android.Gms.Ads
         public AdSize(int width, int height) { Width = width; Height = height; }
         public int Width { get; }
         public int Height { get; }
-        public static AdSize Banner { get; } = new AdSize(320, 50);
         public static AdSize SmartBanner { get; } = new AdSize(-1, -2);
         public override string ToString() => this == SmartBanner ? "smart_banner" : $"{Width}x{Height}_as";
     }
@@ -31,9 +30,7 @@ namespace Android.Gms.Ads
     {
         public virtual void OnAdLoaded() { }
         public virtual void OnAdFailedToLoad(int errorCode) { }
-        public virtual void OnAdOpened() { }
         public virtual void OnAdClosed() { }
-        public virtual void OnAdClicked() { }
     }
 
     public partial class AdView : ViewGroup
@@ -59,7 +56,6 @@ namespace Android.Gms.Ads
         public InterstitialAd(Context context) { }
         public string AdUnitId { get; set; }
         public AdListener AdListener { get; set; }
-        public bool IsLoaded => false;
         public List<AdRequest> Requests { get; } = new List<AdRequest>();
 
         public void LoadAd(AdRequest request)
@@ -69,13 +65,5 @@ namespace Android.Gms.Ads
         }
 
         public void Show() { }
-    }
-
-    public static partial class MobileAds
-    {
-        public static bool IsInitialized { get; private set; }
-        public static string ApplicationId { get; private set; }
-        public static void Initialize(Context context) => IsInitialized = true;
-        public static void Initialize(Context context, string applicationCode) { ApplicationId = applicationCode; IsInitialized = true; }
     }
 }

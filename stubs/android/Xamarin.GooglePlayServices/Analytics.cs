@@ -41,7 +41,6 @@ namespace Android.Gms.Analytics
         public void EnableAutoActivityTracking(bool enable) => AutoActivityTracking = enable;
 
         public void Set(string key, string value) => fields[key] = value;
-        public string Get(string key) => fields.TryGetValue(key, out var v) ? v : null;
         public void SetScreenName(string screenName) => Set("&cd", screenName);
         public void SetPage(string page) => Set("&dp", page);
         public void SetTitle(string title) => Set("&dt", title);

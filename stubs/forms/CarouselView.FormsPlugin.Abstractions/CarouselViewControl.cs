@@ -10,7 +10,7 @@ using Xamarin.Forms;
 
 namespace CarouselView.FormsPlugin.Abstractions
 {
-    public enum CarouselViewOrientation { Horizontal, Vertical }
+    public enum CarouselViewOrientation { Horizontal }
 
     public class PositionSelectedEventArgs : EventArgs
     {

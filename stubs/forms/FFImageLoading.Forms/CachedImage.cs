@@ -1,9 +1,8 @@
 // Stand-in for FFImageLoading's Forms CachedImage (assembly FFImageLoading.Forms): a plain Forms Image that also
-// keeps the loading options the app sets (downsampling, placeholders, cache, retries, fade, transformations).
+// keeps the loading options the app sets (downsampling, placeholder, cache, retries, transformations).
 // Fetching, caching and decoding are the device's work, so the options are only held.
 using System;
 using System.Collections.Generic;
-using System.Windows.Input;
 using Xamarin.Forms;
 
 namespace FFImageLoading.Work
@@ -32,15 +31,10 @@ namespace FFImageLoading.Forms
         public static readonly BindableProperty DownsampleHeightProperty = P<double>(nameof(DownsampleHeight));
         public static readonly BindableProperty DownsampleUseDipUnitsProperty = P<bool>(nameof(DownsampleUseDipUnits));
         public static readonly BindableProperty LoadingPlaceholderProperty = P<ImageSource>(nameof(LoadingPlaceholder));
-        public static readonly BindableProperty ErrorPlaceholderProperty = P<ImageSource>(nameof(ErrorPlaceholder));
         public static readonly BindableProperty CacheDurationProperty = P<TimeSpan?>(nameof(CacheDuration));
         public static readonly BindableProperty RetryCountProperty = P<int>(nameof(RetryCount));
         public static readonly BindableProperty RetryDelayProperty = P<int>(nameof(RetryDelay));
         public static readonly BindableProperty LoadingDelayProperty = P<int?>(nameof(LoadingDelay));
-        public static readonly BindableProperty InvalidateLayoutAfterLoadedProperty = P<bool?>(nameof(InvalidateLayoutAfterLoaded));
-        public static readonly BindableProperty FadeAnimationEnabledProperty = P<bool?>(nameof(FadeAnimationEnabled));
-        public static readonly BindableProperty FadeAnimationForCachedImagesProperty = P<bool?>(nameof(FadeAnimationForCachedImages));
-        public static readonly BindableProperty SuccessImageLoadedCommandProperty = P<ICommand>(nameof(SuccessImageLoadedCommand));
         public static readonly BindableProperty TransformationsProperty = BindableProperty.Create(nameof(Transformations),
             typeof(List<Work.ITransformation>), typeof(CachedImage), null, defaultValueCreator: b => new List<Work.ITransformation>());
 
@@ -49,15 +43,10 @@ namespace FFImageLoading.Forms
         public double DownsampleHeight { get => (double)GetValue(DownsampleHeightProperty); set => SetValue(DownsampleHeightProperty, value); }
         public bool DownsampleUseDipUnits { get => (bool)GetValue(DownsampleUseDipUnitsProperty); set => SetValue(DownsampleUseDipUnitsProperty, value); }
         public ImageSource LoadingPlaceholder { get => (ImageSource)GetValue(LoadingPlaceholderProperty); set => SetValue(LoadingPlaceholderProperty, value); }
-        public ImageSource ErrorPlaceholder { get => (ImageSource)GetValue(ErrorPlaceholderProperty); set => SetValue(ErrorPlaceholderProperty, value); }
         public TimeSpan? CacheDuration { get => (TimeSpan?)GetValue(CacheDurationProperty); set => SetValue(CacheDurationProperty, value); }
         public int RetryCount { get => (int)GetValue(RetryCountProperty); set => SetValue(RetryCountProperty, value); }
         public int RetryDelay { get => (int)GetValue(RetryDelayProperty); set => SetValue(RetryDelayProperty, value); }
         public int? LoadingDelay { get => (int?)GetValue(LoadingDelayProperty); set => SetValue(LoadingDelayProperty, value); }
-        public bool? InvalidateLayoutAfterLoaded { get => (bool?)GetValue(InvalidateLayoutAfterLoadedProperty); set => SetValue(InvalidateLayoutAfterLoadedProperty, value); }
-        public bool? FadeAnimationEnabled { get => (bool?)GetValue(FadeAnimationEnabledProperty); set => SetValue(FadeAnimationEnabledProperty, value); }
-        public bool? FadeAnimationForCachedImages { get => (bool?)GetValue(FadeAnimationForCachedImagesProperty); set => SetValue(FadeAnimationForCachedImagesProperty, value); }
-        public ICommand SuccessImageLoadedCommand { get => (ICommand)GetValue(SuccessImageLoadedCommandProperty); set => SetValue(SuccessImageLoadedCommandProperty, value); }
         public List<Work.ITransformation> Transformations { get => (List<Work.ITransformation>)GetValue(TransformationsProperty); set => SetValue(TransformationsProperty, value); }
     }
 }

@@ -13,8 +13,6 @@ namespace FormsControls.Base
 
     public interface IPageAnimation
     {
-        AnimationDuration Duration { get; set; }
-        AnimationSubtype Subtype { get; set; }
     }
 
     public class SlidePageAnimation : IPageAnimation
@@ -28,11 +26,6 @@ namespace FormsControls.Base
         IPageAnimation PageAnimation { get; }
         void OnAnimationStarted(bool isPopAnimation);
         void OnAnimationFinished(bool isPopAnimation);
-    }
-
-    // Held by a page that animates without deriving from an animated page; with no drawing to do, it holds nothing.
-    public class AnimationPageHelper
-    {
     }
 
     public class AnimationNavigationPage : NavigationPage

@@ -1,5 +1,5 @@
 // Stand-in for MarcTron's AdMob banner view (assembly Plugin.MtAdmob): a plain Forms View that records the ad
-// unit it is given. Requesting and drawing an ad is the device's work; AdsClicked is raised by Click().
+// unit it is given. Requesting and drawing an ad, and the taps that raise AdsClicked, are the device's work.
 using System;
 using Xamarin.Forms;
 
@@ -13,8 +13,5 @@ namespace MarcTron.Plugin.Controls
         public string AdsId { get => (string)GetValue(AdsIdProperty); set => SetValue(AdsIdProperty, value); }
 
         public event EventHandler AdsClicked;
-
-        // What a user's tap on the banner does.
-        public void Click() => AdsClicked?.Invoke(this, EventArgs.Empty);
     }
 }

@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace Syncfusion.XForms.TextInputLayout
 {
-    public enum ContainerType { None, Filled, Outlined }
+    public enum ContainerType { Filled }
 
     [ContentProperty(nameof(InputView))]
     public class SfTextInputLayout : Grid

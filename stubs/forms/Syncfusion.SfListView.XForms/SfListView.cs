@@ -15,8 +15,6 @@ namespace Syncfusion.ListView.XForms
 
     public enum AutoFitMode { None, Height, DynamicHeight }
 
-    public enum DragStartMode { None, OnHold }
-
     public class ItemTappedEventArgs : EventArgs
     {
         public ItemTappedEventArgs(object itemData, View view) { ItemData = itemData; View = view; }
@@ -90,16 +88,8 @@ namespace Syncfusion.ListView.XForms
                 propertyChanged: (b, o, n) => ((SfListView)b).OnLayoutManagerChanged((LayoutBase)o, (LayoutBase)n));
         public static readonly BindableProperty IsScrollBarVisibleProperty =
             BindableProperty.Create(nameof(IsScrollBarVisible), typeof(bool), typeof(SfListView), true);
-        public static readonly BindableProperty ScrollBarVisibilityProperty =
-            BindableProperty.Create(nameof(ScrollBarVisibility), typeof(ScrollBarVisibility), typeof(SfListView), ScrollBarVisibility.Default);
-        public static readonly BindableProperty IsStickyHeaderProperty =
-            BindableProperty.Create(nameof(IsStickyHeader), typeof(bool), typeof(SfListView), false);
         public static readonly BindableProperty AllowSwipingProperty =
             BindableProperty.Create(nameof(AllowSwiping), typeof(bool), typeof(SfListView), false);
-        public static readonly BindableProperty DragStartModeProperty =
-            BindableProperty.Create(nameof(DragStartMode), typeof(DragStartMode), typeof(SfListView), DragStartMode.None);
-        public static readonly BindableProperty CacheLengthProperty =
-            BindableProperty.Create(nameof(CacheLength), typeof(double), typeof(SfListView), 0d);
         public static readonly BindableProperty IsMixedItemsSourceProperty =
             BindableProperty.Create(nameof(IsMixedItemsSource), typeof(bool), typeof(SfListView), false);
 
@@ -129,11 +119,7 @@ namespace Syncfusion.ListView.XForms
         /// <summary>Same as LayoutManager (one XAML file names it so).</summary>
         public LayoutBase ItemsLayout { get => LayoutManager; set => LayoutManager = value; }
         public bool IsScrollBarVisible { get => (bool)GetValue(IsScrollBarVisibleProperty); set => SetValue(IsScrollBarVisibleProperty, value); }
-        public ScrollBarVisibility ScrollBarVisibility { get => (ScrollBarVisibility)GetValue(ScrollBarVisibilityProperty); set => SetValue(ScrollBarVisibilityProperty, value); }
-        public bool IsStickyHeader { get => (bool)GetValue(IsStickyHeaderProperty); set => SetValue(IsStickyHeaderProperty, value); }
         public bool AllowSwiping { get => (bool)GetValue(AllowSwipingProperty); set => SetValue(AllowSwipingProperty, value); }
-        public DragStartMode DragStartMode { get => (DragStartMode)GetValue(DragStartModeProperty); set => SetValue(DragStartModeProperty, value); }
-        public double CacheLength { get => (double)GetValue(CacheLengthProperty); set => SetValue(CacheLengthProperty, value); }
         public bool IsMixedItemsSource { get => (bool)GetValue(IsMixedItemsSourceProperty); set => SetValue(IsMixedItemsSourceProperty, value); }
 
         /// <summary>The items as the list shows them.</summary>

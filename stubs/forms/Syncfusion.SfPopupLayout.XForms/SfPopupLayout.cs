@@ -84,11 +84,6 @@ namespace Syncfusion.XForms.PopupLayout
             IsOpen = false;
         }
 
-        public void Hide()
-        {
-            IsOpen = false;
-        }
-
         public void Dispose()
         {
             IsOpen = false;

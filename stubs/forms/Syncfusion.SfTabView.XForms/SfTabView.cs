@@ -8,7 +8,7 @@ using Xamarin.Forms;
 
 namespace Syncfusion.XForms.TabView
 {
-    public enum TabDisplayMode { Text, Image, ImageWithText }
+    public enum TabDisplayMode { Text }
 
     public class SelectionChangedEventArgs : EventArgs
     {
@@ -24,16 +24,10 @@ namespace Syncfusion.XForms.TabView
             BindableProperty.Create(nameof(TitleFontFamily), typeof(string), typeof(SfTabItem), null);
         public static readonly BindableProperty TitleFontSizeProperty =
             BindableProperty.Create(nameof(TitleFontSize), typeof(double), typeof(SfTabItem), 14d);
-        public static readonly BindableProperty ImageHeightRequestProperty =
-            BindableProperty.Create(nameof(ImageHeightRequest), typeof(double), typeof(SfTabItem), -1d);
-        public static readonly BindableProperty ImageWidthRequestProperty =
-            BindableProperty.Create(nameof(ImageWidthRequest), typeof(double), typeof(SfTabItem), -1d);
 
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
         public string TitleFontFamily { get => (string)GetValue(TitleFontFamilyProperty); set => SetValue(TitleFontFamilyProperty, value); }
         public double TitleFontSize { get => (double)GetValue(TitleFontSizeProperty); set => SetValue(TitleFontSizeProperty, value); }
-        public double ImageHeightRequest { get => (double)GetValue(ImageHeightRequestProperty); set => SetValue(ImageHeightRequestProperty, value); }
-        public double ImageWidthRequest { get => (double)GetValue(ImageWidthRequestProperty); set => SetValue(ImageWidthRequestProperty, value); }
     }
 
     [ContentProperty(nameof(Items))]

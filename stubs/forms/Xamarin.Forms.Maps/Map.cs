@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 
 namespace Xamarin.Forms.Maps
 {
-    public enum MapType { Street, Satellite, Hybrid }
+    public enum MapType { Street }
 
     public enum PinType { Generic, Place }
 

@@ -1,4 +1,4 @@
-// Stands in for Xamarin.Essentials' Preferences, SecureStorage and VersionTracking: values really are kept, as
+// Stands in for Xamarin.Essentials' Preferences and SecureStorage: values really are kept, as
 // JSON files in the folder the setting MILETRO_DATA_DIR names (default: miletro-data in the temp directory),
 // read again when the file changes on disk.
 // Secure storage is a separate file there, not encrypted (no device key store headless).
@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Text.Json;
 using System.Threading.Tasks;
 
@@ -74,18 +73,10 @@ namespace Xamarin.Essentials
         public static string Get(string key, string defaultValue) => store.Get(key) ?? defaultValue;
         public static bool Get(string key, bool defaultValue) => bool.TryParse(store.Get(key), out var v) ? v : defaultValue;
         public static int Get(string key, int defaultValue) => int.TryParse(store.Get(key), NumberStyles.Integer, inv, out var v) ? v : defaultValue;
-        public static long Get(string key, long defaultValue) => long.TryParse(store.Get(key), NumberStyles.Integer, inv, out var v) ? v : defaultValue;
-        public static double Get(string key, double defaultValue) => double.TryParse(store.Get(key), NumberStyles.Float, inv, out var v) ? v : defaultValue;
-        public static float Get(string key, float defaultValue) => float.TryParse(store.Get(key), NumberStyles.Float, inv, out var v) ? v : defaultValue;
-        public static DateTime Get(string key, DateTime defaultValue) => long.TryParse(store.Get(key), NumberStyles.Integer, inv, out var v) ? DateTime.FromBinary(v) : defaultValue;
 
         public static void Set(string key, string value) => store.Set(key, value);
         public static void Set(string key, bool value) => store.Set(key, value.ToString(inv));
         public static void Set(string key, int value) => store.Set(key, value.ToString(inv));
-        public static void Set(string key, long value) => store.Set(key, value.ToString(inv));
-        public static void Set(string key, double value) => store.Set(key, value.ToString("R", inv));
-        public static void Set(string key, float value) => store.Set(key, value.ToString("R", inv));
-        public static void Set(string key, DateTime value) => store.Set(key, value.ToBinary().ToString(inv));
     }
 
     public static partial class SecureStorage
@@ -95,30 +86,5 @@ namespace Xamarin.Essentials
         public static Task<string> GetAsync(string key) => Task.FromResult(store.Get(key));
         public static Task SetAsync(string key, string value) { store.Set(key, value); return Task.CompletedTask; }
         public static bool Remove(string key) => store.Remove(key);
-        public static void RemoveAll() => store.Clear();
-    }
-
-    public static partial class VersionTracking
-    {
-        static readonly JsonStore store = new JsonStore("versiontracking.json");
-        static bool? firstForBuild;
-
-        /// <summary>The running build: the entry assembly's version.</summary>
-        public static string CurrentBuild => Assembly.GetEntryAssembly()?.GetName().Version?.ToString() ?? "1";
-
-        public static void Track()
-        {
-            if (firstForBuild.HasValue)
-                return;
-            var builds = new List<string>((store.Get("builds") ?? "").Split('|', StringSplitOptions.RemoveEmptyEntries));
-            firstForBuild = !builds.Contains(CurrentBuild);
-            if (firstForBuild.Value)
-            {
-                builds.Add(CurrentBuild);
-                store.Set("builds", string.Join("|", builds));
-            }
-        }
-
-        public static bool IsFirstLaunchForCurrentBuild { get { Track(); return firstForBuild.Value; } }
     }
 }

@@ -84,23 +84,6 @@ namespace BeamApi
 
         public bool HasUser(string email) { lock (gate) return Find(email) != null; }
 
-        /// <summary>Gives the account an active plan ending daysLeft days from now, or removes its plan.</summary>
-        public void SetSubscribed(string email, bool subscribed, int daysLeft = 30)
-        {
-            lock (gate)
-            {
-                var a = Find(email) ?? throw new ArgumentException("no user " + email);
-                if (subscribed) Subscribe(a, "Monthly", daysLeft);
-                else a.Sub = null;
-            }
-        }
-
-        /// <summary>Records an a-la-carte purchase (what the payment web page does on the real service).</summary>
-        public void AddPurchase(string email, string movieId)
-        {
-            lock (gate) (Find(email) ?? throw new ArgumentException("no user " + email)).Purchases.Add(movieId);
-        }
-
         /// <summary>Lets a device (unique id) hold the account's session now; null frees it.</summary>
         public void SetSessionHolder(string email, string uniqueId)
         {

@@ -474,9 +474,11 @@ namespace MileTro.Tests
             File.Delete(Path.Combine(Environment.GetEnvironmentVariable("MILETRO_DATA_DIR"), "PropertyStore.forms"));
             prepare();
             ActivityThread.Launch(typeof(MileTro.Droid.MainActivity));
-            Assert.True(MainLoop.WaitUntil(() => Platform.CurrentPage is HomeSFNavigationDrawer || Platform.CurrentPage is HomeTabletView, AppHost.Wait));
+            // the home is the root: a saved channel or video may already be pushed over it
+            Page Home() => (Application.Current?.MainPage as NavigationPage)?.RootPage;
+            Assert.True(MainLoop.WaitUntil(() => Home() is HomeSFNavigationDrawer || Home() is HomeTabletView, AppHost.Wait));
             MainLoop.Drain();
-            return Platform.CurrentPage;
+            return MainLoop.Invoke(Home);
         }
 
         // Searches from the home's search icon and taps the result with this title.

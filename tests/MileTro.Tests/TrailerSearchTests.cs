@@ -70,12 +70,7 @@ namespace MileTro.Tests
         public void T2_ARelatedTrailerPlaysInPlaceAndPlayingTrailersAreLogged()
         {
             var page = OpenTrailer("free.viewer@mail.example", 0);
-            var related = MainLoop.Invoke(() => page.FindByName<SfListView>("TESTTEST"));
-            MainLoop.Invoke(() =>
-            {
-                var tile = Find<CachedImage>(related, i => i.BindingContext is ViewTrailers.TrailersObject t && t.Permalink == "reef-garden-trailer");
-                ((TapGestureRecognizer)tile.GestureRecognizers[0]).SendTapped(tile);
-            });
+            TapRelated(page, "reef-garden-trailer");
             Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => page.FindByName<Label>("ContentTitle").Text) == "Reef Garden Trailer", AppHost.Wait));
             Assert.EndsWith("/media/vod/reef-garden-trailer/480.m3u8", PlayingUrl(page));
             Assert.True(MainLoop.WaitUntil(() => Api.ViewLogs.Any(l => (string)l["Item1"] == "2003") && Api.WatchHistory.Any(h => (string)h["Item1"] == "2003"), AppHost.Wait));
@@ -85,11 +80,7 @@ namespace MileTro.Tests
         [Fact]
         public void T2_GuestAtTheTrailersEndLearnsMoreAndIsSentToLoginWithTheRedirectSaved()
         {
-            var page = OpenTrailer(null, 0);
-            EndTrailer(page);
-            MainLoop.Invoke(() => page.FindByName<Button>("btnOk").SendClicked());
-            AppHost.WaitFor(() => Platform.CurrentPage as Login);
-            var saved = JObject.Parse(Preferences.Get("Full Video", "{}"));
+            var saved = LearnMoreAsGuest<Login>(OpenTrailer(null, 0));
             Assert.Equal("cp-pilipinas-hd", (string)saved["PermalinkCP"]);
             Assert.Equal("harbor-sunrise", (string)saved["RedirectTitle"]);
             Assert.Equal("Harbor Sunrise Trailer", (string)saved["TrailerTitle"]);
@@ -136,11 +127,7 @@ namespace MileTro.Tests
         [Fact]
         public void T3_TabletGuestAtTheTrailersEndIsSentToLoginWithTheRedirectSaved()
         {
-            var player = OpenTabletTrailer(null, 2);
-            EndTrailer(player);
-            MainLoop.Invoke(() => player.FindByName<Button>("btnOk").SendClicked());
-            AppHost.WaitFor(() => Platform.CurrentPage as MileTro.Views.Tablet.LogInSignUp);
-            var saved = JObject.Parse(Preferences.Get("Full Video", "{}"));
+            var saved = LearnMoreAsGuest<MileTro.Views.Tablet.LogInSignUp>(OpenTabletTrailer(null, 2));
             Assert.Equal("cp-island-living", (string)saved["PermalinkCP"]);
             Assert.Equal("reef-garden", (string)saved["RedirectTitle"]);
         }
@@ -213,19 +200,12 @@ namespace MileTro.Tests
             TapResult(search, "reef garden trailer");
             var page = AppHost.WaitFor(() => Platform.CurrentPage as TrailersContentPage);
             Assert.True(MainLoop.WaitUntil(() => PlayingUrl(page).EndsWith("/media/vod/reef-garden-trailer/480.m3u8"), AppHost.Wait));
-            EndTrailer(page);
-            MainLoop.Invoke(() => page.FindByName<Button>("btnOk").SendClicked());
-            AppHost.WaitFor(() => Platform.CurrentPage as Login);
-            var saved = JObject.Parse(Preferences.Get("Full Video", "{}"));
+            var saved = LearnMoreAsGuest<Login>(page);
             Assert.Equal("cp-island-living", (string)saved["PermalinkCP"]);
             Assert.Equal("reef-garden", (string)saved["RedirectTitle"]);
 
             MainLoop.Invoke(() => Platform.CurrentPage.Navigation.PopAsync(false));
-            MainLoop.Invoke(() =>
-            {
-                var tile = Find<CachedImage>(page.FindByName<SfListView>("TESTTEST"), i => i.BindingContext is ViewTrailers.TrailersObject t && t.Permalink == "harbor-sunrise-trailer");
-                ((TapGestureRecognizer)tile.GestureRecognizers[0]).SendTapped(tile);
-            });
+            TapRelated(page, "harbor-sunrise-trailer");
             Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => page.FindByName<Label>("ContentTitle").Text) == "Harbor Sunrise Trailer", AppHost.Wait));
             Assert.Empty(MainLoop.Errors);
         }
@@ -369,6 +349,22 @@ namespace MileTro.Tests
             });
             Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => page.FindByName<ContentView>("fullVideoView").IsVisible), AppHost.Wait));
         }
+
+        // At the trailer's end a guest taps LEARN MORE: the login page opens; returns the "Full Video" it saved.
+        static JObject LearnMoreAsGuest<TLogin>(Page page) where TLogin : Page
+        {
+            EndTrailer(page);
+            MainLoop.Invoke(() => page.FindByName<Button>("btnOk").SendClicked());
+            AppHost.WaitFor(() => Platform.CurrentPage as TLogin);
+            return JObject.Parse(Preferences.Get("Full Video", "{}"));
+        }
+
+        // Taps the related trailer's tile on the phone trailer page.
+        static void TapRelated(Page page, string permalink) => MainLoop.Invoke(() =>
+        {
+            var tile = Find<CachedImage>(page.FindByName<SfListView>("TESTTEST"), i => i.BindingContext is ViewTrailers.TrailersObject t && t.Permalink == permalink);
+            ((TapGestureRecognizer)tile.GestureRecognizers[0]).SendTapped(tile);
+        });
 
         // Earlier tests leave users' DRM sessions held by other device ids: free them.
         static void FreeSessions()

@@ -95,7 +95,7 @@ namespace MileTro
             }
             CrossConnectivity.Current.ConnectivityChanged += (sender, args) =>
             {
-                if (args.IsConnected == true)
+                if (args.IsConnected == true && MainPage.Navigation.ModalStack.LastOrDefault() is NoConnectionPage)
                 {
                     Task.Delay(3000);
                     if (Device.Idiom == TargetIdiom.Phone) { MainPage.Navigation.PopModalAsync(); }

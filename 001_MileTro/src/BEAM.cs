@@ -42,6 +42,7 @@ namespace MileTro
                         Preferences.Remove(fullVideo);
                         break;
                 }
+                return true;
             }
             catch (Exception e)
             { }

@@ -45,7 +45,7 @@ namespace MileTro
 
                 }));
 
-                HttpClient hTTPClient = new HttpClient(new HttpClientHandler());
+                using HttpClient hTTPClient = new HttpClient(new HttpClientHandler());
 
 
                 // Check user session status
@@ -97,7 +97,7 @@ namespace MileTro
 
                 }));
 
-                HttpClient hTTPClient = new HttpClient(new HttpClientHandler());
+                using HttpClient hTTPClient = new HttpClient(new HttpClientHandler());
 
                 // Check user session status
                 HttpResponseMessage responseMsg = await hTTPClient.GetAsync(new Uri(App.apiLink + "/auth/check_user_session?email=" + Uri.EscapeDataString(getEmail()) + "&unique_id=" + Uri.EscapeDataString(getUniqueID())));
@@ -309,6 +309,7 @@ namespace MileTro
                 {
                     // A period of Timeout.Infinite makes the timer fire once after 30000 ms; it
                     // repeats only because CheckStatus calls Change.
+                    s?.Dispose();
                     s = new Timer(new TimerCallback(CheckStatus), null, 30000, Timeout.Infinite);
                 }
 

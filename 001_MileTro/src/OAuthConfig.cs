@@ -9,7 +9,7 @@ namespace MileTro
         public static HomeSFNavigationDrawer _HomePage;
         private static NavigationPage _NavigationPage;
         public static Action SuccessfulLoginAction =>
-            new Action(() => _NavigationPage.Navigation.PushModalAsync(_HomePage));
+            new Action(() => Application.Current.MainPage.Navigation.PushModalAsync(_HomePage));
 
         public static UserDetails User;
     }

@@ -414,6 +414,14 @@ namespace MileTro.Views.Account
                     else
                         sb.Append("Not authenticated ").AppendLine("Account.Properties does not exist");
 
+                    if (!ea.IsAuthenticated)
+                    {
+                        LoadingView.IsVisible = false;
+                        IsBusy = false;
+                        SocialLoginButtons.IsEnabled = true;
+                        return;
+                    }
+
                     HttpResponseMessage response = null;
                     try
                     {
@@ -428,7 +436,10 @@ namespace MileTro.Views.Account
                             }
                         }
                         };
-                        response = await httpClient.GetAsync(new Uri("https://www.googleapis.com/plus/v1/people/me?access_token=" + ea.Account.Properties["access_token"]));
+                        using (httpClient)
+                        {
+                            response = await httpClient.GetAsync(new Uri("https://www.googleapis.com/plus/v1/people/me?access_token=" + ea.Account.Properties["access_token"]));
+                        }
                         if (response.IsSuccessStatusCode)
                         {
                             try
@@ -468,7 +479,7 @@ namespace MileTro.Views.Account
                                         //for  user rating
                                         response =
                                              await hTTPClient.GetAsync(new Uri(
-                                                 App.apiLink + "/auth/check_user_rating?email=" + ((string)details["email"]).ToString()));
+                                                 App.apiLink + "/auth/check_user_rating?email=" + Uri.EscapeDataString((string)details["email"])));
                                         string contentString2 = await response.Content.ReadAsStringAsync();
                                         JContainer is_rate_details = (JContainer)JsonConvert.DeserializeObject(contentString2);
                                         string is_rated = "";
@@ -508,6 +519,7 @@ namespace MileTro.Views.Account
                                     }
                                     catch (Exception)
                                     {
+                                        await DisplayAlert("Failed", "Unable to complete login. Please try again.", "OK");
                                     }
                                 }
                                 else
@@ -613,7 +625,7 @@ namespace MileTro.Views.Account
 
                             response =
                                            await App.hTTPClient.GetAsync(new Uri(
-                                               App.apiLink + "/auth/check_user_rating?email=" + Email.Text));
+                                               App.apiLink + "/auth/check_user_rating?email=" + Uri.EscapeDataString(Email.Text)));
                             string contentString2 = await response.Content.ReadAsStringAsync();
                             JContainer is_rate_details = (JContainer)JsonConvert.DeserializeObject(contentString2);
                             if (response.IsSuccessStatusCode)
@@ -676,6 +688,9 @@ namespace MileTro.Views.Account
                 }
                 catch (Exception)
                 {
+                    LoginButton.IsEnabled = true;
+                    SignupButton.IsEnabled = true;
+                    await DisplayAlert("Oops..", "Unable to login. Please try again.", "OK");
                 }
                 finally
                 {

@@ -52,7 +52,9 @@ namespace MileTro.Views.Account
         private async void populateSubscriptionHistory()
         {
             var UserProfileData = (JContainer)JsonConvert.DeserializeObject(Preferences.Get("UserData", "Empty"));
-            HttpResponseMessage response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/get/subscription-history?email=" + UserProfileData["Email"]?.ToString()));
+            try
+            {
+            HttpResponseMessage response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/get/subscription-history?email=" + Uri.EscapeDataString(UserProfileData["Email"]?.ToString() ?? "")));
             if (response.IsSuccessStatusCode)
             {
                 var value = (JContainer)JsonConvert.DeserializeObject(await response.Content.ReadAsStringAsync());
@@ -88,6 +90,8 @@ namespace MileTro.Views.Account
                 subscriptionHistory.Children.Add(errorLabel, 0, 1);
                 Grid.SetColumnSpan(errorLabel, 3);
             }
+            }
+            catch (Exception) { }
         }
 
         private void sub()
@@ -121,6 +125,8 @@ namespace MileTro.Views.Account
                 Email.Text = UserProfileData["Email"].ToString();
                 userEmail = UserProfileData["Email"].ToString();
 
+                try
+                {
                 HttpResponseMessage response = await App.hTTPClient.GetAsync(
                     new Uri(App.apiLink + "/auth/check_user_subscriptionV2?email=" + UserProfileData["Email"].ToString()));
 
@@ -148,6 +154,8 @@ namespace MileTro.Views.Account
                         subNow.IsVisible = true;
                     }
                 }
+                }
+                catch (Exception) { }
             }
         }
 
@@ -196,7 +204,7 @@ namespace MileTro.Views.Account
                 LoadingView.IsVisible = true;
                 IsBusyLoading.IsVisible = true;
                 HttpResponseMessage response = await App.hTTPClient.GetAsync(
-                   new Uri(App.apiLink + "/auth/delete_user?email=" + userEmail));
+                   new Uri(App.apiLink + "/auth/delete_user?email=" + Uri.EscapeDataString(userEmail)));
                 if (response.IsSuccessStatusCode)
                 {
                     try
@@ -221,7 +229,12 @@ namespace MileTro.Views.Account
                     await DisplayAlert("Deletion Failed", "Please try again later.", "OK");
                 }
             }
-            catch (Exception f) { }
+            catch (Exception f)
+            {
+                LoadingView.IsVisible = false;
+                IsBusyLoading.IsVisible = false;
+                await DisplayAlert("Deletion Failed", "Please try again later.", "OK");
+            }
             
         }
 

@@ -52,6 +52,7 @@ namespace MileTro.Views.Account
                 }
                 catch (Exception ex)
                 {
+                    await DisplayAlert("Opps..", ex.Message, "OK");
                 }
                 finally
                 {
@@ -111,6 +112,7 @@ namespace MileTro.Views.Account
                 }
                 catch (Exception ex)
                 {
+                    await DisplayAlert("Opps..", ex.Message, "OK");
                 }
                 finally
                 {

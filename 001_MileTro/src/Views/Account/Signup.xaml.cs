@@ -71,6 +71,7 @@ namespace MileTro.Views.Account {
 			catch (Exception er)
 			{
 				IsBusy = false;
+				Device.BeginInvokeOnMainThread(() => SubmitButton.IsEnabled = true);
 			}
 		}
 
@@ -190,6 +191,7 @@ namespace MileTro.Views.Account {
 				{
 					IsBusy = false;
 					SubmitButton.IsEnabled = true;
+					await DisplayAlert("Opps..", "Registration failed. Please try again.", "OK");
 				}
 			});
         }

@@ -260,6 +260,8 @@ namespace MileTro.Views
                 });
                 Rate_Tapped.Tapped += async (ss, ee) =>
                 {
+                    try
+                    {
                     if (rating.Value > 0)
                     {
                         if (Xamarin.Essentials.Preferences.ContainsKey("UserData"))
@@ -267,7 +269,7 @@ namespace MileTro.Views
                             
                             string cacheData = Xamarin.Essentials.Preferences.Get("UserData", "Empty");
                             JContainer JjsonUserData = (JContainer)JsonConvert.DeserializeObject(cacheData);
-                            var HTTPResponse = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/auth/update-user-rating?email=" + JjsonUserData["Email"].ToString() + "&rating=" + rating.Value));
+                            var HTTPResponse = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/auth/update-user-rating?email=" + Uri.EscapeDataString(JjsonUserData["Email"].ToString()) + "&rating=" + Uri.EscapeDataString(rating.Value.ToString(System.Globalization.CultureInfo.InvariantCulture))));
                             if (HTTPResponse.IsSuccessStatusCode)
                             {
                                 
@@ -291,6 +293,10 @@ namespace MileTro.Views
                                 popupLayout.Dismiss();
                             }
                         }
+                    }
+                    }
+                    catch (Exception)
+                    {
                     }
                 };
 
@@ -352,7 +358,7 @@ namespace MileTro.Views
                         catch (Exception exc)
                         {
 
-                            return;
+                            Xamarin.Forms.Application.Current.Properties.Remove("liveTvBannerCache");
                         }
                     }
                     try

@@ -121,6 +121,7 @@ namespace MileTro.Views
                 }
                 catch (Exception)
                 {
+                    loader.IsVisible = false;
                 }
 
 
@@ -400,7 +401,8 @@ namespace MileTro.Views
                 {
                     if (args.IsConnected)
                     {
-                        Application.Current.MainPage.Navigation.PopModalAsync(true);
+                        if (Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() is NoConnectionPage)
+                            Application.Current.MainPage.Navigation.PopModalAsync(true);
                     }
                     else
                     {
@@ -555,7 +557,7 @@ namespace MileTro.Views
 
         private async Task GetCategoryList()
         {
-            Device.BeginInvokeOnMainThread(async () =>
+            await Device.InvokeOnMainThreadAsync(async () =>
             {
                 try
                 {

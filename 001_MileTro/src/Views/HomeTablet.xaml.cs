@@ -121,8 +121,16 @@ namespace MileTro.Views
                         {
                             var userdata = Preferences.Get("UserData", "Empty");
                             dynamic userData = JsonConvert.DeserializeObject<dynamic>(userdata);
-                            var request = new HttpRequestMessage(HttpMethod.Get, new Uri(App.apiLink + "/auth/update-user-rating?email=" + ((JToken)userData)["Email"].ToString() + "&rating=" + rating.Value.ToString()));
-                            HttpResponseMessage response = await App.hTTPClient.GetAsync((request.RequestUri));
+                            var request = new HttpRequestMessage(HttpMethod.Get, new Uri(App.apiLink + "/auth/update-user-rating?email=" + Uri.EscapeDataString(((JToken)userData)["Email"].ToString()) + "&rating=" + rating.Value.ToString()));
+                            HttpResponseMessage response;
+                            try
+                            {
+                                response = await App.hTTPClient.GetAsync((request.RequestUri));
+                            }
+                            catch (Exception)
+                            {
+                                return;
+                            }
                             if (response.IsSuccessStatusCode)
                             {
                                 var userInfos = JsonConvert.SerializeObject(new LoginDetails

@@ -287,7 +287,7 @@ namespace MileTro.Views
         private async Task GetLiveSideMenu()
         {
 
-            Device.BeginInvokeOnMainThread(async () =>
+            await Device.InvokeOnMainThreadAsync(async () =>
             {
 
 
@@ -347,7 +347,6 @@ namespace MileTro.Views
                         }
                         catch (Exception e)
                         {
-                            return;
                         }
                     }
 
@@ -430,7 +429,7 @@ namespace MileTro.Views
 
         private async Task GetVODSideMenu()
         {
-            Device.BeginInvokeOnMainThread(async () =>
+            await Device.InvokeOnMainThreadAsync(async () =>
             {
 
 
@@ -487,7 +486,6 @@ namespace MileTro.Views
                         }
                         catch (Exception e)
                         {
-                            return;
                         }
 
                     }
@@ -570,7 +568,8 @@ namespace MileTro.Views
             {
                 if (args.IsConnected)
                 {
-                    Application.Current.MainPage.Navigation.PopModalAsync(true);
+                    if (Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() is NoConnectionPage)
+                        Application.Current.MainPage.Navigation.PopModalAsync(true);
                 }
                 else
                 {

@@ -355,13 +355,18 @@ namespace MileTro.Views
                 {
                     if (ad_detail.ad_type == "midroll")
                     {
+                        ad_source_url = "";
+                        ads_redirect_url = "";
 
                         if (ad_detail.ad_server_type == "Muvi")
                         {
                             var uri = new Uri(ad_detail.ad_tag_url);
-                            HttpClient httpClient = new HttpClient();
-                            var response2 = await httpClient.GetAsync(uri);
-                            var xmlBody = await response2.Content.ReadAsStringAsync();
+                            string xmlBody;
+                            using (HttpClient httpClient = new HttpClient())
+                            using (var response2 = await httpClient.GetAsync(uri))
+                            {
+                                xmlBody = await response2.Content.ReadAsStringAsync();
+                            }
                             XDocument doc = XDocument.Parse(xmlBody);
                             ad_source_url = doc.Root
                                 .Element("Ad")
@@ -434,13 +439,18 @@ namespace MileTro.Views
                 {
                     if (ad_detail.ad_type == "preroll")
                     {
+                        ad_source_url = "";
+                        ads_redirect_url = "";
 
                         if (ad_detail.ad_server_type == "Muvi")
                         {
                             var uri = new Uri(ad_detail.ad_tag_url);
-                            HttpClient httpClient = new HttpClient();
-                            var response2 = await httpClient.GetAsync(uri);
-                            var xmlBody = await response2.Content.ReadAsStringAsync();
+                            string xmlBody;
+                            using (HttpClient httpClient = new HttpClient())
+                            using (var response2 = await httpClient.GetAsync(uri))
+                            {
+                                xmlBody = await response2.Content.ReadAsStringAsync();
+                            }
                             XDocument doc = XDocument.Parse(xmlBody);
                             ad_source_url = doc.Root
                                 .Element("Ad")
@@ -562,6 +572,7 @@ namespace MileTro.Views
                         videoControlButton.IsEnabled = true;
                         videoPlayer.Source = FormsVideoLibrary.VideoSource.FromUri(original_source);
                         videoPlayer.Play();
+                        videoPlayer.UpdateStatus -= VideoUpdateStatus;
                         videoPlayer.UpdateStatus += VideoUpdateStatus;
 
                         await GetMidrollAds();
@@ -570,6 +581,7 @@ namespace MileTro.Views
                 else
                 {
                     videoPlayer.Source = FormsVideoLibrary.VideoSource.FromUri(original_source);
+                    videoPlayer.UpdateStatus -= VideoUpdateStatus;
                     videoPlayer.UpdateStatus += VideoUpdateStatus;
                 }
 

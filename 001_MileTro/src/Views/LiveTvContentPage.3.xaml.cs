@@ -111,6 +111,7 @@ namespace MileTro.Views
                                     this.ads.IsEnabled = true;
                                     videoPlayer.Source = VideoSource.FromUri(original_source);
                                     videoPlayer.Play();
+                                    videoPlayer.UpdateStatus -= VideoUpdateStatus;
                                     videoPlayer.UpdateStatus += VideoUpdateStatus;
                                     this.videoContainter.IsVisible = true;
                                     this.videoContainter.IsEnabled = true;
@@ -165,6 +166,7 @@ namespace MileTro.Views
                             SaveReports(report_data);
                             this.ads.IsEnabled = true;
                             videoPlayer.Play();
+                            videoPlayer.UpdateStatus -= VideoUpdateStatus;
                             videoPlayer.UpdateStatus += VideoUpdateStatus;
                             midRollWatch.Start();
 
@@ -207,6 +209,7 @@ namespace MileTro.Views
                                 this.ads.IsEnabled = true;
                                 videoPlayer.Source = VideoSource.FromUri(original_source);
                                 videoPlayer.Play();
+                                videoPlayer.UpdateStatus -= VideoUpdateStatus;
                                 videoPlayer.UpdateStatus += VideoUpdateStatus;
                                 midRollWatch.Start();
                             }
@@ -247,6 +250,7 @@ namespace MileTro.Views
                         VideoContainerForAds.IsVisible = true;
                         videoPlayerForAds.Source = VideoSource.FromResource("black_video.mp4");
                         videoPlayerForAds.Pause();
+                        videoPlayerForAds.UpdateStatus -= VideoAdUpdateStatus;
                         videoPlayerForAds.UpdateStatus += VideoAdUpdateStatus;
                         
                         videoControlButton.IsEnabled = false;
@@ -276,6 +280,7 @@ namespace MileTro.Views
 
                         videoPlayerForAds.Source = VideoSource.FromUri(PrerollAds[PrerollIndex].ad_source);
                         videoPlayerForAds.Play();
+                        videoPlayerForAds.UpdateStatus -= VideoAdUpdateStatus;
                         videoPlayerForAds.UpdateStatus += VideoAdUpdateStatus;
                         
 
@@ -312,7 +317,31 @@ namespace MileTro.Views
             }
             catch (Exception e)
             {
-
+                PrerollIsPlaying = false;
+                PrerollIndex++;
+                if (PrerollIndex < PrerollAds.Count())
+                {
+                    await RunPrerollAds();
+                }
+                else
+                {
+                    this.AllPrerollsArePlayed = true;
+                    Device.BeginInvokeOnMainThread(async () =>
+                    {
+                        this.VideoForAdsRowHeight.Height = 0;
+                        this.videoPlayerForAds.HeightRequest = 0;
+                        this.VideoContainerForAds.IsVisible = false;
+                        this.VideoGrid.LowerChild(this.videoPlayerForAds);
+                    });
+                    this.ads.IsEnabled = true;
+                    videoPlayer.Source = VideoSource.FromUri(original_source);
+                    videoPlayer.Play();
+                    videoPlayer.UpdateStatus -= VideoUpdateStatus;
+                    videoPlayer.UpdateStatus += VideoUpdateStatus;
+                    this.videoContainter.IsVisible = true;
+                    this.videoContainter.IsEnabled = true;
+                    midRollWatch.Start();
+                }
             }
         }
         public async Task RunMidrollAds()
@@ -361,6 +390,7 @@ namespace MileTro.Views
                         });
                         videoPlayerForAds.Source = VideoSource.FromUri(MidrollAds[MidrollIndex].ad_source);                        
                         videoPlayerForAds.Play();
+                        videoPlayerForAds.UpdateStatus -= VideoAdUpdateStatus;
                         videoPlayerForAds.UpdateStatus += VideoAdUpdateStatus;
 
                         if (MidrollAds[MidrollIndex].skippable == "1")
@@ -397,7 +427,8 @@ namespace MileTro.Views
             }
             catch (Exception e)
             {
-
+                MidrollIsPlaying = false;
+                this.MidrollIndex++;
             }
         }
 
@@ -449,6 +480,7 @@ namespace MileTro.Views
                     this.ads.IsEnabled = true;
                     videoPlayer.Source = VideoSource.FromUri(original_source);
                     videoPlayer.Play();
+                    videoPlayer.UpdateStatus -= VideoUpdateStatus;
                     videoPlayer.UpdateStatus += VideoUpdateStatus;
                     this.videoContainter.IsVisible = true;
                     this.videoContainter.IsEnabled = true;
@@ -489,6 +521,7 @@ namespace MileTro.Views
                 SaveReports(report_data);
                 this.ads.IsEnabled = true;
                 videoPlayer.Play();
+                videoPlayer.UpdateStatus -= VideoUpdateStatus;
                 videoPlayer.UpdateStatus += VideoUpdateStatus;
                 this.midRollWatch.Start();
               
@@ -517,11 +550,18 @@ namespace MileTro.Views
         }
         public async void SaveReports(Report report_data)
         {
-            StringContent requestContent = new StringContent(JsonConvert.SerializeObject(report_data));
-            Uri uri = new Uri(App.apiLink + "/cms/add-report");
-            HttpResponseMessage httpResponse = await App.hTTPClient.PostAsync(uri, requestContent);
+            try
+            {
+                StringContent requestContent = new StringContent(JsonConvert.SerializeObject(report_data));
+                Uri uri = new Uri(App.apiLink + "/cms/add-report");
+                HttpResponseMessage httpResponse = await App.hTTPClient.PostAsync(uri, requestContent);
 
-            bool success_message = httpResponse.IsSuccessStatusCode;
+                bool success_message = httpResponse.IsSuccessStatusCode;
+            }
+            catch (Exception e)
+            {
+
+            }
         }
 
         private async Task GetSelectedVideoDetails(string permalink)
@@ -571,10 +611,14 @@ namespace MileTro.Views
             {
 
 
-                HttpClient client = new HttpClient();
-                DateTime startTime = DateTime.Now;          // Start time of Test
+                byte[] data;
+                DateTime startTime;
+                using (HttpClient client = new HttpClient())
+                {
+                    startTime = DateTime.Now;          // Start time of Test
 
-                byte[] data = await client.GetByteArrayAsync(URL);
+                    data = await client.GetByteArrayAsync(URL);
+                }
                 DateTime endTime = DateTime.Now;            // End time of Test
 
                 int totalBits = data.Length * 8;

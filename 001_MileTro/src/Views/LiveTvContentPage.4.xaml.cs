@@ -30,6 +30,7 @@ namespace MileTro.Views
             int dayOfWeek = (int)DateTime.Now.DayOfWeek;
             navigationDrawer.ToggleDrawer();
             ScheduleTab.IsVisible = false;
+            DescriptionTab.IsVisible = true;
             DescriptionIcon.Source = ImageSource.FromFile("description_yellow.png");
             ScheduleIcon.Source = ImageSource.FromFile("schedule_white.png");
             MonSchedList.IsVisible = false;
@@ -39,6 +40,13 @@ namespace MileTro.Views
             FriSchedList.IsVisible = false;
             SatSchedList.IsVisible = false;
             SunSchedList.IsVisible = false;
+            MonLabel.BackgroundColor = Color.White;
+            TueLabel.BackgroundColor = Color.White;
+            WedLabel.BackgroundColor = Color.White;
+            ThuLabel.BackgroundColor = Color.White;
+            FriLabel.BackgroundColor = Color.White;
+            SatLabel.BackgroundColor = Color.White;
+            SunLabel.BackgroundColor = Color.White;
             switch (dayOfWeek)
             {
                 case 0:
@@ -80,6 +88,13 @@ namespace MileTro.Views
             var style = "<html><style type=\"text/css\">@font-face {font-family: CenturyGothic;src: url('CenturyGothic.ttf')}body {font-family: CenturyGothic;font-size: medium;text-align: justify;color: white;background-color: #212121;padding-left: 20;padding-right: 20;margin: 0;}</style>";
             var l = meta + style + $"<body>" + $"<p>{customItem["desc"].ToString()}</p>" + "</body></html>";
             htmlSource.Html = l;
+            monSchedList.Clear();
+            tueSchedList.Clear();
+            wedSchedList.Clear();
+            thuSchedList.Clear();
+            friSchedList.Clear();
+            satSchedList.Clear();
+            sunSchedList.Clear();
             //spawning monday sched items
             if (customItem["mon"] != null)
             {

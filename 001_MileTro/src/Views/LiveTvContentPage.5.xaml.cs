@@ -315,12 +315,14 @@ namespace MileTro.Views
                 {
                     videoPlayer.Source = VideoSource.FromUri(ChosenVideoUrl);
                     videoPlayer.Play();
+                    videoPlayer.UpdateStatus -= VideoUpdateStatus;
                     videoPlayer.UpdateStatus += VideoUpdateStatus;
                 }
                 else if (videoPlayerForAdsIsActive)
                 {
                     videoPlayerForAds.Position = CurrentPositionofAds + new TimeSpan(0, 0, 3);
                     videoPlayerForAds.Play();
+                    videoPlayerForAds.UpdateStatus -= VideoAdUpdateStatus;
                     videoPlayerForAds.UpdateStatus += VideoAdUpdateStatus;
                 }
                 BannerAdIsClicked = false;
@@ -328,6 +330,7 @@ namespace MileTro.Views
             if (SearchIsOpened)
             {
                 videoPlayer.Play();
+                videoPlayer.UpdateStatus -= VideoUpdateStatus;
                 videoPlayer.UpdateStatus += VideoUpdateStatus;
                 SearchIsOpened = false;
             }
@@ -335,6 +338,7 @@ namespace MileTro.Views
             {
                 videoPlayerForAds.Position = CurrentPositionofAds + new TimeSpan(0, 0, 3);
                 videoPlayerForAds.Play();
+                videoPlayerForAds.UpdateStatus -= VideoAdUpdateStatus;
                 videoPlayerForAds.UpdateStatus += VideoAdUpdateStatus;
                 BrowserIsOpened = false;
             }
@@ -539,6 +543,13 @@ namespace MileTro.Views
                         ContentTitle.Text = data.LiveChannelName;
                         ContentDescription.Text = json["desc"].ToString();
                         ShowMoreOrLessButton = json["desc"].ToString() == "" ? false : true;
+                        monSchedList.Clear();
+                        tueSchedList.Clear();
+                        wedSchedList.Clear();
+                        thuSchedList.Clear();
+                        friSchedList.Clear();
+                        satSchedList.Clear();
+                        sunSchedList.Clear();
                         if (json["mon"] != null)
                         {
                             MonSchedList.ItemsSource = null;

@@ -412,10 +412,15 @@ namespace MileTro.Views
             ObservableCollection<ViewLiveTv.LiveNowObject> allchannels;
 
             ViewLiveTv.LiveNowObject searchedChannel = await GetLiveVideoDetails(liveNowObjectFromSearch.Permalink);
+            if (searchedChannel == null)
+                return;
             ViewLiveTv.LiveNowObject newChosen = searchedChannel;
 
             allchannels = await GetLiveTvContentList();
-            allchannels.Remove(allchannels.Where(i => i.LiveChannelName == newChosen.LiveChannelName).Single());
+            if (allchannels == null)
+                return;
+            foreach (var existing in allchannels.Where(i => i.LiveChannelName == newChosen.LiveChannelName).ToList())
+                allchannels.Remove(existing);
             allchannels.Shuffle();
             allchannels.Add(newChosen);
             allchannels = new ObservableCollection<ViewLiveTv.LiveNowObject>(allchannels.Reverse());

@@ -146,8 +146,8 @@ namespace MileTro.Views.Menus
                         longitude = 121.0498360;
                         label = "MANILA";
                         address = "Unit 3, Example Tower, Sample St. Mandaluyong, Metro Manila, Philippines";
-                        textlatitude = "14 34'23.70'‘N";
-                        textlongitude = "121 9'3.15'‘E";
+                        textlatitude = "14 34'18.19'‘N";
+                        textlongitude = "121 2'59.41'‘E";
                         break;
                     case "BAGUIO":
                         latitude = 16.4038641;
@@ -280,8 +280,8 @@ namespace MileTro.Views.Menus
                             Address = "Unit 3, Example Tower, Sample St. Mandaluyong, Metro Manila, Philippines"
                         };
                         selectedAddress.Text = "Unit 3, Example Tower, Sample St. Mandaluyong, Metro Manila, Philippines";
-                        selectedLatitude.Text = "14 34'23.70'‘N";
-                        selectedLongitude.Text = "121 9'3.15'‘E";
+                        selectedLatitude.Text = "14 34'18.19'‘N";
+                        selectedLongitude.Text = "121 2'59.41'‘E";
                         MyMap.Pins.Add(pin);
                         MyMap.MapType = MapType.Street;
                     });

@@ -114,7 +114,19 @@ namespace MileTro.Views.Menus
         {
             // Only a success status is handled. Any other response leaves the carousel empty and
             // both views at their XAML visibility.
-            var response = await App.hTTPClient.GetAsync(new Uri(App.apiLink+ "/content/get-static-pages?permalink=join-us"));
+            HttpResponseMessage response;
+            try
+            {
+                response = await App.hTTPClient.GetAsync(new Uri(App.apiLink+ "/content/get-static-pages?permalink=join-us"));
+            }
+            catch (HttpRequestException)
+            {
+                return;
+            }
+            catch (OperationCanceledException)
+            {
+                return;
+            }
             if(response.IsSuccessStatusCode)
             {
                 string responseString = await response.Content.ReadAsStringAsync();

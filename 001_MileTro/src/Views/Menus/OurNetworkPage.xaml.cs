@@ -74,6 +74,8 @@ namespace MileTro.Views.Menus
 
         async void GetPageDetails()
 		{
+            try
+            {
             // get content
             var response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-static-pages?permalink=our-network"));
 
@@ -101,6 +103,10 @@ namespace MileTro.Views.Menus
 					Html = metaViewport + css + json["content"].ToString() + metaTail
 				};
 			}
+            }
+            catch (Exception)
+            {
+            }
         }
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
@@ -63,7 +64,15 @@ namespace MileTro.Views.Menus
 		async void GetPageDetails()
         {
             // get content
-            var response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-static-pages?permalink=privacy-policy"));
+            HttpResponseMessage response;
+            try
+            {
+                response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-static-pages?permalink=privacy-policy"));
+            }
+            catch (Exception)
+            {
+                return;
+            }
 
 			if (response.IsSuccessStatusCode)
 			{

@@ -67,7 +67,15 @@ namespace MileTro.Views.Menus
         }
         async void GetPageDetails()
         {
-            System.Net.Http.HttpResponseMessage Response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-static-pages?permalink=terms-and-conditions-of-service"));
+            System.Net.Http.HttpResponseMessage Response;
+            try
+            {
+                Response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-static-pages?permalink=terms-and-conditions-of-service"));
+            }
+            catch (Exception)
+            {
+                return;
+            }
             if (Response.IsSuccessStatusCode)
             {
                 var stringData = await Response.Content.ReadAsStringAsync();

@@ -106,6 +106,8 @@ namespace MileTro.Views.Menus
 
         async void GetPageDetails()
         {
+            try
+            {
             var res = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-static-pages?permalink=update"));
             if (res.IsSuccessStatusCode)
             {
@@ -128,6 +130,10 @@ namespace MileTro.Views.Menus
                     });
                 }
                 articleListView.ItemsSource = articles_list;
+            }
+            }
+            catch (Exception)
+            {
             }
         }
     }

@@ -27,7 +27,7 @@ namespace MileTro.Views.Menus
                             {
                                 new Span
                                 {
-                                    Text = "WHO WE ARE",
+                                    Text = "WHO WE",
                                     TextColor = Color.White
                                 },
                                 new Span
@@ -65,7 +65,15 @@ namespace MileTro.Views.Menus
         }
         async void GetPageDetails()
         {
-            HttpResponseMessage response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-static-pages?permalink=who-we-are"));
+            HttpResponseMessage response;
+            try
+            {
+                response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-static-pages?permalink=who-we-are"));
+            }
+            catch (Exception)
+            {
+                return;
+            }
             if (response.IsSuccessStatusCode)
             {
                 var str = await response.Content.ReadAsStringAsync();

@@ -1,7 +1,8 @@
 /*
  * Closes itself once the connection returns: the constructor builds the layout, then subscribes to
- * connectivity changes, and a reported connection pops the top modal page.
+ * connectivity changes, and a reported connection pops this page while it is the top modal page.
  */
+using System.Linq;
 using MileTro.Views;
 using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;
@@ -21,16 +22,33 @@ namespace MileTro.Views
 
         public void CheckForConnection()
         {
-            CrossConnectivity.Current.ConnectivityChanged += delegate (object sender, ConnectivityChangedEventArgs args)
+            CrossConnectivity.Current.ConnectivityChanged -= OnConnectivityChanged;
+            CrossConnectivity.Current.ConnectivityChanged += OnConnectivityChanged;
+        }
+
+        private void OnConnectivityChanged(object sender, ConnectivityChangedEventArgs args)
+        {
+            // Events reporting a lost connection are ignored.
+            if (args.IsConnected)
             {
-                // Events reporting a lost connection are ignored.
-                if (args.IsConnected)
-                {
-                    // Pops the top modal of the main page's stack, so this page closes itself only
-                    // when it was pushed modally.
+                CrossConnectivity.Current.ConnectivityChanged -= OnConnectivityChanged;
+                // Pops the top modal of the main page's stack only while that is this page, so
+                // a modal above it or one left after another handler closed it stays.
+                if (Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() == this)
                     Application.Current.MainPage.Navigation.PopModalAsync();
-                }
-            };
+            }
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            CheckForConnection();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            CrossConnectivity.Current.ConnectivityChanged -= OnConnectivityChanged;
         }
     }
 }

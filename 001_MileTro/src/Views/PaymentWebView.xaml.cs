@@ -370,7 +370,19 @@ namespace MileTro.Views
                 {
                     if (rating.Value > 0 && Preferences.ContainsKey("UserData"))
                     {
-                        HttpResponseMessage response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/auth/update-user-rating?email=" + Uri.EscapeDataString(json["Email"].ToString()) + "&rating=" + rating.Value.ToString()));
+                        HttpResponseMessage response;
+                        try
+                        {
+                            response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/auth/update-user-rating?email=" + Uri.EscapeDataString(json["Email"].ToString()) + "&rating=" + rating.Value.ToString()));
+                        }
+                        catch (HttpRequestException)
+                        {
+                            return;
+                        }
+                        catch (OperationCanceledException)
+                        {
+                            return;
+                        }
 
                         if (response.IsSuccessStatusCode)
                         {

@@ -194,7 +194,7 @@ namespace MileTro.Views
                                     }
                                 }
 
-                                if(!String.IsNullOrEmpty(obj["genres"].ToString()))
+                                if(obj["genres"].HasValues)
                                 {
                                     categoryGenre = obj["genres"][0].ToString();
                                 }

@@ -164,7 +164,7 @@ namespace MileTro.Views
                                     }
                                 }
 
-                                if (!string.IsNullOrEmpty(i["genres"].ToString()))
+                                if (i["genres"].HasValues)
                                 {
                                     getGenre = i["genres"][0].ToString();
                                 }
@@ -189,6 +189,8 @@ namespace MileTro.Views
                 }
                 catch (Exception)
                 {
+                    SearchDataList.Clear();
+                    await Application.Current.MainPage.DisplayAlert("Search", "Search could not be completed. Please try again.", "OK");
                 }
                 finally
                 {

@@ -109,7 +109,7 @@ namespace MileTro.Views
 						}
 						catch (Exception ex)
 						{
-
+							LiveMenuHeight = liveTvChannelExpanderHeight.Children.Count * 30;
 						}
                     }
 					else
@@ -160,7 +160,7 @@ namespace MileTro.Views
 						}
 						catch (Exception ex)
 						{
-
+							LiveMenuHeight = liveTvChannelExpanderHeight.Children.Count * 30;
 						}
 					}
 				}
@@ -213,7 +213,7 @@ namespace MileTro.Views
 						}
 						catch(Exception ex)
                         {
-
+							VODMenuHeight = videoOnDemandExpanderHeight.Children.Count * 30;
                         }
                     }
 					else
@@ -258,7 +258,7 @@ namespace MileTro.Views
 						}
 						catch (Exception ex)
                         {
-
+							VODMenuHeight = videoOnDemandExpanderHeight.Children.Count * 30;
                         }
 					}
 				}

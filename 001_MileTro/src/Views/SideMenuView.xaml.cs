@@ -123,7 +123,7 @@ namespace MileTro.Views
                     {
                         try
                         {
-                            var response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-content-list?permalink=tv"));
+                            using (var response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-content-list?permalink=tv")))
 
                             if (response.IsSuccessStatusCode)
                             {
@@ -235,7 +235,7 @@ namespace MileTro.Views
                             
                             BindingContext = this;
                         }
-                        catch (Exception e) { System.Diagnostics.Debug.WriteLine(e.Message + " VOD"); }
+                        catch (Exception e) { System.Diagnostics.Debug.WriteLine(e.Message + " VOD"); VODMenuHeight = videoOnDemandExpanderHeight.Children.Count * 30; }
 
                         return;
                     }
@@ -243,7 +243,7 @@ namespace MileTro.Views
                     {
                         try
                         {
-                            var response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-content-list?permalink=movie&genre=content-partner"));
+                            using (var response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-content-list?permalink=movie&genre=content-partner")))
 
                             if (response.IsSuccessStatusCode)
                             {
@@ -294,7 +294,7 @@ namespace MileTro.Views
                                 BindingContext = this;
                             }
                         }
-                        catch (Exception e) { System.Diagnostics.Debug.WriteLine(e.Message + " VOD"); }
+                        catch (Exception e) { System.Diagnostics.Debug.WriteLine(e.Message + " VOD"); VODMenuHeight = videoOnDemandExpanderHeight.Children.Count * 30; }
                         return;
                     }
                 }

@@ -72,8 +72,8 @@ namespace MileTro.Views.Tablet
                         longitude = 121.049836000000030;
                         label = "MANILA";
                         address = "3/F Sample Tower, 1 Example Avenue, Mandaluyong, Metro Manila, Philippines";
-                        textlatitude = "14 34'23.70'‘N";
-                        textlongitude = "121 9'3.15'‘E";
+                        textlatitude = "14 34'18.19'‘N";
+                        textlongitude = "121 2'59.41'‘E";
                         break;
                     case "BAGUIO":
                         latitude = 16.4038641;
@@ -141,6 +141,7 @@ namespace MileTro.Views.Tablet
                 this.selectedAddress.Text = address;
                 this.selectedLatitude.Text = textlatitude;
                 this.selectedLongitude.Text = textlongitude;
+                MyMap.Pins.Clear();
                 MyMap.Pins.Add(LoginWindow);
                 MyMap.MapType = MapType.Street;
 
@@ -191,8 +192,8 @@ namespace MileTro.Views.Tablet
 
                         };
                         this.selectedAddress.Text = "3/F Sample Tower, 1 Example Avenue, Mandaluyong, Metro Manila, Philippines";
-                        this.selectedLatitude.Text = "14 34'23.70'‘N";
-                        this.selectedLongitude.Text = "121 9'3.15'‘E";
+                        this.selectedLatitude.Text = "14 34'18.19'‘N";
+                        this.selectedLongitude.Text = "121 2'59.41'‘E";
                         MyMap.Pins.Add(LoginWindow);
                         MyMap.MapType = MapType.Street;
                         this.Hotline.IsVisible = true;

@@ -39,6 +39,7 @@ namespace MileTro.Views.Tablet
 
 		private async void GetPageDetails()
 		{
+			try {
 			HttpResponseMessage resultAdd = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-static-pages?permalink=join-us"));
 			if (resultAdd.IsSuccessStatusCode)
 			{
@@ -65,6 +66,10 @@ namespace MileTro.Views.Tablet
 					vacancyCarouselList.IsVisible = true;
 					NoVacancyLabel.IsVisible = false;
 				}
+			}
+			}
+			catch (Exception)
+			{
 			}
 		}
 

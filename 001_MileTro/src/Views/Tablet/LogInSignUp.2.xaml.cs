@@ -42,10 +42,13 @@ namespace MileTro.Views.Tablet
                     builder.Append("Token = ").AppendLine(ea.Account.Properties["access_token"] + " ");
 
                     HttpClientHandler handler = new HttpClientHandler();
-                    HttpClient hclient = new HttpClient(handler);
-                    hclient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                    HttpResponseMessage hresponse;
+                    using (HttpClient hclient = new HttpClient(handler))
+                    {
+                        hclient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
-                    HttpResponseMessage hresponse = await hclient.GetAsync(new Uri("https://www.googleapis.com/plus/v1/people/me?access_token=" + ea.Account.Properties["access_token"]));
+                        hresponse = await hclient.GetAsync(new Uri("https://www.googleapis.com/plus/v1/people/me?access_token=" + ea.Account.Properties["access_token"]));
+                    }
 
                     if (hresponse.IsSuccessStatusCode)
                     {
@@ -104,8 +107,10 @@ namespace MileTro.Views.Tablet
                                 isSuccessfull = true;                               
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            errMsg = ex.Message;
+                            isSuccessfull = true;
                            
                         }
                         finally
@@ -114,6 +119,7 @@ namespace MileTro.Views.Tablet
                             if (isSuccessfull)
                             {
                                 await DisplayAlert("Failed", errMsg, "OK");
+                                SocialLoginButtons.IsEnabled = true;
                             }
                             if (!isSuccessfull)
                             {
@@ -131,10 +137,15 @@ namespace MileTro.Views.Tablet
                 else
                 {
                     builder.Append("Not authenticated ").AppendLine("Account.Properties does not exist");
+                    IsBusy = false;
+                    SocialLoginButtons.IsEnabled = true;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                IsBusy = false;
+                SocialLoginButtons.IsEnabled = true;
+                await DisplayAlert("Failed", ex.Message, "OK");
 
             }
 

@@ -516,7 +516,7 @@ namespace MileTro.Views.Tablet
                                 is_subscribed = "1";
                             }
 
-                            var isRated = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/auth/check_user_rating?email=" + LoginEmail.Text));
+                            var isRated = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/auth/check_user_rating?email=" + Uri.EscapeDataString(LoginEmail.Text ?? "")));
                             var responseString = await isRated.Content.ReadAsStringAsync();
                             var jobject = (JContainer)JsonConvert.DeserializeObject(responseString);
                             // A success status marks the user as rated ("1"); otherwise is_rated
@@ -572,7 +572,10 @@ namespace MileTro.Views.Tablet
                 }
                 catch (Exception)
                 {
-
+                    IsBusy = false;
+                    LoginButton.IsEnabled = true;
+                    SignupButton.IsEnabled = true;
+                    await DisplayAlert("Opps..", "Unable to log in. Please try again.", "OK");
                 }
             });
         }
@@ -817,6 +820,9 @@ namespace MileTro.Views.Tablet
                 }
                 catch (Exception)
                 {
+                    IsBusy = false;
+                    SubmitButton.IsEnabled = true;
+                    await DisplayAlert("Opps..", "Unable to register. Please try again.", "OK");
                 }
             });
         }

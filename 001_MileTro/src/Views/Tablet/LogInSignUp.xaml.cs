@@ -49,6 +49,8 @@ namespace MileTro.Views.Tablet
                 }
                 catch (Exception)
                 {
+                    IsBusy = false;
+                    ActivationCodeSubmit.IsEnabled = true;
                 }
             });
 
@@ -89,9 +91,9 @@ namespace MileTro.Views.Tablet
 
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    await DisplayAlert("Opps..", ex.Message, "OK");
                 }
             });
 
@@ -148,9 +150,9 @@ namespace MileTro.Views.Tablet
 
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    await DisplayAlert("Opps..", ex.Message, "OK");
                 }
             });
 

@@ -67,9 +67,11 @@ namespace MileTro.Views.Tablet
                 return;
             }
 
+            try
+            {
             dynamic DeserData = JsonConvert.DeserializeObject(Preferences.Get("UserData", "Empty"));
 
-            HttpResponseMessage response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/get/subscription-history?email=" + DeserData["Email"]));
+            HttpResponseMessage response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/get/subscription-history?email=" + Uri.EscapeDataString(DeserData["Email"].ToString())));
             if (response.IsSuccessStatusCode)
             {
                 dynamic deserializeData = JsonConvert.DeserializeObject(await response.Content.ReadAsStringAsync());
@@ -131,6 +133,10 @@ namespace MileTro.Views.Tablet
 
                 subscriptionHistory.Children.Add(label, 0, 1);
                 Grid.SetColumnSpan(label, 3);
+            }
+            }
+            catch (Exception ex)
+            {
             }
         }
 
@@ -296,7 +302,7 @@ namespace MileTro.Views.Tablet
                 deleteAccountPrompt.IsVisible = false;
                 LoadingView.IsVisible = true;
                 IsBusyLoading.IsVisible = true;
-                HttpResponseMessage response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/auth/delete_user?email=" + userEmail));
+                HttpResponseMessage response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/auth/delete_user?email=" + Uri.EscapeDataString(userEmail)));
                 if (response.IsSuccessStatusCode)
                 {
                     try
@@ -326,7 +332,9 @@ namespace MileTro.Views.Tablet
             }
             catch (Exception ex)
             {
-
+                LoadingView.IsVisible = false;
+                IsBusyLoading.IsVisible = false;
+                await DisplayAlert("Deletion Failed", "Please try again later.", "OK");
             }
         }
 

@@ -37,7 +37,16 @@ namespace MileTro.Views.Tablet
 
             CheckIfUserLoggedIn();
 
-            Device.BeginInvokeOnMainThread(async () => await GetPageDetails());
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                try
+                {
+                    await GetPageDetails();
+                }
+                catch (Exception)
+                {
+                }
+            });
         }
 
         private async Task GetPageDetails()

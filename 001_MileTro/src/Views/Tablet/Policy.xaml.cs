@@ -32,7 +32,15 @@ namespace MileTro.Views.Tablet
         }
         private async void GetPageDetails()
         {
-            HttpResponseMessage response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-static-pages?permalink=privacy-policy"));
+            HttpResponseMessage response;
+            try
+            {
+                response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-static-pages?permalink=privacy-policy"));
+            }
+            catch (Exception)
+            {
+                return;
+            }
             if (response.IsSuccessStatusCode)
             {
                 var result = await response.Content.ReadAsStringAsync();

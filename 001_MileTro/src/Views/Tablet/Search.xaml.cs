@@ -110,7 +110,7 @@ namespace MileTro.Views.Tablet
                                     }
                                 }
 
-                                if (!string.IsNullOrEmpty(item["genres"].ToString()))
+                                if (item["genres"].HasValues)
                                 {
                                     categoryGenre = item["genres"][0].ToString();
                                 }
@@ -139,7 +139,7 @@ namespace MileTro.Views.Tablet
                 }
                 catch (Exception e)
                 {
-
+                    await DisplayAlert("", "Something went wrong while searching. Please try again.", "Ok");
                 }
                 finally
                 {
@@ -226,6 +226,8 @@ namespace MileTro.Views.Tablet
             IsBusy.IsRunning = true;
             SearchResultView.IsEnabled = false;
 
+            try
+            {
             string contentCategory = (e.ItemData as SearchDataObject).CategoryID;
 
             switch (contentCategory)
@@ -287,9 +289,17 @@ namespace MileTro.Views.Tablet
 
                     break;
             }
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("", "Something went wrong. Please try again.", "Ok");
+            }
+            finally
+            {
             IsBusy.IsVisible = false;
             IsBusy.IsRunning = false;
             SearchResultView.IsEnabled = true;
+            }
         }
         #endregion
     }

@@ -38,6 +38,8 @@ namespace MileTro.Views.Tablet
 
         async void GetPageDetails()
         {
+            try
+            {
             HttpResponseMessage response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-static-pages?permalink=terms-and-conditions-of-service"));
             if (response.IsSuccessStatusCode)
             {
@@ -58,6 +60,11 @@ namespace MileTro.Views.Tablet
                                     $"<html><style type=\"text/css\">@font-face {{font-family: CenturyGothic;src: url('CenturyGothic.ttf')}}body {{font-family: CenturyGothic;font-size: {fontSize};text-align: justify;color: white;background-color: #212121;line-height:1.5;}}</style><body>{a["content"]}</body></html>"
                 };
                 webViewLayoutForTablet.Children.Add(webView);
+            }
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
             }
         }
         public void OpenSearchCommand(object sender, EventArgs args)

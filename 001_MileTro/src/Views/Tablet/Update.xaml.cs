@@ -89,6 +89,8 @@ namespace MileTro.Views.Tablet
         /// Gets the page detail from the server
         private async void GetPageDetails()
         {
+            try
+            {
             // Get response
             var responseData = await App.hTTPClient.GetAsync(new System.Uri(App.apiLink + "/content/get-static-pages?permalink=update"));
 
@@ -124,6 +126,11 @@ namespace MileTro.Views.Tablet
                 }
                 // Set the source to the list view
                 articleListView.ItemsSource = articles_list;
+            }
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Error", "Unable to load updates.", "OK");
             }
         }
 

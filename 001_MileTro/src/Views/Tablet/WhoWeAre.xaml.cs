@@ -45,6 +45,8 @@ namespace MileTro.Views.Tablet
 
         private async void GetPageDetails()
         {
+            try
+            {
             var responseData = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-static-pages?permalink=who-we-are"));
             // On a non-success status nothing is added, so the content area stays empty.
             if (responseData.IsSuccessStatusCode)
@@ -72,6 +74,11 @@ namespace MileTro.Views.Tablet
                 // Each call appends another WebView, and the constructor calls this once per page
                 // instance.
                 webViewLayoutForTablet.Children.Add(webView);
+            }
+            }
+            catch (Exception ex) when (ex is HttpRequestException || ex is JsonException || ex is OperationCanceledException)
+            {
+                // A failed request or unreadable body leaves the content area empty.
             }
         }
 

@@ -97,7 +97,7 @@ namespace MileTro.Views.TabletView
             IsBusy.IsVisible = false;
         }
 
-        public void GetSummaryData(int summaryID)
+        public async void GetSummaryData(int summaryID)
         {
             try
             {
@@ -107,7 +107,8 @@ namespace MileTro.Views.TabletView
                     var resourceId = 0;
                     var dictThumbnail = new Dictionary<string, string>();
                     dictThumbnail.Add(Constants.SummaryId, summaryID.ToString());
-                    API.SummaryService.GetSummaryVideos(Utility.Constants.SessionId, Constants.CategoryId, summaryID, resourceId, dictThumbnail)
+                    var token = await SecureStorage.GetAsync(Constants.SessionId);
+                    API.SummaryService.GetSummaryVideos(token, Constants.CategoryId, summaryID, resourceId, dictThumbnail)
                                          .ContinueWith(t => Device.BeginInvokeOnMainThread(() => ProcessCategoryVideosResponse(t.Result)));
                                          LoadLiveTvData();
                 }
@@ -312,6 +313,8 @@ namespace MileTro.Views.TabletView
                                 ChannelListView1.ItemsSource = Liveupcomingtv;
                             if (ChannelListView1 != null)
                                 ChannelListView1.HeightRequest = 200;
+                            if (ChannelListView1 != null)
+                                ChannelListView1.IsVisible = true;
 
                         }
                         else
@@ -385,7 +388,8 @@ namespace MileTro.Views.TabletView
         public async Task RefreshDataAsync()
         {
 
-            API.SummaryService.GetSummaryVideos(Utility.Constants.SessionId, Constants.CategoryId, 4, 0, new Dictionary<string, string>() { { Constants.ResourceId, "0" } })
+            var token = await SecureStorage.GetAsync(Constants.SessionId);
+            API.SummaryService.GetSummaryVideos(token, Constants.CategoryId, 4, 0, new Dictionary<string, string>() { { Constants.ResourceId, "0" } })
                         .ContinueWith(tres => Device.BeginInvokeOnMainThread(() =>
                         {
                             this.GetSummaryData(4);

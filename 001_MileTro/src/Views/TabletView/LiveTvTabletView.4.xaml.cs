@@ -67,6 +67,7 @@ namespace MileTro.Views.TabletView
                     {
                         var videoPlayerView = new PlayLiveTvTabletView(liveTvObject.Permalink);
                         await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(videoPlayerView);
+                        IsLoading = false;
                     }
 
                 }
@@ -164,8 +165,7 @@ namespace MileTro.Views.TabletView
             IsLoading = true;
             beam.resetData(beam.FULLVID());
 
-            var button = ((Button)sender);
-            var liveUrl = ((CarouselObject)button.CommandParameter).Permalink;
+            var liveUrl = ((CarouselObject)e.Item).Permalink;
             var authService = new Services.AuthServices();
 
 

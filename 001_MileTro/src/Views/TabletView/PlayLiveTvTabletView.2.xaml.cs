@@ -394,11 +394,11 @@ namespace MileTro.Views.TabletView
 			shareTVLinkRequest.Uri = App.beamlink + "/channel/" + liveTvContentDetails.Permalink;
 			shareTVLinkRequest.Title = "Example Channel App";
 			await Share.RequestAsync(shareTVLinkRequest);
-			var UserData = Newtonsoft.Json.JsonConvert.DeserializeObject(Xamarin.Essentials.Preferences.Get("UserData", "Empty")) as Newtonsoft.Json.Linq.JContainer;
+			var UserData = Newtonsoft.Json.JsonConvert.DeserializeObject(Xamarin.Essentials.Preferences.Get("UserData", "{}")) as Newtonsoft.Json.Linq.JContainer;
 			var description = Newtonsoft.Json.Linq.JObject.Parse(liveTvContentDetails.Description);
 			var option = description["ga"].ToString();
-			DependencyService.Get<App.IGAService>().Track_App_Event("Share", liveTvContentDetails.LiveChannelName, UserData["Email"].ToString());
-			DependencyService.Get<App.IGAService>().Track_Multi_App_Event("Share", liveTvContentDetails.LiveChannelName, UserData["Email"].ToString(), option);
+			DependencyService.Get<App.IGAService>().Track_App_Event("Share", liveTvContentDetails.LiveChannelName, UserData?["Email"]?.ToString() ?? string.Empty);
+			DependencyService.Get<App.IGAService>().Track_Multi_App_Event("Share", liveTvContentDetails.LiveChannelName, UserData?["Email"]?.ToString() ?? string.Empty, option);
 		}
 	}
 }

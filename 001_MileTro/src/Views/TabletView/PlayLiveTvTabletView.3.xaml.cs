@@ -142,6 +142,12 @@ namespace MileTro.Views.TabletView
                                     IsBusy.IsRunning = false;
                                     page.IsEnabled = true;
                                 }
+                                else
+                                {
+                                    IsBusy.IsVisible = false;
+                                    IsBusy.IsRunning = false;
+                                    page.IsEnabled = true;
+                                }
                             }
                             else
                             {

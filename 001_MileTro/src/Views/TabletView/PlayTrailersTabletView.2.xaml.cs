@@ -258,7 +258,7 @@ namespace MileTro.Views.TabletView
                                 VideoDuration = collections["video_duration"].ToString(),
                                 Permalink = collections["permalink"].ToString(),
                                 FullVideoPermalink = collections["custom_meta_data"]["full_video_permalink"].ToString(),
-                                Genre = collections["genre"].ToString(),
+                                Genre = genreCodeStatus,
                             });
 
                             if (Application.Current.Properties.ContainsKey("trailerListCache" + counter.ToString()))
@@ -275,7 +275,8 @@ namespace MileTro.Views.TabletView
                     TrailerList.ItemsSource = ContentPartnersTrailer;
                     TrailerList2.IsVisible = false;
                     var indexPos = ContentPartnersTrailer.IndexOf(ContentPartnersTrailer.Where(p => p.Permalink == permalink).FirstOrDefault());
-                    TrailerList.SelectedItem = ContentPartnersTrailer[indexPos];
+                    if (indexPos >= 0)
+                        TrailerList.SelectedItem = ContentPartnersTrailer[indexPos];
 
                     BindingContext = this;
                     return;

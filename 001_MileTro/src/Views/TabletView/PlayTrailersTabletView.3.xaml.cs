@@ -202,9 +202,10 @@ namespace MileTro.Views.TabletView
 
                         foreach (var m in responseJson["data"])
                         {
+                            var genre = "";
                             if (m["genre"].Count() > 0)
                             {
-                                var genre = m["genre"][0].ToString();
+                                genre = m["genre"][0].ToString();
                             }
 
                             ContentPartnersTrailer.Add(new TrailersObject
@@ -215,7 +216,7 @@ namespace MileTro.Views.TabletView
                                 VideoDuration = m["video_duration"].ToString(),
                                 Permalink = m["permalink"].ToString(),
                                 FullVideoPermalink = m["custom_meta_data"]["full_video_permalink"].ToString(),
-                                Genre = m["genre"].ToString(),
+                                Genre = genre,
                             });
 
                         }
@@ -236,7 +237,16 @@ namespace MileTro.Views.TabletView
             }
             catch (Exception ex)
             {
-                //Ignored
+                //Cached data unusable, request fresh data
+                ContentPartnersTrailer.Clear();
+                try
+                {
+                    await RequestTrailersContentDetails(permalink);
+                }
+                catch (Exception)
+                {
+                    //Ignored
+                }
             }
         }
     }

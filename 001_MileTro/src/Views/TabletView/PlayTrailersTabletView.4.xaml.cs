@@ -99,7 +99,7 @@ namespace MileTro.Views.TabletView
                                         Application.Current.Properties.Remove("VODGAVideoTitle");
                                     }
 
-                                    Application.Current.Properties.Add("VODGAVideoTitle", PopupVideoTitle);
+                                    Application.Current.Properties.Add("VODGAVideoTitle", ((NewVideoOnDemandObject)e.ItemData).VideoTitle);
                                     string filteredGenre = ((NewVideoOnDemandObject)e.ItemData).Genre.Replace("Cp-", "").Replace("-", " ").ToUpper();
                                     await Application.Current.MainPage.Navigation.PushAsync(new PlayVODTabletView(((NewVideoOnDemandObject)e.ItemData).Permalink, ((NewVideoOnDemandObject)e.ItemData).Genre, ((NewVideoOnDemandObject)e.ItemData).ImageUrl, filteredGenre));
                                 }
@@ -133,7 +133,7 @@ namespace MileTro.Views.TabletView
                                             Application.Current.Properties.Remove("VODGAVideoTitle");
                                         }
 
-                                        Application.Current.Properties.Add("VODGAVideoTitle", PopupVideoTitle);
+                                        Application.Current.Properties.Add("VODGAVideoTitle", ((NewVideoOnDemandObject)e.ItemData).VideoTitle);
                                         string filteredGenre = ((NewVideoOnDemandObject)e.ItemData).Genre.Replace("Cp-", "").Replace("-", " ").ToUpper();
                                         await Application.Current.MainPage.Navigation.PushAsync(new PlayVODTabletView(((NewVideoOnDemandObject)e.ItemData).Permalink, ((NewVideoOnDemandObject)e.ItemData).Genre, ((NewVideoOnDemandObject)e.ItemData).ImageUrl, filteredGenre));
                                         IsBusy.IsVisible = false;
@@ -173,7 +173,7 @@ namespace MileTro.Views.TabletView
                                     Application.Current.Properties.Remove("VODGAVideoTitle");
                                 }
 
-                                Application.Current.Properties.Add("VODGAVideoTitle", PopupVideoTitle);
+                                Application.Current.Properties.Add("VODGAVideoTitle", ((NewVideoOnDemandObject)e.ItemData).VideoTitle);
                                 string filteredGenre = ((NewVideoOnDemandObject)e.ItemData).Genre.Replace("Cp-", "").Replace("-", " ").ToUpper();
                                 await Application.Current.MainPage.Navigation.PushAsync(new PlayVODTabletView(((NewVideoOnDemandObject)e.ItemData).Permalink, ((NewVideoOnDemandObject)e.ItemData).Genre, ((NewVideoOnDemandObject)e.ItemData).ImageUrl, filteredGenre));
                             }

@@ -302,9 +302,9 @@ namespace MileTro.Views.TabletView
                     EquilizerLbl.HorizontalTextAlignment = TextAlignment.End;
                 }
             }
-            catch
+            catch (Exception exception)
             {
-
+                Utils.Logger.Log(exception.Message, exception.Source, exception.StackTrace);
             }
         }
     }

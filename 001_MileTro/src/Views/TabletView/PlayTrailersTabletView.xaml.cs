@@ -179,6 +179,21 @@ namespace MileTro.Views.TabletView
                     noAds = true;
                     userIsSubscribed = true;
                 }
+                else
+                {
+                    if (mobileBannerAdsEnabled)
+                    {
+                        channelBanner.IsVisible = false;
+                        ads.IsVisible = true;
+                    }
+                    else
+                    {
+                        channelBanner.IsVisible = true;
+                        ads.IsVisible = false;
+                    }
+                    noAds = false;
+                    userIsSubscribed = false;
+                }
             }
             else
             {
@@ -262,7 +277,7 @@ namespace MileTro.Views.TabletView
                         {
                             string label = item["resolution"].ToString();
 
-                            if (item["resolution"].ToString() == "BEST")
+                            if (item["resolution"].ToString() == "BEST" && ((JArray)gvrdr["videoDetails"]).Count > 1)
                             {
                                 if (gvrdr["videoDetails"][1]["resolution"].ToString() == "720")
                                 {
@@ -340,6 +355,7 @@ namespace MileTro.Views.TabletView
             }
             catch (Exception ex)
             {
+                await DisplayAlert("Error", "Unable to load the video details. Please try again.", "OK");
             }
             finally
             {
@@ -458,17 +474,19 @@ namespace MileTro.Views.TabletView
         {
             try
             {
-                var client = new HttpClient(new HttpClientHandler());
-                var startTime = System.DateTime.Now;
-                var result = await client.GetByteArrayAsync(URL);
-                var endTime = System.DateTime.Now;
-                var totalBytes = result.Length;
-                var kbs = (totalBytes * 8 / (endTime - startTime).TotalSeconds / 1024);
-                var mbs = (kbs / 1024);
-                // Custom analytics 
-                string gaTrackingID = Application.Current.Properties["GATrackingID"].ToString();
-                DependencyService.Get<App.IGAService>().Track_Multi_App_Event("Bandwidth", kbs.ToString(), TrailerVideoName, gaTrackingID);
-                // End custom analytics
+                using (var client = new HttpClient(new HttpClientHandler()))
+                {
+                    var startTime = System.DateTime.Now;
+                    var result = await client.GetByteArrayAsync(URL);
+                    var endTime = System.DateTime.Now;
+                    var totalBytes = result.Length;
+                    var kbs = (totalBytes * 8 / (endTime - startTime).TotalSeconds / 1024);
+                    var mbs = (kbs / 1024);
+                    // Custom analytics 
+                    string gaTrackingID = Application.Current.Properties["GATrackingID"].ToString();
+                    DependencyService.Get<App.IGAService>().Track_Multi_App_Event("Bandwidth", kbs.ToString(), TrailerVideoName, gaTrackingID);
+                    // End custom analytics
+                }
             }
             catch (Exception ex)
             {

@@ -26,8 +26,6 @@ namespace MileTro.Views.TabletView
 
 			MessagingCenter.Subscribe<PopUpPage>(this, App.StreamingShowQualityMessageKey, (sender) =>
 			{
-				MessagingCenter.Unsubscribe<PopUpPage>(this, App.StreamingShowQualityMessageKey);
-
 				if (PopupLayoutSelectQuality.IsOpen == true)
 					PopupLayoutSelectQuality.IsOpen = false;
 
@@ -35,8 +33,6 @@ namespace MileTro.Views.TabletView
 			});
 			MessagingCenter.Subscribe<PopUpPage>(this, App.StreamingHideQualityMessageKey, (sender) =>
 			{
-				MessagingCenter.Unsubscribe<PopUpPage>(this, App.StreamingHideQualityMessageKey);
-
 				if (PopupLayoutSelectQuality.IsOpen == true)
 					PopupLayoutSelectQuality.IsOpen = false;
 			});

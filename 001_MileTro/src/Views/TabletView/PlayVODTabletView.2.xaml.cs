@@ -64,7 +64,7 @@ namespace MileTro.Views.TabletView
                         {
 
                             string temp_resolution = item["resolution"].ToString();
-                            if (item["resolution"].ToString() == "BEST")
+                            if (item["resolution"].ToString() == "BEST" && c2["videoDetails"].Count() > 1)
                             {
                                 if (c2["videoDetails"][1]["resolution"].ToString() == "720")
                                 {
@@ -157,15 +157,18 @@ namespace MileTro.Views.TabletView
                                 videoPlayer.Source = FormsVideoLibrary.VideoSource.FromUri(original_source);
 
                                 videoPlayer.Play();
+                                videoPlayer.UpdateStatus -= VideoUpdateStatus;
                                 videoPlayer.UpdateStatus += VideoUpdateStatus;
 
                                 await GetOtherAds();
                             }
                         }else{
                             videoPlayer.Source = FormsVideoLibrary.VideoSource.FromUri(original_source);
+                            videoPlayer.UpdateStatus -= VideoUpdateStatus;
                             videoPlayer.UpdateStatus += VideoUpdateStatus;
                         }
 
+                        videoPlayer.UpdateStatus -= VideoUpdateStatus;
                         videoPlayer.UpdateStatus += VideoUpdateStatus;
                         DependencyService.Get<App.IGAService>().Track_Multi_App_Event("Video Resolution", details["data"]["name"].ToString(), video_resolution, GATrackinID);
 
@@ -195,6 +198,8 @@ namespace MileTro.Views.TabletView
         }
 
         public bool videoViewIsActive { get; set; }
+
+        private bool sliderHandlersAdded;
 
         public async Task GetUserLocation()
         {
@@ -310,7 +315,7 @@ namespace MileTro.Views.TabletView
 
                     if (ad_detail.ad_type != "preroll")
                     {
-                        break;
+                        continue;
                     }
 
                     if (ad_detail.ad_server_type == "Muvi")
@@ -514,6 +519,9 @@ namespace MileTro.Views.TabletView
 
                         videoPlayerIsActive = true;
                         videoPlayerForAdsIsActive = false;
+                        if (!sliderHandlersAdded)
+                        {
+                        sliderHandlersAdded = true;
                         VideoSlider.DragStarted += (s, ee) => videoPlayer.Pause();
 
                         VideoSlider.DragCompleted += async (s, ee) =>
@@ -573,6 +581,7 @@ namespace MileTro.Views.TabletView
                                 videoPlayer.Play();
                             }
                         };
+                        }
 
 
                         if (!noAds)

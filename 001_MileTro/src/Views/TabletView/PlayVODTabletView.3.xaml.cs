@@ -25,10 +25,17 @@ namespace MileTro.Views.TabletView
         /// </summary>
         public async void SaveReports(Report report_data, string adType)
         {
-            var uiContent = new StringContent(JsonConvert.SerializeObject(report_data));
+            try
+            {
+                var uiContent = new StringContent(JsonConvert.SerializeObject(report_data));
 
-            var uri = new Uri(App.apiLink + "/cms/add-report");
-            HttpResponseMessage response = await App.hTTPClient.PostAsync(uri, uiContent);
+                var uri = new Uri(App.apiLink + "/cms/add-report");
+                HttpResponseMessage response = await App.hTTPClient.PostAsync(uri, uiContent);
+            }
+            catch (Exception)
+            {
+
+            }
         }
         #region GetUserBandwidth
 
@@ -53,7 +60,8 @@ namespace MileTro.Views.TabletView
         {
             try
             {
-                HttpClient client = new HttpClient(new HttpClientHandler());
+                using (HttpClient client = new HttpClient(new HttpClientHandler()))
+                {
                 DateTime startTime = DateTime.Now;
                 byte[] data = await client.GetByteArrayAsync(URL);
                 DateTime endTime = DateTime.Now;
@@ -62,6 +70,7 @@ namespace MileTro.Views.TabletView
                 double Speed = (dataSize * 8) / timeTaken / 1024;
                 string GATrackingID = Xamarin.Forms.Application.Current.Properties["GATrackingID"].ToString();
                 DependencyService.Get<App.IGAService>().Track_Multi_App_Event("Bandwidth", Speed.ToString(), videoName, GATrackingID);
+                }
             }
             catch (Exception e)
             {

@@ -21,7 +21,7 @@ namespace MileTro.Views.TabletView
     {
         public async Task GetVODVideoList(string permalink)
         {
-            Device.BeginInvokeOnMainThread(async () =>
+            await Device.InvokeOnMainThreadAsync(async () =>
             {
                 string cacheName = "VODCache";
 

@@ -282,10 +282,14 @@ namespace MileTro.Views.TabletView
             VODIslandLivingRow.SelectedItem = VODIslandLivingObjects.Where(p => p.Permalink == permalink).FirstOrDefault();
 
             var _result = Preferences.Get("UserData", "Empty");
-            var userdata = JsonConvert.DeserializeObject(_result) as JContainer;
+            var userdata = _result == "Empty" ? null : JsonConvert.DeserializeObject(_result) as JContainer;
 
             if ((e.ItemData as NewVideoOnDemandObject).IsPpv == true)
             {
+                if (userdata == null)
+                {
+                    return;
+                }
                 if (userdata["IsSubscribed"].ToString().Equals("0"))
                 {
                     if (await checkIfContentIsBought(userdata["Email"].ToString(), (e.ItemData as NewVideoOnDemandObject).MuviID) == true)
@@ -512,6 +516,7 @@ namespace MileTro.Views.TabletView
             videoViewIsActive = true;
             toSubscription = false;
             App.currentOpenView = "PlayVODTabletView";
+            videoPlayer.UpdateStatus -= VideoUpdateStatus;
             videoPlayer.UpdateStatus += VideoUpdateStatus;
             closing = false;
 
@@ -523,10 +528,12 @@ namespace MileTro.Views.TabletView
 
             if (videoPlayer.Status == VideoStatus.Playing)
             {
+                videoPlayer.UpdateStatus -= VideoUpdateStatus;
                 videoPlayer.UpdateStatus += VideoUpdateStatus;
             }
             else if (videoPlayerForAds.Status == VideoStatus.Playing)
             {
+                videoPlayerForAds.UpdateStatus -= VideoAdUpdateStatus;
                 videoPlayerForAds.UpdateStatus += VideoAdUpdateStatus;
             }
 
@@ -536,6 +543,7 @@ namespace MileTro.Views.TabletView
                 {
                     videoPlayer.Position = CurrentPosition + new TimeSpan(0, 0, 3);
                     videoPlayer.Play();
+                    videoPlayer.UpdateStatus -= VideoUpdateStatus;
                     videoPlayer.UpdateStatus += VideoUpdateStatus;
 
                 }
@@ -543,6 +551,7 @@ namespace MileTro.Views.TabletView
                 {
                     videoPlayerForAds.Position = CurrentPositionofAds + new TimeSpan(0, 0, 3);
                     videoPlayerForAds.Play();
+                    videoPlayerForAds.UpdateStatus -= VideoAdUpdateStatus;
                     videoPlayerForAds.UpdateStatus += VideoAdUpdateStatus;
                 }
                 BannerAdIsClicked = false;
@@ -559,6 +568,7 @@ namespace MileTro.Views.TabletView
                 videoPlayer.Position = CurrentPosition + new TimeSpan(0, 0, 3);
                 videoPlayerForAds.Position = CurrentPositionofAds + new TimeSpan(0, 0, 3);
                 videoPlayerForAds.Play();
+                videoPlayerForAds.UpdateStatus -= VideoAdUpdateStatus;
                 videoPlayerForAds.UpdateStatus += VideoAdUpdateStatus;
                 BrowserIsOpened = false;
             }
@@ -698,6 +708,8 @@ namespace MileTro.Views.TabletView
         async void PilipinasHDGridButtonClicked()
         {
             string title = "PILIPINAS HD";
+
+            MessagingCenter.Unsubscribe<VODTabletGridView, VODTabletGridView.VODDetail>(this, "VODDetail");
 
             MessagingCenter.Subscribe<VODTabletGridView, VODTabletGridView.VODDetail>(this, "VODDetail", async (sender, values) =>
             {

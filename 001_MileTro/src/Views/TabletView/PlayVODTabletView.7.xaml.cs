@@ -13,6 +13,7 @@ namespace MileTro.Views.TabletView
         {
             var VODTitle = "ISLAND LIVING";
             await ((NavigableElement)Application.Current.MainPage).Navigation.PushAsync(new VODTabletGridView(VODIslandLivingObjects, true, VODTitle, chosenVideoPermalink));
+            MessagingCenter.Unsubscribe<VODTabletGridView, VODTabletGridView.VODDetail>(this, "VODDetail");
             MessagingCenter.Subscribe<VODTabletGridView, VODTabletGridView.VODDetail>(this, "VODDetail", async (sender, values) =>
             {
                 videoPlayer.Stop();

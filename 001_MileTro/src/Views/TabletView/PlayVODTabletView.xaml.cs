@@ -157,6 +157,21 @@ namespace MileTro.Views.TabletView
                     noAds = true;
                     userIsSubscribed = true;
                 }
+                else
+                {
+                    if (mobileBannerAdsEnabled)
+                    {
+                        channelBanner.IsVisible = false;
+                        ads.IsVisible = true;
+                    }
+                    else
+                    {
+                        channelBanner.IsVisible = true;
+                        ads.IsVisible = false;
+                    }
+                    noAds = false;
+                    userIsSubscribed = false;
+                }
             }
             else if (ISPPV)
             {

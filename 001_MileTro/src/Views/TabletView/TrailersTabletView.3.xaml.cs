@@ -70,7 +70,7 @@ namespace MileTro.Views.TabletView
                 }         
                 var context = this.BindingContext as TabletHomePageViewModel;
 
-                if (context.ShowTrailerList == false)
+                if (context != null && context.ShowTrailerList == false)
                 {
                     trailerList.Add(
                    new Trailers
@@ -81,11 +81,15 @@ namespace MileTro.Views.TabletView
 
                 TrailerList2.ItemsSource = trailerList;
 
-                context.ButtonName = ApplicationDataConstants._contentPartnerName;
-                context.ButtonUrlLink = ApplicationDataConstants._contentPartnerLink;
+                if (context != null)
+                {
+                    context.ButtonName = ApplicationDataConstants._contentPartnerName;
+                    context.ButtonUrlLink = ApplicationDataConstants._contentPartnerLink;
+                }
             }
             catch(Exception ex)
             {
+                System.Diagnostics.Debug.WriteLine(ex);
             }
 
             if (IsBusy != null)

@@ -128,6 +128,10 @@ namespace MileTro.Views.TabletView
                                 await OpenVideoOnDemand(tappedVideo);
                                 IsLoading = false;
                             }
+                            else
+                            {
+                                IsLoading = false;
+                            }
                         }
                         else
                         {
@@ -196,7 +200,7 @@ namespace MileTro.Views.TabletView
             {
                 Application.Current.Properties.Remove("VODGAVideoTitle");
             }
-            Application.Current.Properties.Add("VODGAVideoTitle", PopupVideoTitle);
+            Application.Current.Properties.Add("VODGAVideoTitle", video.VideoTitle);
 
             string partnerName = video.Genre.Replace("Cp-", "").Replace("-", " ").ToUpper();
             await Application.Current.MainPage.Navigation.PushAsync(new PlayVODTabletView(video.Permalink, video.Genre, video.ImageUrl, partnerName));

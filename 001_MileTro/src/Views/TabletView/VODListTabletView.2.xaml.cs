@@ -70,6 +70,7 @@ namespace MileTro.Views.TabletView
                         }
                         catch (Exception e)
                         {
+                            await RequestTrailersContentDetails();
                             return;
                         }
                     }
@@ -420,6 +421,9 @@ namespace MileTro.Views.TabletView
                   }
 
                 };
+                var innerPopupGrid = (Grid)popupAlaCartePage.Children[0];
+                Grid.SetRow(innerPopupGrid.Children[1], 1);
+                Grid.SetRow(innerPopupGrid.Children[2], 2);
                 popupAlaCartePage.Children[0].GestureRecognizers.Add(watchNowPopup_Tapped);
                 shareLabel.GestureRecognizers.Add(tapGestureRecognizer);
 
@@ -432,7 +436,7 @@ namespace MileTro.Views.TabletView
                 {
                     Text = Device.RuntimePlatform == Device.iOS ? ("https://itunes.apple.com/app/apple-store/idAPP_STORE_ID?pt=PROVIDER_TOKEN&ct=App-Share&mt=8") : ("https://play.google.com/store/apps/details?id=PLAY_STORE_APP_ID&referrer=utm_source%3DApp-Share"),
                     Title = "Share this Content"
-                }).ContinueWith(t => popupLayout.Dismiss());
+                }).ContinueWith(t => Device.BeginInvokeOnMainThread(() => popupLayout.Dismiss()));
             };
 
             watchNowPopup_Tapped.Tapped += async (s, e) =>

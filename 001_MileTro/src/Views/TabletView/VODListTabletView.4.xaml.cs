@@ -78,14 +78,17 @@ namespace MileTro.Views.TabletView
                                 }
                                 else if (tt.Count > 0 ? tt.Last().GetType() == typeof(PlayVODTabletView) : false)
                                 {
-                                    //do nothing
+                                    IsBusy.IsVisible = false;
+                                    IsBusy.IsRunning = false;
+                                    scrollContent.IsEnabled = true;
+                                    page.BackgroundColor = Color.FromHex("#102541");
                                 }
                                 else
                                 {
                                     if (Application.Current.Properties.ContainsKey("VODGAVideoTitle"))
                                         Application.Current.Properties.Remove("VODGAVideoTitle");
 
-                                    Application.Current.Properties.Add("VODGAVideoTitle", PopupVideoTitle);
+                                    Application.Current.Properties.Add("VODGAVideoTitle", (e.ItemData as VideoOnDemandObject).VideoTitle);
                                     await Application.Current.MainPage.Navigation.PushAsync(new PlayVODTabletView((e.ItemData as VideoOnDemandObject).Permalink, videoOnDemandObject.Permalink, videoOnDemandObject.ImageUrl, videoOnDemandObject.ContentPartnerName));
                                     IsBusy.IsVisible = false;
                                     IsBusy.IsRunning = false;
@@ -123,7 +126,7 @@ namespace MileTro.Views.TabletView
                                 if (Application.Current.Properties.ContainsKey("VODGAVideoTitle"))
                                     Application.Current.Properties.Remove("VODGAVideoTitle");
 
-                                Application.Current.Properties.Add("VODGAVideoTitle", PopupVideoTitle);
+                                Application.Current.Properties.Add("VODGAVideoTitle", (e.ItemData as VideoOnDemandObject).VideoTitle);
                                 await Application.Current.MainPage.Navigation.PushAsync(new PlayVODTabletView((e.ItemData as VideoOnDemandObject).Permalink, videoOnDemandObject.Permalink, videoOnDemandObject.ImageUrl, videoOnDemandObject.ContentPartnerName));
                                 IsBusy.IsVisible = false;
                                 IsBusy.IsRunning = false;
@@ -154,7 +157,7 @@ namespace MileTro.Views.TabletView
                             if (Application.Current.Properties.ContainsKey("VODGAVideoTitle"))
                                 Application.Current.Properties.Remove("VODGAVideoTitle");
 
-                            Application.Current.Properties.Add("VODGAVideoTitle", PopupVideoTitle);
+                            Application.Current.Properties.Add("VODGAVideoTitle", (e.ItemData as VideoOnDemandObject).VideoTitle);
                             await Application.Current.MainPage.Navigation.PushAsync(new PlayVODTabletView((e.ItemData as VideoOnDemandObject).Permalink, videoOnDemandObject.Permalink, videoOnDemandObject.ImageUrl, videoOnDemandObject.ContentPartnerName));
                             IsBusy.IsVisible = false;
                             IsBusy.IsRunning = false;

@@ -65,7 +65,7 @@ public partial class VODListTabletView : ContentPage
 
     public async Task GetVideoListAsync(string Permalink)
     {
-        Device.BeginInvokeOnMainThread(async () => {
+        await Device.InvokeOnMainThreadAsync(async () => {
             try
             {
                 string cacheName = "VOD" + Permalink + "Cache";
@@ -133,7 +133,9 @@ public partial class VODListTabletView : ContentPage
                     }
                     catch(Exception e)
                     {
-                        return;
+                        ContentPartnersVideo.Clear();
+                        VODListInfo.Clear();
+                        await RefreshData(cacheName, Permalink);
                     }
                 }
                 else
@@ -222,7 +224,7 @@ public partial class VODListTabletView : ContentPage
         }
         catch(Exception e)
         {
-            return;
+            await Application.Current.MainPage.DisplayAlert("Oppss", "Connection Error", "OK");
         }
     }
 
@@ -337,7 +339,7 @@ public partial class VODListTabletView : ContentPage
         }
         catch (Exception e)
         {
-            return;
+            await Application.Current.MainPage.DisplayAlert("Oppss", "Connection Error", "OK");
         }
     }
 
@@ -417,8 +419,6 @@ public partial class VODListTabletView : ContentPage
                     Application.Current.Properties.Remove("trailerListCache");
                 }
 
-                Application.Current.Properties.Add("trailerListCache", trailerListCache);
-
                 JObject results = JObject.Parse(resultLine);
                 JContainer Contents = (JContainer)JsonConvert.DeserializeObject(resultLine);
 
@@ -464,7 +464,12 @@ public partial class VODListTabletView : ContentPage
                         }
                         Application.Current.Properties.Add("trailerListCache" + (counter++).ToString(), results2["videoUrl"].ToString());
                     }
+                    else
+                    {
+                        Application.Current.Properties.Remove("trailerListCache" + (counter++).ToString());
+                    }
                 }
+                Application.Current.Properties.Add("trailerListCache", trailerListCache);
 
                 TrailerList.ItemsSource = ContentPartnersTrailer;
                 double getMathGridHeight = (double)ContentPartnersTrailer.Count / (double)4;
@@ -475,7 +480,10 @@ public partial class VODListTabletView : ContentPage
         }
         catch (Exception e)
         {
-            return;
+            TrailerList.ItemsSource = ContentPartnersTrailer;
+            TrailerList.HeightRequest = Math.Ceiling((double)ContentPartnersTrailer.Count / (double)4) * 260;
+            BindingContext = this;
+            await Application.Current.MainPage.DisplayAlert("Oppss", "Connection Error", "OK");
         }
     }
 }

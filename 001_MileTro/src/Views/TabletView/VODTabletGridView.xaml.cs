@@ -221,12 +221,17 @@ namespace MileTro.Views.TabletView
                                 else
                                 {
                                     if (navStack.Count != 0 && navStack.Last().GetType() == typeof(PlayVODTabletView))
+                                    {
+                                        activityIndicator.IsVisible = false;
+                                        activityIndicator.IsRunning = false;
+                                        LiveContent.IsEnabled = true;
                                         return;
+                                    }
 
                                     if (Application.Current.Properties.ContainsKey("VODGAVideoTitle") == true)
                                         Application.Current.Properties.Remove("VODGAVideoTitle");
 
-                                    Application.Current.Properties.Add("VODGAVideoTitle", PopupVideoTitle);
+                                    Application.Current.Properties.Add("VODGAVideoTitle", (e.ItemData as NewVideoOnDemandObject).VideoTitle);
 
                                     // If from the main page of play vod tablet then BROADCAST
                                     if (IsFromPlayVODPage == true)
@@ -263,7 +268,7 @@ namespace MileTro.Views.TabletView
                                 if (Application.Current.Properties.ContainsKey("VODGAVideoTitle") == true)
                                     Application.Current.Properties.Remove("VODGAVideoTitle");
 
-                                Application.Current.Properties.Add("VODGAVideoTitle", PopupVideoTitle);
+                                Application.Current.Properties.Add("VODGAVideoTitle", (e.ItemData as NewVideoOnDemandObject).VideoTitle);
 
                                 // If from the main page of play vod tablet then BROADCAST
                                 if (IsFromPlayVODPage == true)
@@ -291,7 +296,7 @@ namespace MileTro.Views.TabletView
                             if (Application.Current.Properties.ContainsKey("VODGAVideoTitle") == true)
                                 Application.Current.Properties.Remove("VODGAVideoTitle");
 
-                            Application.Current.Properties.Add("VODGAVideoTitle", PopupVideoTitle);
+                            Application.Current.Properties.Add("VODGAVideoTitle", (e.ItemData as NewVideoOnDemandObject).VideoTitle);
 
                             // If from the main page of play vod tablet then BROADCAST
                             if (IsFromPlayVODPage == true)
@@ -494,7 +499,12 @@ namespace MileTro.Views.TabletView
                                 else
                                 {
                                     if (navStack.Count != 0 && navStack.Last().GetType() == typeof(PlayVODTabletView))
+                                    {
+                                        activityIndicator.IsVisible = false;
+                                        activityIndicator.IsRunning = false;
+                                        LiveContent.IsEnabled = true;
                                         return;
+                                    }
 
                                     if (Application.Current.Properties.ContainsKey("VODGAVideoTitle") == true)
                                         Application.Current.Properties.Remove("VODGAVideoTitle");

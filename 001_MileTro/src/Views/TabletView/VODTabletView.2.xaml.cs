@@ -34,6 +34,7 @@ namespace MileTro.Views.TabletView
         {
             IsLoading = true;
            await Task.Delay(500);
+            var loadCompletion = new TaskCompletionSource<bool>();
             Device.BeginInvokeOnMainThread(async () =>
             {
                 pullToRefresh.IsEnabled = false;
@@ -167,6 +168,7 @@ namespace MileTro.Views.TabletView
                     {
                         pullToRefresh.IsEnabled = true;
                         LiveContent.IsEnabled = true;
+                        loadCompletion.TrySetResult(true);
                     }
                 }
                 else
@@ -304,9 +306,11 @@ namespace MileTro.Views.TabletView
                     {
                         pullToRefresh.IsEnabled = true;
                         LiveContent.IsEnabled = true;
+                        loadCompletion.TrySetResult(true);
                     }
                 }
             });
+            await loadCompletion.Task;
             IsLoading = false;
         }
     }

@@ -30,7 +30,7 @@ namespace MileTro.Views.TabletView
             IsLoading = false;
 
             //Fetch Data
-            Device.BeginInvokeOnMainThread(async () =>
+            await Device.InvokeOnMainThreadAsync(async () =>
             {
                 try
                 {
@@ -128,7 +128,7 @@ namespace MileTro.Views.TabletView
                 }
                 catch (Exception x)
                 {
-                    //return empty
+                    await Application.Current.MainPage.DisplayAlert("Oppss", "Connection Error", "OK");
                     return;
                 }
                 finally

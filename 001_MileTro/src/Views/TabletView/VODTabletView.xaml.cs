@@ -128,7 +128,7 @@ namespace MileTro.Views.TabletView
         public async Task getBLA()
         {
             await Task.Delay(1);
-            Device.BeginInvokeOnMainThread(async () =>
+            await Device.InvokeOnMainThreadAsync(async () =>
             {
                 try
                 {
@@ -181,7 +181,7 @@ namespace MileTro.Views.TabletView
         {
             await Task.Delay(1);
             IsLoading = true;
-            Device.BeginInvokeOnMainThread(async () =>
+            await Device.InvokeOnMainThreadAsync(async () =>
             {
                 try
                 {
@@ -292,6 +292,9 @@ namespace MileTro.Views.TabletView
                                         }
                                         else
                                         {
+                                            IsBusy.IsRunning = false;
+                                            IsBusy.IsVisible = false;
+                                            LiveContent.IsEnabled = true;
                                             adsList.Clear();
                                             adsList.Add(new AlacarteDataStruct()
                                             {
@@ -322,12 +325,19 @@ namespace MileTro.Views.TabletView
                                 }
 
                             }
+                            else
+                            {
+                                IsBusy.IsRunning = false;
+                                IsBusy.IsVisible = false;
+                                LiveContent.IsEnabled = true;
+                            }
                         }
                         catch (Exception ex)
                         {
                             IsBusy.IsRunning = false;
                             IsBusy.IsVisible = false;
                             LiveContent.IsEnabled = true;
+                            await Application.Current.MainPage.DisplayAlert("Oppss", "Connection Error", "OK");
                         }
                     }
                 }

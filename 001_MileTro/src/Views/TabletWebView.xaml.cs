@@ -20,6 +20,7 @@ namespace MileTro.Views
         {
             BusyIndicator.HeightRequest = Xamarin.Forms.Application.Current.MainPage.Height;
             BusyIndicator.WidthRequest = Xamarin.Forms.Application.Current.MainPage.Width;
+            BusyIndicator.IsVisible = true;
             DependencyService.Get<IOrientationService>().Landscape();
             if (e.Url.StartsWith("https://www.tvportal.example/"))
             {

@@ -67,6 +67,8 @@ namespace MileTro.Views
                             if (retData.Count > 0)
                             {
                                 var video = retData.Where(x => x.Id == id).FirstOrDefault();
+                                if (video == null)
+                                    return;
                                 BindingContext = video;
 
                                 webView.Source = video.VideoUrl;
@@ -103,6 +105,8 @@ namespace MileTro.Views
                             if (retData.Count > 0)
                             {
                                 var video = retData.Where(x => x.Id == id).FirstOrDefault();
+                                if (video == null)
+                                    return;
                                 BindingContext = video;
 
                                 webView.Source = video.VideoUrl;
@@ -123,13 +127,15 @@ namespace MileTro.Views
             }
             catch(Exception ex)
             {
-
+                await DisplayAlert(Utillity.ServiceRepository.lblThere, ex.Message, Utillity.ServiceRepository.lblClose);
             }
         }
 
         private async void ContentPartnersVideoShare_Tapped(object sender, EventArgs e)
         {
-            var video = BindingContext as VideoViewModel;
+            var video = (e as TappedEventArgs)?.Parameter as VideoViewModel ?? BindingContext as VideoViewModel;
+            if (video == null)
+                return;
 
             var subscribeOptions = new string[]
                         {
@@ -143,13 +149,7 @@ namespace MileTro.Views
             switch (selectedOption)
             {
                 case var value when value == Utillity.ServiceRepository.lblCopy:
-                    await Share.RequestAsync(new ShareTextRequest
-                    {
-                        Text = $"{string.Concat("*", Utillity.ServiceRepository.appName, "*")}\n{ "\n"}\n Video Title: " + video.VideoTitle + "\n Video Video Url: " + video.VideoUrl + "\n",
-
-                        Title = "Share " + video.VideoTitle,
-
-                    });
+                    await Clipboard.SetTextAsync($"{string.Concat("*", Utillity.ServiceRepository.appName, "*")}\n{ "\n"}\n Video Title: " + video.VideoTitle + "\n Video Video Url: " + video.VideoUrl + "\n");
                     break;
                 case var value when value == Utillity.ServiceRepository.lblShareWeb:
                     await Share.RequestAsync(new ShareTextRequest

@@ -94,6 +94,7 @@ namespace MileTro.Views
             CategoryID = data;
             SelectData();
             TVGuideURLs = media_url;
+            url = _url;
             YoutubeId = Youtube_ID;
             HeadlineText = headlinetext;
             Text = text;

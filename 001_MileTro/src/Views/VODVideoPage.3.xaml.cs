@@ -87,7 +87,7 @@ namespace MileTro.Views
                 var permissionStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Location);
                 if(Xamarin.Forms.Device.RuntimePlatform == "iOS")
                 {
-                    if (ATTrackingManager.TrackingAuthorizationStatus == ATTrackingManagerAuthorizationStatus.Authorized)
+                    if (ATTrackingManager.TrackingAuthorizationStatus == ATTrackingManagerAuthorizationStatus.Authorized && permissionStatus == Plugin.Permissions.Abstractions.PermissionStatus.Granted)
                     {
                         var location = await Geolocation.GetLastKnownLocationAsync();
                               if (location != null)
@@ -256,6 +256,9 @@ namespace MileTro.Views
                 {
                     videoPlayerIsActive = true;
                     videoPlayerForAdsIsActive = false;
+                    if (!sliderDragHandlersAttached)
+                    {
+                    sliderDragHandlersAttached = true;
                     VideoSlider.DragStarted += (s, e) =>
                     {
                         videoPlayer.Pause();
@@ -292,7 +295,7 @@ namespace MileTro.Views
                                                 }
                                                 else
                                                 {
-                                                    AllMidrollsArePlayed = true;
+                                                    AllMidrollsArePlayed = MidrollAds.All(m => m.already_played);
                                                 }
                                             }
                                             else
@@ -315,6 +318,7 @@ namespace MileTro.Views
                             videoPlayer.Play();
                         }
                     };
+                    }
                     if (!noAds)
                     {
                         if (PrerollIsPlaying && showingInterstitialAd)
@@ -354,7 +358,7 @@ namespace MileTro.Views
                                                 }
                                                 else
                                                 {
-                                                    AllMidrollsArePlayed = true;
+                                                    AllMidrollsArePlayed = MidrollAds.All(m => m.already_played);
                                                 }
                                             }
 
@@ -736,5 +740,6 @@ namespace MileTro.Views
                 }
             }
             bool GoogleAdIsPlaying { get; set; }
+            bool sliderDragHandlersAttached { get; set; }
         }
 }

@@ -114,6 +114,11 @@ namespace MileTro.Views
                 }
             } catch(Exception)
             {
+                PrerollIsPlaying = false;
+                if (PrerollIndex < PrerollAds.Count())
+                {
+                    PrerollIndex++;
+                }
             }
         }
 
@@ -199,7 +204,7 @@ namespace MileTro.Views
                 }
             }  catch (Exception)
             {
-
+                MidrollIsPlaying = false;
             }
         }
 
@@ -425,6 +430,7 @@ namespace MileTro.Views
         }
 
         private TimeSpan CurrentPositionofAds { get; set; }
+        private static readonly HttpClient adTagClient = new HttpClient();
         public async void test_link(object sender, EventArgs e)
         {
             try
@@ -449,9 +455,15 @@ namespace MileTro.Views
 
         public async void SaveReports(Report report_data)
         {
-            var content = new StringContent(JsonConvert.SerializeObject(report_data));
-            var url = new Uri(App.apiLink + "/cms/add-report");
-            await App.hTTPClient.PostAsync(url, content);
+            try
+            {
+                var content = new StringContent(JsonConvert.SerializeObject(report_data));
+                var url = new Uri(App.apiLink + "/cms/add-report");
+                await App.hTTPClient.PostAsync(url, content);
+            }
+            catch (Exception)
+            {
+            }
         }
 
 
@@ -513,16 +525,20 @@ namespace MileTro.Views
 
                     if (ad_detail.ad_type != "preroll")
                     {
-                        break;
+                        continue;
                     }
 
                     if (ad_detail.ad_server_type == "Muvi")
                     {
                         Uri url = new Uri(ad_detail.ad_tag_url);
-                        HttpClient hc = new HttpClient();
-                        var response = await hc.GetAsync(url);
+                        HttpClient hc = adTagClient;
+                        string xml;
+                        using (var response = await hc.GetAsync(url))
+                        {
+                            xml = await response.Content.ReadAsStringAsync();
+                        }
 
-                        XDocument doc = XDocument.Parse(await response.Content.ReadAsStringAsync());
+                        XDocument doc = XDocument.Parse(xml);
 
                         // Result for returning value
                         normal_url = doc.Root.Element("Ad").Element("InLine").Element("Creatives").Element("Creative").Element("Linear").Element("MediaFiles").Element("MediaFile").Value.ToString();
@@ -571,16 +587,23 @@ namespace MileTro.Views
                     if (ad_detail.ad_server_type == "Muvi")
                     {
                         Uri url = new Uri(ad_detail.ad_tag_url);
-                        HttpClient hc = new HttpClient();
+                        HttpClient hc = adTagClient;
                         HttpResponseMessage response = await hc.GetAsync(url);
 
                         if (response.IsSuccessStatusCode)
                         {
-                            XDocument doc = XDocument.Parse(await response.Content.ReadAsStringAsync());
+                            try
+                            {
+                                XDocument doc = XDocument.Parse(await response.Content.ReadAsStringAsync());
 
-                            // Result for returning value
-                            ad_source_url = doc.Root.Element("Ad").Element("InLine").Element("Creatives").Element("Creative").Element("Linear").Element("MediaFiles").Element("MediaFile").Value.ToString();
-                            ads_redirect_url = doc.Root.Element("Ad").Element("InLine").Element("Creatives").Element("Creative").Element("Linear").Element("VideoClicks").Element("ClickThrough").Value.ToString();
+                                // Result for returning value
+                                ad_source_url = doc.Root.Element("Ad").Element("InLine").Element("Creatives").Element("Creative").Element("Linear").Element("MediaFiles").Element("MediaFile").Value.ToString();
+                                ads_redirect_url = doc.Root.Element("Ad").Element("InLine").Element("Creatives").Element("Creative").Element("Linear").Element("VideoClicks").Element("ClickThrough").Value.ToString();
+                            }
+                            catch (Exception)
+                            {
+                                continue;
+                            }
                         }
                     }
 

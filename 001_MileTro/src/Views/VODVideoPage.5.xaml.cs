@@ -33,7 +33,7 @@ namespace MileTro.Views
                     IsBusy.IsVisible = true;
                     IsBusy.IsRunning = true;
                     string cacheName = "VODCache";
-                    if (Application.Current.Properties.ContainsKey(cacheName))
+                    if (Application.Current.Properties.ContainsKey(cacheName) && (DateTime.Now - DateTime.Parse(((JContainer)JsonConvert.DeserializeObject((string)Application.Current.Properties[cacheName]))["Timestamp"].ToString())).TotalHours <= 2)
                     {
                         try
                         {
@@ -128,10 +128,7 @@ namespace MileTro.Views
                                     Timestamp = DateTime.Now.ToString()
                                 };
                                 var cacheObject_ = JsonConvert.SerializeObject(cacheObject);
-                                if (!Application.Current.Properties.ContainsKey(cacheName))
-                                {
-                                    Application.Current.Properties.Add(cacheName, cacheObject_);
-                                }
+                                Application.Current.Properties[cacheName] = cacheObject_;
 
 
                                 var jObj = JObject.Parse(cacheObject.Content);

@@ -52,7 +52,7 @@ namespace MileTro.Views
                     foreach (JObject e2 in ((dynObj))["videoDetails"])
                     {
                         string label = e2["resolution"].ToString();
-                        if (e2["resolution"].ToString() == "BEST")
+                        if (e2["resolution"].ToString() == "BEST" && ((JContainer)((dynObj))["videoDetails"]).Count > 1)
                         {
                             if (((dynObj))["videoDetails"][1]["resolution"].ToString() == "720")
                             {
@@ -149,7 +149,11 @@ namespace MileTro.Views
                 HttpClient client = new HttpClient();
                 DateTime startTime = DateTime.Now;
 
-                byte[] contents = await client.GetByteArrayAsync(URL);
+                byte[] contents;
+                using (client)
+                {
+                    contents = await client.GetByteArrayAsync(URL);
+                }
 
                 DateTime endTime = DateTime.Now;
                 int size = contents.Length;
@@ -250,7 +254,7 @@ namespace MileTro.Views
                 VODGATrackingID = ContentToBeShared.VODGATrackingID,
                 Name = ContentToBeShared.Name,
                 Description = ContentToBeShared.Description,
-                Genre = ContentToBeShared.Permalink,
+                Genre = ContentToBeShared.Genre,
                 Director = ContentToBeShared.Director,
                 Cast = ContentToBeShared.Cast,
                 EpisodeGenre = ContentToBeShared.EpisodeGenre,

@@ -97,7 +97,7 @@ namespace MileTro.Views
                     VODGATrackingID = model.VODGATrackingID,
                     Name = model.Name,
                     Description = model.Description,
-                    Genre = model.Permalink,
+                    Genre = model.Genre,
                     Director = model.Director,
                     Cast = model.Cast,
                     EpisodeGenre = model.EpisodeGenre,
@@ -111,7 +111,13 @@ namespace MileTro.Views
 
                 NaviBarText.Text = genre;
 
-                if (model.VideoTitle == "SOON") return;
+                if (model.VideoTitle == "SOON")
+                {
+                    VideoGrid.IsEnabled = true;
+                    IsBusy.IsRunning = false;
+                    IsBusy.IsVisible = false;
+                    return;
+                }
 
                 string userData = Xamarin.Essentials.Preferences.Get("UserData", "Empty");
                 var data_container = JsonConvert.DeserializeObject(userData) as JContainer;

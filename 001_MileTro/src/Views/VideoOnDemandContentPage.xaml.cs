@@ -571,6 +571,7 @@ namespace MileTro.Views
                     }
                     catch (Exception)
                     {
+                        await DisplayAlert("Oppss", "Connection Error", "OK");
                     }
                 }
                 catch (Exception CacheException)

@@ -47,7 +47,7 @@ namespace MileTro.Views
         ObservableCollection<LiveNowObject> liveChannels = new ObservableCollection<LiveNowObject>();
         AuthServices authServices = new AuthServices();
         /// <summary>
-        /// The off-air window runs from 00:30 to 05:30 inclusive on that date, so a signed-in tap
+        /// The off-air window runs from 00:30 to 05:30 inclusive on each day, so a signed-in tap
         /// at 03:00 shows the notice while one at 05:31 opens the player.
         /// </summary>
         DateTime unbroadcastStartTime = new DateTime(today.Year, today.Month, today.Day, 0, 30, 0);
@@ -102,7 +102,7 @@ namespace MileTro.Views
                         else
                         {
                             pullToRefresh.IsRefreshing = false;
-                            if (DateTime.Now >= unbroadcastStartTime && DateTime.Now <= unbroadcastEndTime)
+                            if (DateTime.Now.TimeOfDay >= unbroadcastStartTime.TimeOfDay && DateTime.Now.TimeOfDay <= unbroadcastEndTime.TimeOfDay)
                             {
                                 notBroadcastingPrompt.IsVisible = true;
                             }
@@ -122,6 +122,7 @@ namespace MileTro.Views
                             liveChannels.Shuffle();
                             liveChannels.Add(chosenContent);
                             liveChannels = new ObservableCollection<LiveNowObject>(liveChannels.Reverse());
+                            ChannelListView1.ItemsSource = liveChannels;
                             ChannelListView1.IsVisible = true;
                             ChannelListView1.IsEnabled = true;
                             IsBusy.IsRunning = false;
@@ -170,7 +171,7 @@ namespace MileTro.Views
         /// </summary>
         public async void OnSelectedChannel(LiveNowObject channel)
         {
-            if (userisLoggedIn && DateTime.Now >= unbroadcastStartTime && DateTime.Now <= unbroadcastEndTime)
+            if (userisLoggedIn && DateTime.Now.TimeOfDay >= unbroadcastStartTime.TimeOfDay && DateTime.Now.TimeOfDay <= unbroadcastEndTime.TimeOfDay)
             {
                 notBroadcastingPrompt.IsVisible = true;
             }
@@ -315,6 +316,7 @@ namespace MileTro.Views
                             Application.Current.Properties.Add("liveTvBannerCache", serializeCacheData);
                             var jsonContent = JObject.Parse(cacheData.Content);
                             var data = (JContainer)JsonConvert.DeserializeObject(cacheData.Content);
+                            liveChannels.Clear();
                             foreach (var live in jsonContent["data"])
                             {
                                 liveChannels.Add(new LiveNowObject
@@ -382,14 +384,14 @@ namespace MileTro.Views
                             Timestamp = DateTime.Now.ToString(),
                         };
 
-                        // The list is cleared only after a successful response, so a failed
-                        // refresh keeps the rows already shown.
-                        liveChannels.Clear();
+                        // The list is cleared only after a successful response is parsed, so a
+                        // failed refresh keeps the rows already shown.
                         var jsonContent = JObject.Parse(cacheData.Content);
                         var data = (JContainer)JsonConvert.DeserializeObject(cacheData.Content);
+                        var freshChannels = new List<LiveNowObject>();
                         foreach (var live in jsonContent["data"])
                         {
-                            liveChannels.Add(new LiveNowObject 
+                            freshChannels.Add(new LiveNowObject 
                             {
                                 ImageUrl = live["allposters"]["thumb"].ToString(),
                                 VideoUrl = live["feed_url"].ToString(),
@@ -400,6 +402,11 @@ namespace MileTro.Views
                                 ColorStatus = "#b4b4b4",
                                 OutlineColor = Color.Transparent,
                             });
+                        }
+                        liveChannels.Clear();
+                        foreach (var fresh in freshChannels)
+                        {
+                            liveChannels.Add(fresh);
                         }
 
                         // Writing the cache with a new timestamp restarts the two-hour window used
@@ -424,6 +431,7 @@ namespace MileTro.Views
                 catch (Exception)
                 {
                     pullToRefresh.IsRefreshing = false;
+                    await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Oppss", "Connection Error", "OK");
                 }
                 finally
                 {

@@ -77,6 +77,8 @@ namespace MileTro.Views
         /// </summary>
         ObservableCollection<TrailersObject> ContentPartners = new ObservableCollection<TrailersObject>();
 
+        bool isLoadingTrailers;
+
         public ViewTrailers()
         {
             try
@@ -102,14 +104,15 @@ namespace MileTro.Views
         }
 
         /// <summary>
-        /// Fetches the list, replaces the list cache, then fetches details for each entry in turn.
+        /// Fetches the list, fetches details for each entry in turn, then stores the list cache.
         /// For every successful detail response it adds a row and writes the video URL under
-        /// "trailerListCache" plus a counter starting at 1, so the first stored item's URL sits
+        /// "trailerListCache" plus the item's position starting at 1, so the first item's URL sits
         /// under "trailerListCache1". A non-success list response leaves the rows and the spinner
         /// as they were.
         /// </summary>
         public async Task RequestTrailersContentDetails()
         {
+            isLoadingTrailers = true;
             try
             {
 
@@ -135,7 +138,6 @@ namespace MileTro.Views
                         Application.Current.Properties.Remove("trailerListCache");
 
                     }
-                    Application.Current.Properties.Add("trailerListCache", JsonConvert.SerializeObject(cacheObject));
 
                     JObject joResponseParent = JObject.Parse(getJson);
                     JContainer contentCast = JsonConvert.DeserializeObject(getJson) as JContainer;
@@ -146,8 +148,8 @@ namespace MileTro.Views
                     foreach (var getContentResult in joResponseParent["data"])
                     {
                         // Requests run one after another, so load time grows with the number of
-                        // trailers. An item whose detail request fails gets no row and does not
-                        // advance the counter.
+                        // trailers. An item whose detail request fails gets no row and its
+                        // numbered key is removed.
                         HttpResponseMessage httpResponseMessageStream = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-video-details?content_uniq_id=" + getContentResult["muvi_uniq_id"].ToString() + "&stream_uniq_id=" + getContentResult["movie_stream_uniq_id"].ToString()));
                         if (httpResponseMessageStream.IsSuccessStatusCode)
                         {
@@ -179,10 +181,15 @@ namespace MileTro.Views
                                 Application.Current.Properties.Remove("trailerListCache"+ counter.ToString());
                             }
                             // The post-increment builds the key from the current counter, then
-                            // advances it for the next stored item.
+                            // advances it for the next item.
                             Application.Current.Properties.Add("trailerListCache" + counter++.ToString(), contentInfo["videoUrl"].ToString());
                         }
+                        else
+                        {
+                            Application.Current.Properties.Remove("trailerListCache" + counter++.ToString());
+                        }
                     }
+                    Application.Current.Properties.Add("trailerListCache", JsonConvert.SerializeObject(cacheObject));
                    // Assigned after the loop, so the rows appear together once every detail
                    // request has finished.
                    TESTTEST.ItemsSource = ContentPartners;
@@ -198,6 +205,13 @@ namespace MileTro.Views
             }
             catch (Exception)
             {
+                TESTTEST.ItemsSource = ContentPartners;
+                IsBusy.IsRunning = false;
+                IsBusy.IsVisible = false;
+            }
+            finally
+            {
+                isLoadingTrailers = false;
             }
         }
 
@@ -252,9 +266,13 @@ namespace MileTro.Views
 
 
                                     // The counter matches the numbering used when the keys were
-                                    // written, so the nth item read takes "trailerListCacheN". A
-                                    // missing key throws, and the inner catch absorbs it with the
-                                    // rows added so far still in the collection.
+                                    // written, so the nth item read takes "trailerListCacheN". An
+                                    // item without a key had no video details and gets no row.
+                                    if (!Application.Current.Properties.ContainsKey("trailerListCache" + counter.ToString()))
+                                    {
+                                        counter++;
+                                        continue;
+                                    }
                                     ContentPartners.Add(new TrailersObject {
                                         ImageUrl = getContentResult["allposters"]["thumb"].ToString(),
                                         VideoName = getContentResult["name"].ToString(),
@@ -275,7 +293,7 @@ namespace MileTro.Views
                         }
                         catch (Exception)
                         {
-
+                            await RequestTrailersContentDetails();
                         }
 
                     }
@@ -317,6 +335,12 @@ namespace MileTro.Views
 
             Device.BeginInvokeOnMainThread(async () => {
 
+                if (isLoadingTrailers)
+                {
+                    pullToRefresh.IsRefreshing = false;
+                    return;
+                }
+                isLoadingTrailers = true;
                 try
                 {
                     HttpResponseMessage httpResponseMessage = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-trailer-list?permalink=trailer"));
@@ -364,6 +388,10 @@ namespace MileTro.Views
                                 Application.Current.Properties.Add("trailerListCache" + counter++.ToString(), contentInfo["videoUrl"].ToString());
 
                             }
+                            else
+                            {
+                                Application.Current.Properties.Remove("trailerListCache" + counter++.ToString());
+                            }
                         }
 
                         //Cache new Trailer Content List
@@ -400,6 +428,7 @@ namespace MileTro.Views
                     // Runs on success, on failure and on a non-success status, so the pull
                     // indicator is dismissed in every case.
                     pullToRefresh.IsRefreshing = false;
+                    isLoadingTrailers = false;
 
                 }
             });

@@ -55,7 +55,7 @@ namespace MileTro.Views
                             imageView.IsVisible = true;
                             IconLabel.Text = "PPV";
                             tvImageView.IsVisible = false;
-                            Task.Factory.StartNew(() =>
+                            Device.BeginInvokeOnMainThread(() =>
                             {
                                 imageView.Source = string.Format("{0}{1}", Settings.VideoBannerURL, videoData.DefaultThumbnailImage);
                             });

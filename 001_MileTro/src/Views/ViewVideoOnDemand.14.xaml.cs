@@ -20,7 +20,8 @@ namespace MileTro.Views
         {
             base.OnParentSet();
 
-            this.BindingContext = Parent.BindingContext;
+            if (Parent != null)
+                this.BindingContext = Parent.BindingContext;
         }
 
         #endregion

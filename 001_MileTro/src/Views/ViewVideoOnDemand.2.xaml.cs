@@ -47,7 +47,7 @@ namespace MileTro.Views
         public int selected_list { get; set; }
         public async Task GetVODVideoList()
         {
-            Device.BeginInvokeOnMainThread(async () =>
+            await Device.InvokeOnMainThreadAsync(async () =>
             {
                 LoadingView.IsVisible = true;
                 loadingIcon.IsVisible = true;
@@ -283,6 +283,7 @@ namespace MileTro.Views
             }
             catch (Exception)
             {
+                await Application.Current.MainPage.DisplayAlert("Oppss", "Connection Error", "OK");
             }
         }
         public void closePrompt()
@@ -478,6 +479,7 @@ namespace MileTro.Views
             Application.Current.Properties.Add("VODGATrackingID", VODGATrackingID);
             if (Device.RuntimePlatform == Device.Android)
             {
+                MessagingCenter.Unsubscribe<VODVideoPage>(this, "r");
                 MessagingCenter.Subscribe<VODVideoPage>(this, "r", sender => {
                     CarouselItems.Clear();
                     CarouselInit();

@@ -76,7 +76,7 @@ namespace MileTro.Views
                 VODGATrackingID = Object.VODGATrackingID,
                 Name = Object.Name,
                 Description = Object.Description,
-                Genre = Object.Permalink,
+                Genre = Object.Genre,
                 Director = Object.Director,
                 Cast = Object.Cast,
                 EpisodeGenre = Object.EpisodeGenre,
@@ -164,7 +164,8 @@ namespace MileTro.Views
                 // Font family per platform: iOS takes the bare font name, Android a "file#family"
                 // string, and any other platform an Assets path in the same form.
                 shareLabel.FontFamily = Device.RuntimePlatform == "iOS" ? "CenturyGothic" : Device.RuntimePlatform == "Android" ? "CenturyGothic.ttf#Open Sans" : "Assets/Fonts/CenturyGothic.ttf#Open Sans";
-                shareLabel.GestureRecognizers.Add(tapGestureRecognizer);
+                if (!shareLabel.GestureRecognizers.Contains(tapGestureRecognizer))
+                    shareLabel.GestureRecognizers.Add(tapGestureRecognizer);
 
                 watchLabel.Text = "Watch Now";
                 watchLabel.TextColor = Color.White;
@@ -172,7 +173,8 @@ namespace MileTro.Views
                 watchLabel.HorizontalTextAlignment = TextAlignment.End;
                 // Same per-platform font choice as the Share label, so both entries match.
                 watchLabel.FontFamily = Device.RuntimePlatform == "iOS" ? "CenturyGothic" : Device.RuntimePlatform == "Android" ? "CenturyGothic.ttf#Open Sans" : "Assets/Fonts/CenturyGothic.ttf#Open Sans";
-                watchLabel.GestureRecognizers.Add(watchNowPopup_Tapped);
+                if (!watchLabel.GestureRecognizers.Contains(watchNowPopup_Tapped))
+                    watchLabel.GestureRecognizers.Add(watchNowPopup_Tapped);
 
                 // Share is added first, so it sits above Watch Now in the stack.
                 stackPopup.Children.Add(shareLabel);

@@ -113,8 +113,10 @@ namespace MileTro.Views
                             drm.openGenericPrompt(false, false);
                             IsBusyLoading.IsRunning = false;
                             IsBusyLoading.IsVisible = false;
+                            loadingIcon.IsVisible = false;
                             Gridlayout.IsVisible = true;
                             Gridlayout.IsEnabled = true;
+                            WholePageScrollView.IsEnabled = true;
                         }
                         else
                         {
@@ -239,6 +241,7 @@ namespace MileTro.Views
                         // only a workaround for android to update the content 
                         if (Device.RuntimePlatform == Device.Android)
                         {
+                            MessagingCenter.Unsubscribe<Login>(this, "r");
                             MessagingCenter.Subscribe<Login>(this, "r", loginPage =>
                             {
                                 CarouselItems.Clear();
@@ -312,12 +315,23 @@ namespace MileTro.Views
                     }
 
                 }
-                catch (Exception ex) { }
+                catch (Exception ex)
+                {
+                    loadingIcon.IsVisible = false;
+                    IsBusyLoading.IsRunning = false;
+                    IsBusyLoading.IsVisible = false;
+                    Gridlayout.IsEnabled = true;
+                    WholePageScrollView.IsEnabled = true;
+                }
 
             }
             catch (Exception ex)
             {
-
+                loadingIcon.IsVisible = false;
+                IsBusyLoading.IsRunning = false;
+                IsBusyLoading.IsVisible = false;
+                Gridlayout.IsEnabled = true;
+                WholePageScrollView.IsEnabled = true;
             }
 
          }

@@ -310,9 +310,8 @@ namespace MileTro.Views
         }
 
         /// <summary>
-        /// The returned task completes once the loading work is queued to the main thread, not when
-        /// the download finishes. The idle state is restored by the finally block inside the queued
-        /// work.
+        /// The returned task completes when the loading work on the main thread has finished. The
+        /// idle state is restored by the finally block inside that work.
         /// </summary>
         private async Task RefreshData()
         {
@@ -325,7 +324,7 @@ namespace MileTro.Views
 
             // The fetch and every collection update run on the main thread, because these
             // collections and controls are bound to the UI.
-            Device.BeginInvokeOnMainThread(async () =>
+            await Device.InvokeOnMainThreadAsync(async () =>
             {
                 try
                 {
@@ -362,9 +361,11 @@ namespace MileTro.Views
                         var o = JObject.Parse(cacheObj.Content);
                         var results = (JContainer)JsonConvert.DeserializeObject(cacheObj.Content);
                         // Each entry of the "data" array is read by key. A missing key or
-                        // unexpected shape throws, which ends the whole refresh at the catch.
+                        // unexpected shape throws, and that entry is skipped.
                         foreach (JToken content in o["data"])
                         {
+                            try
+                            {
                             // Only the first genre is checked. Titles whose first genre is
                             // "Content-partner" are skipped, and every later genre test uses this
                             // first genre too.
@@ -388,7 +389,7 @@ namespace MileTro.Views
                                 // "2020/01/05", throws.
                                 DateTime date = DateTime.ParseExact(datu, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                                 // An empty count becomes 0. Any non-numeric text makes int.Parse
-                                // throw and aborts the refresh.
+                                // throw and skips that title.
                                 int viewcount = (content["viewStatus"]["viewcount"]).ToString() == "" ? 0 : int.Parse((content["viewStatus"]["viewcount"]).ToString());
 
                                 // Only the exact string "0" means not pay-per-view. Any other
@@ -417,6 +418,10 @@ namespace MileTro.Views
                                     MuviUniqueID = (content["muvi_uniq_id"]).ToString(),
                                     MovieStreamUniqueID = (content["movie_stream_uniq_id"]).ToString()
                                 });
+                            }
+                            }
+                            catch (Exception)
+                            {
                             }
                         }
 
@@ -486,7 +491,7 @@ namespace MileTro.Views
                 }
                 catch (Exception)
                 {
-                    
+                    await Application.Current.MainPage.DisplayAlert("Oppss", "Connection Error", "OK");
                 }
                 finally
                 {
@@ -512,8 +517,6 @@ namespace MileTro.Views
                 }
             });
 
-            // Runs right after the work is queued, before the queued fetch finishes, so the
-            // context is set even if the download never completes.
             this.BindingContext = this;
         }
     }

@@ -2,7 +2,7 @@
  * Connects the shared app's analytics interface to the Google Play Services Analytics SDK on
  * Android. Initialize_NativeGAS fetches the tracking id from the backend, keeps it in
  * Application.Current.Properties under GATrackingID, and builds the first tracker. The page and
- * event methods then read that stored id and create a fresh tracker before each hit. The
+ * event methods then read that stored id and fetch the tracker kept for it before each hit. The
  * GoogleAnalytics instance and current tracker live in static fields, so every GAService object
  * shares them, and every other method needs initialization to have finished first.
  */
@@ -29,10 +29,13 @@ namespace MileTro.Droid
         /// </summary>
         private static GoogleAnalytics GAInstance = null;
         /// <summary>
-        /// Holds whichever tracker was created last, so user identity and exceptions go to the id
+        /// Holds whichever tracker was used last, so user identity and exceptions go to the id
         /// used by the most recent page or event call.
         /// </summary>
         private static Tracker GATracker = null;
+        private static readonly Dictionary<string, Tracker> GATrackers = new Dictionary<string, Tracker>();
+        private static string GAUser = null;
+        private static string GADimension2 = null;
         private static GAService thisRef = null;
         public string TrackingId = "UA-XXXXXXXXX-X";
         #endregion
@@ -40,6 +43,29 @@ namespace MileTro.Droid
         public GAService()
         {
 
+        }
+
+        private static Tracker GetTracker(string trackingId)
+        {
+            Tracker tracker;
+            if (!GATrackers.TryGetValue(trackingId, out tracker))
+            {
+                tracker = GAInstance.NewTracker(trackingId);
+                tracker.EnableExceptionReporting(true);
+                tracker.EnableAdvertisingIdCollection(true);
+                tracker.EnableAutoActivityTracking(true);
+                if (GADimension2 != null)
+                {
+                    tracker.Set("dimension2", GADimension2);
+                }
+                GATrackers[trackingId] = tracker;
+            }
+            if (GAUser != null)
+            {
+                tracker.SetHostname(GAUser);
+                tracker.Set("userId", GAUser);
+            }
+            return tracker;
         }
 
         /// <summary>
@@ -111,7 +137,9 @@ namespace MileTro.Droid
                     GATracker.EnableAutoActivityTracking(true);
                     // Quoted separators stay literal in every culture, giving month/day/year with
                     // a millisecond time that records when initialization ran.
-                    GATracker.Set("dimension2", DateTime.Now.ToString("MM'/'dd'/'yyyy HH':'mm':'ss.fff"));
+                    GADimension2 = DateTime.Now.ToString("MM'/'dd'/'yyyy HH':'mm':'ss.fff");
+                    GATracker.Set("dimension2", GADimension2);
+                    GATrackers[currentTrackerID] = GATracker;
 
 
 
@@ -133,6 +161,7 @@ namespace MileTro.Droid
         {
             // Writes the same user string to both the hostname and the userId field of the current
             // tracker, which must already exist.
+            GAUser = User;
             GATracker.SetHostname(User);
             GATracker.Set("userId", User);
         }
@@ -146,8 +175,8 @@ namespace MileTro.Droid
         {
             var currentTrackerID = Application.Current.Properties["GATrackingID"].ToString();
 
-            // A new tracker is built from the stored id on every call and replaces the shared one.
-            GATracker = GAInstance.NewTracker(currentTrackerID);
+            // The tracker kept for the stored id is fetched on every call and replaces the shared one.
+            GATracker = GetTracker(currentTrackerID);
 
             GATracker.SetScreenName(PageNameToTrack);
             GATracker.SetPage(ActivePage);
@@ -171,7 +200,7 @@ namespace MileTro.Droid
 
             // Uses the given id instead of the stored one and leaves the shared tracker pointing
             // at it afterwards.
-            GATracker = GAInstance.NewTracker(NewTrackingId);
+            GATracker = GetTracker(NewTrackingId);
 
             GATracker.SetScreenName(PageNameToTrack);
             GATracker.SetPage(ActivePage);
@@ -194,7 +223,7 @@ namespace MileTro.Droid
         {
             var currentTrackerID = Application.Current.Properties["GATrackingID"].ToString();
 
-            GATracker = GAInstance.NewTracker(currentTrackerID);
+            GATracker = GetTracker(currentTrackerID);
 
             EventBuilder Tracker = new EventBuilder();
             Tracker.SetCategory(GAEventCategory);
@@ -229,11 +258,11 @@ namespace MileTro.Droid
             // Track_App_Event.
             if (string.IsNullOrEmpty(NewTrackingId))
             {
-                GATracker = GAInstance.NewTracker(currentTrackerID);
+                GATracker = GetTracker(currentTrackerID);
             }
             else
             {
-                GATracker = GAInstance.NewTracker(NewTrackingId);
+                GATracker = GetTracker(NewTrackingId);
             }
 
             GATracker.Send(Tracker.Build());

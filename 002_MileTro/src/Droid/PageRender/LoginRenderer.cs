@@ -81,6 +81,8 @@ namespace MileTro.Droid.PageRender
                     new Uri("https://api.twitter.com/1.1/account/verify_credentials.json"),
                      parameters, loggedInAccount, false);
 
+            try
+            {
             await request.GetResponseAsync().ContinueWith(t =>
             {
                 var obj = JObject.Parse(t.Result.GetResponseText());
@@ -91,6 +93,12 @@ namespace MileTro.Droid.PageRender
                 twitter_id = (string)obj["id"];
 
             });
+            }
+            catch (Exception)
+            {
+                await Application.Current.MainPage.Navigation.PopModalAsync();
+                return;
+            }
 
             await Task.Delay(100);
 
@@ -140,7 +148,7 @@ namespace MileTro.Droid.PageRender
 
                     string is_rated = "";
                     HttpResponseMessage isRated = await hTTPClient.GetAsync(new Uri(
-                        App.apiLink + "/auth/check_user_rating?email=" + (string)loginContainer["email"]));
+                        App.apiLink + "/auth/check_user_rating?email=" + Uri.EscapeDataString((string)loginContainer["email"] ?? "")));
 
                     JContainer subCont = (JContainer)JsonConvert.DeserializeObject(await isRated.Content.ReadAsStringAsync());
 
@@ -176,6 +184,8 @@ namespace MileTro.Droid.PageRender
             }
             catch (Exception loginEx)
             {
+                msg = loginEx.Message;
+                failed = true;
             }
             finally
             {
@@ -352,7 +362,7 @@ namespace MileTro.Droid.PageRender
 
                         string is_rated = "";
                         HttpResponseMessage isRated = await App.hTTPClient.GetAsync(new Uri(
-                            App.apiLink + "/auth/check_user_rating?email=" + (string)loginContainer["email"]));
+                            App.apiLink + "/auth/check_user_rating?email=" + Uri.EscapeDataString((string)loginContainer["email"] ?? "")));
 
                         JContainer subCont = (JContainer)JsonConvert.DeserializeObject(await isRated.Content.ReadAsStringAsync());
 
@@ -387,9 +397,17 @@ namespace MileTro.Droid.PageRender
                     }
 
                 }
+                else
+                {
+                    msg = httpResponseMessage.ReasonPhrase;
+
+                    failed = true;
+                }
             }
             catch (Exception loginEx)
             {
+                msg = loginEx.Message;
+                failed = true;
             }
             finally
             {

@@ -73,7 +73,7 @@ namespace Syncfusion.Platform.Mapping
                 viewDensity = global::Android.Content.Res.Resources.System.DisplayMetrics.Density;
                 width = width <= 0 ? Android.Content.Res.Resources.System.DisplayMetrics.WidthPixels / viewDensity : width;
                 height = double.IsPositiveInfinity(height) || height <= 0 ? double.PositiveInfinity : height;
-                var sizeRequest = view.Element.Measure(view.Element.Width, height, MeasureFlags.IncludeMargins);
+                var sizeRequest = view.Element.Measure(width, height, MeasureFlags.IncludeMargins);
                 return new global::Android.Util.Size((int)(sizeRequest.Request.Width * viewDensity), (int)(sizeRequest.Request.Height * viewDensity));
             }
             else

@@ -99,6 +99,12 @@ namespace Android.Views
             }
         }
 
+        /// <summary>Reads a measure spec. Headless, a spec carries no mode bits: its size is the spec itself, 0 when open.</summary>
+        public static class MeasureSpec
+        {
+            public static int GetSize(int measureSpec) => Math.Max(measureSpec, 0);
+        }
+
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) =>
             SetMeasuredDimension(Math.Max(MinimumWidth, Math.Max(widthMeasureSpec, 0)), Math.Max(MinimumHeight, Math.Max(heightMeasureSpec, 0)));
 

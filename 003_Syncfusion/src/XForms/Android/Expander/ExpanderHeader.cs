@@ -327,7 +327,8 @@ namespace Syncfusion.XForms.Android.Expander
             }
 
             double height = this.MeasuredHeight > 0 ? this.MeasuredHeight : double.PositiveInfinity;
-            int width = widthMeasureSpec > 0 ? widthMeasureSpec : this.Resources.DisplayMetrics.WidthPixels;
+            int specWidth = global::Android.Views.View.MeasureSpec.GetSize(widthMeasureSpec);
+            int width = specWidth > 0 ? specWidth : this.Resources.DisplayMetrics.WidthPixels;
 
             Size size = CodeSharingHelper.MeasureTemplateView(this.HeaderView, width, height);
             if (this.IconView is not null && this.IconPosition != IconPosition.None)

@@ -81,6 +81,52 @@ namespace MileTro.Tests
             }
         }
 
+        // The returning connection closes the no-connection page alone: the modal page the user had open stays.
+        [Fact]
+        public void S3_TheReturningConnectionLeavesTheUsersModalPageOpen()
+        {
+            var home = AppHost.Start("phone");
+            Press(Named<Grid>(home, "LoginSignupGrid").Children[1] as Button);
+            var signup = AppHost.WaitFor(() => Platform.CurrentPage as Signup);
+            var before = Environment.GetEnvironmentVariable("MILETRO_NETWORK");
+            try
+            {
+                Network("none");
+                Assert.True(MainLoop.WaitUntil(() => Platform.CurrentPage is NoConnectionPage, AppHost.Wait));
+                Network("internet");
+                Assert.True(MainLoop.WaitUntil(() => !(Platform.CurrentPage is NoConnectionPage), AppHost.Wait));
+                MainLoop.Drain();
+                Assert.Same(signup, MainLoop.Invoke(() => Application.Current.MainPage.Navigation.ModalStack.LastOrDefault()));
+            }
+            finally
+            {
+                Network(before);
+            }
+        }
+
+        [Fact]
+        public void S3_APageShownModallyStaysWhenTheConnectionReturns()
+        {
+            AppHost.Start("tablet");
+            var before = Environment.GetEnvironmentVariable("MILETRO_NETWORK");
+            try
+            {
+                var modal = new ContentPage();
+                MainLoop.Invoke(() => Application.Current.MainPage.Navigation.PushModalAsync(modal));
+                Network("none");
+                Assert.True(MainLoop.WaitUntil(() => Platform.CurrentPage is NoConnectionPage, AppHost.Wait));
+                Network("internet");
+                Assert.True(MainLoop.WaitUntil(() => !(Platform.CurrentPage is NoConnectionPage), AppHost.Wait));
+                MainLoop.Drain();
+                Assert.Same(modal, Platform.CurrentPage);
+                Assert.Empty(MainLoop.Errors);
+            }
+            finally
+            {
+                Network(before);
+            }
+        }
+
         [Fact]
         public void D2_RenderersGiveTheEntriesTheirBackgroundAndTheUpdatesTheirLines()
         {

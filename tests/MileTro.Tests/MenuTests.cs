@@ -32,6 +32,29 @@ namespace MileTro.Tests
             }
         }
 
+        [Fact]
+        public void M1_StaticPagesOpenWhileTheServiceCannotBeReached()
+        {
+            var home = AppHost.Start("phone");
+            var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            closed.Start();
+            string apiLink = App.apiLink;
+            App.apiLink = "http://127.0.0.1:" + ((System.Net.IPEndPoint)closed.LocalEndpoint).Port + "/api/v1";
+            closed.Stop();
+            try
+            {
+                foreach (var menu in new[] { "PRIVACY POLICY", "TERMS AND CONDITIONS", "WHO WE ARE", "OUR NETWORK", "UPDATE", "JOIN US" })
+                {
+                    OpenMenu(home, menu);
+                    MainLoop.WaitUntil(() => MainLoop.Errors.Count > 0, TimeSpan.FromSeconds(1));
+                    MainLoop.Invoke(() => Application.Current.MainPage.Navigation.PopToRootAsync());
+                    Assert.True(MainLoop.WaitUntil(() => Platform.CurrentPage == home, AppHost.Wait));
+                }
+                Assert.Empty(MainLoop.Errors);
+            }
+            finally { App.apiLink = apiLink; }
+        }
+
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
@@ -86,6 +109,7 @@ namespace MileTro.Tests
             var map = MainLoop.Invoke(() => page.FindByName<Map>("MyMap"));
             Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => map.Pins.Count == 1), AppHost.Wait));
             Assert.Equal("MANILA", MainLoop.Invoke(() => map.Pins[0].Label));
+            Assert.Equal("14 34'18.19'‘N", MainLoop.Invoke(() => page.FindByName<Label>("selectedLatitude").Text));
 
             MainLoop.Invoke(() =>
             {

@@ -320,6 +320,19 @@ namespace MileTro.Tests
             MainLoop.Invoke(() => page.FindByName<Button>("MoreOrLessButton").SendClicked());
             Assert.Equal(-1, MainLoop.Invoke(() => page.FindByName<Label>("ContentDescription").MaxLines));
             Assert.Equal("SEE LESS", MainLoop.Invoke(() => page.FindByName<Button>("MoreOrLessButton").Text));
+
+            // Closed on another day's schedule, the drawer opens again on the description, today alone marked.
+            MainLoop.Invoke(() => Tapped(page.FindByName<Image>("ScheduleIcon")));
+            MainLoop.Invoke(() => Tapped(page.FindByName<Label>(other + "Label")));
+            MainLoop.Invoke(() => Tapped(Find<Image>(page, i => (i.Source as FileImageSource)?.File == "close_white.png")));
+            MainLoop.Invoke(() =>
+            {
+                var cell = (ViewCell)((ITemplatedItemsView<Cell>)channels).TemplatedItems[0];
+                var icon = ((Grid)cell.View).Children.OfType<Image>().Single();
+                ((TapGestureRecognizer)icon.GestureRecognizers[0]).SendTapped(icon);
+            });
+            Assert.True(MainLoop.Invoke(() => page.FindByName<View>("DescriptionTab").IsVisible && Day(today).IsVisible));
+            Assert.Equal(Color.White, MainLoop.Invoke(() => page.FindByName<Label>(other + "Label").BackgroundColor));
             Assert.Empty(MainLoop.Errors);
         }
 

@@ -121,6 +121,7 @@ namespace MileTro.Tests
             Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => Items<PlayTrailersTabletView.TrailersObject>(related).Count) == 3, AppHost.Wait));
             MainLoop.Invoke(() => related.TapItem(Items<PlayTrailersTabletView.TrailersObject>(related)[1]));
             Assert.True(MainLoop.WaitUntil(() => PlayingUrl(player).EndsWith("/media/vod/old-town-market-trailer/480.m3u8"), AppHost.Wait));
+            Assert.Equal("PILIPINAS HD", MainLoop.Invoke(() => player.FindByName<Span>("SelectedVideoProduction").Text));
             Assert.Empty(MainLoop.Errors);
         }
 

@@ -518,6 +518,25 @@ namespace MileTro.Tests
             NoErrors();
         }
 
+        [Fact]
+        public void V4_TabletPayPerViewBannerAsksToBuyItAndClosingThePromptLeavesTheRowsUsable()
+        {
+            var home = StartAs("tablet", "free.viewer@mail.example");
+            var vod = AppHost.WaitFor(() => Find<Views.TabletView.VODTabletView>(home));
+            TabletRows(vod);
+            var carousel = MainLoop.Invoke(() => Descendants(vod).OfType<CarouselView.FormsPlugin.Abstractions.CarouselViewControl>().First());
+            Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => carousel.ItemsSource?.Cast<object>().Count() > 0), AppHost.Wait));
+            MainLoop.Invoke(() =>
+            {
+                carousel.Position = carousel.ItemsSource.Cast<Views.TabletView.VODTabletView.CarouselObject>().ToList().FindIndex(c => c.title == "lagoon-nights");
+                Descendants(carousel).OfType<Button>().Single().SendClicked();
+            });
+            Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => Descendants(vod).OfType<Button>().Any(b => b.IsVisible && b.Text == "BUY NOW! PHP 49")), AppHost.Wait));
+            MainLoop.Invoke(() => Descendants(vod).OfType<ImageButton>().First().SendClicked());
+            Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => Descendants(vod).OfType<ScrollView>().First().IsEnabled), AppHost.Wait));
+            NoErrors();
+        }
+
         static void NoErrors() => Assert.True(MainLoop.Errors.Count == 0, string.Join("\n", MainLoop.Errors));
 
         static List<SfListView> TabletRows(Element vod)

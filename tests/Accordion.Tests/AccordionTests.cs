@@ -54,7 +54,7 @@ namespace Accordion.Tests
         }
 
         [Fact]
-        public void Y1_RendererFollowsAddsRemovesReplacesMovesAndPropertyChangesInOrder()
+        public void RendererFollowsAddsRemovesReplacesMovesAndPropertyChangesInOrder()
         {
             var (activity, page) = Show();
             var items = page.Accordion.Items;
@@ -86,7 +86,7 @@ namespace Accordion.Tests
         }
 
         [Fact]
-        public void Y1_RendererFollowsANewItemsCollectionAndSingleModeKeepsOneOpen()
+        public void RendererFollowsANewItemsCollectionAndSingleModeKeepsOneOpen()
         {
             var (activity, page) = Show();
             Set(() => page.Accordion.Items = new ObservableCollection<Syncfusion.XForms.Accordion.AccordionItem> { AccordionPage.MakeItem("Kettle") });
@@ -100,7 +100,7 @@ namespace Accordion.Tests
         }
 
         [Fact]
-        public void Y2_ExpandingAndCollapsingEventsCanCancelATap()
+        public void ExpandingAndCollapsingEventsCanCancelATap()
         {
             var (activity, page) = Show();
             var seen = new List<string>();
@@ -131,7 +131,7 @@ namespace Accordion.Tests
         }
 
         [Fact]
-        public void Y2_BringIntoViewScrollsTheItemOnScreen()
+        public void BringIntoViewScrollsTheItemOnScreen()
         {
             var (activity, page) = Show();
             Set(() =>
@@ -149,7 +149,7 @@ namespace Accordion.Tests
         }
 
         [Fact]
-        public void Y3_TapOnHeaderExpandsAndCollapsesWithIconAndSize()
+        public void TapOnHeaderExpandsAndCollapsesWithIconAndSize()
         {
             var (activity, page) = Show();
             Set(() => page.Accordion.ExpandMode = ExpandMode.Multiple);

@@ -17,17 +17,17 @@ using Xunit;
 
 namespace MileTro.Tests
 {
-    // Jobs A1-A6: log in, social login, sign up, reset password, profile, delete account and log out (phone and tablet).
+    // Log in, social login, sign up, reset password, profile, delete account and log out (phone and tablet).
     public class AccountTests
     {
         static readonly BeamApi.Server Api = AppHost.Api;
 
-        // ---- A1 log in ----
+        // ---- log in ----
 
         [Theory]
         [InlineData("phone", "paid.viewer@mail.example", "1")]
         [InlineData("tablet", "free.viewer@mail.example", "0")]
-        public void A1_LoginStoresTheUserAndGoesBackHome(string idiom, string email, string subscribed)
+        public void LoginStoresTheUserAndGoesBackHome(string idiom, string email, string subscribed)
         {
             var home = AppHost.Start(idiom);
             var page = LoginPage(home);
@@ -42,7 +42,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void A1_WrongPasswordShowsIncorrectCredentialsAndStoresNothing(string idiom)
+        public void WrongPasswordShowsIncorrectCredentialsAndStoresNothing(string idiom)
         {
             var page = LoginPage(AppHost.Start(idiom));
             Assert.Equal("Incorrect Login Credentials", Answer(LogIn(page, "free.viewer@mail.example", "wrong-password")).Message);
@@ -53,7 +53,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void A1_WhitelistedReviewerCountsAsSubscribed()
+        public void WhitelistedReviewerCountsAsSubscribed()
         {
             Answer(LogIn(LoginPage(AppHost.Start("phone")), "reviewer.list1@mail.example", "Password123"));
             Until(() => StoredUser() != null);
@@ -74,7 +74,7 @@ namespace MileTro.Tests
             return Press(Named<Button>(page, "LoginButton"));
         }
 
-        // ---- A2 social login ----
+        // ---- social login ----
 
         // Twitter (button 0) with the sign-in stand-in's default person, Google (1) and Facebook (2) with the
         // setting's; each provider answers the person in its own profile fields.
@@ -84,7 +84,7 @@ namespace MileTro.Tests
         [InlineData("phone", 1)]
         [InlineData("tablet", 1)]
         [InlineData("phone", 2)]
-        public void A2_SocialSignInLogsInThroughSocialAuth(string idiom, int button)
+        public void SocialSignInLogsInThroughSocialAuth(string idiom, int button)
         {
             var home = AppHost.Start(idiom);
             string email = button == 0 ? "alex.social@mail.example" : "sam." + idiom + button + "@mail.example";
@@ -97,7 +97,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void A2_SocialAccountWithoutEmailIsRefused()
+        public void SocialAccountWithoutEmailIsRefused()
         {
             var login = LoginPage(AppHost.Start("phone"));
             int shown = Android.App.Dialog.ShownDialogs.Count;
@@ -113,7 +113,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData(1)]
         [InlineData(2)]
-        public void A2_BackingOutOfGoogleOrFacebookKeepsTheUserLoggedOut(int button)
+        public void BackingOutOfGoogleOrFacebookKeepsTheUserLoggedOut(int button)
         {
             var login = LoginPage(AppHost.Start("phone"));
             var shown = SignInWith(login, button, "null");
@@ -127,7 +127,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void A2_AppleButtonIsHiddenWithoutAnAppleSignInService(string idiom)
+        public void AppleButtonIsHiddenWithoutAnAppleSignInService(string idiom)
         {
             var page = LoginPage(AppHost.Start(idiom));
             Assert.False(MainLoop.Invoke(() => page.FindByName<StackLayout>("SocialLoginButtons").Children[3].IsVisible));
@@ -154,10 +154,10 @@ namespace MileTro.Tests
             return shown;
         }
 
-        // ---- A3 sign up and activate ----
+        // ---- sign up and activate ----
 
         [Fact]
-        public void A3_PhoneSignupSendsACodeThatActivatesTheAccount()
+        public void PhoneSignupSendsACodeThatActivatesTheAccount()
         {
             var home = AppHost.Start("phone");
             Press((Button)Named<Grid>(home, "LoginSignupGrid").Children[1]);
@@ -187,7 +187,7 @@ namespace MileTro.Tests
         [InlineData(true, "Ann Lee", "ann@mail.example", "Secret1", "Secret1", "Please input 8 characters or more for your password")]
         [InlineData(true, "Ann Lee", "ann@mail.example", "Secret123", "Secret124", "Please check your password")]
         [InlineData(true, "Ann Lee", "free.viewer@mail.example", "Secret123", "Secret123", "Email already exist")]
-        public void A3_SignupRefusesBadInput(bool terms, string name, string email, string password, string confirm, string message)
+        public void SignupRefusesBadInput(bool terms, string name, string email, string password, string confirm, string message)
         {
             AppHost.Start("phone");
             MainLoop.Invoke(() => Application.Current.MainPage.Navigation.PushModalAsync(new Signup()));
@@ -199,7 +199,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void A3_TabletSignupTabSendsACodeThatActivatesTheAccount()
+        public void TabletSignupTabSendsACodeThatActivatesTheAccount()
         {
             var home = AppHost.Start("tablet");
             Press((Button)Named<Grid>(home, "LoginSignupGrid").Children[1]);
@@ -225,12 +225,12 @@ namespace MileTro.Tests
             return Press(Named<Button>(signup, "SubmitButton"));
         }
 
-        // ---- A4 reset password ----
+        // ---- reset password ----
 
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void A4_ResetCodeChangesThePassword(string idiom)
+        public void ResetCodeChangesThePassword(string idiom)
         {
             string email = NewUser();
             var home = AppHost.Start(idiom);
@@ -253,7 +253,7 @@ namespace MileTro.Tests
         [InlineData("nobody@mail.example", null, "Email not found")]
         [InlineData("free.viewer@mail.example", "", "Reset Code field is required")]
         [InlineData("free.viewer@mail.example", "000000", "Invalid reset code")]
-        public void A4_ResetRefusesAnUnknownEmailAndAWrongCode(string email, string code, string message)
+        public void ResetRefusesAnUnknownEmailAndAWrongCode(string email, string code, string message)
         {
             AppHost.Start("phone");
             MainLoop.Invoke(() => Application.Current.MainPage.Navigation.PushModalAsync(new ResetPasswordPage()));
@@ -272,12 +272,12 @@ namespace MileTro.Tests
             Assert.True(Login("free.viewer@mail.example", "Password123"));
         }
 
-        // ---- A5 profile and subscription history ----
+        // ---- profile and subscription history ----
 
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void A5_ProfileShowsTheUserAndTheSubscriptionHistory(string idiom)
+        public void ProfileShowsTheUserAndTheSubscriptionHistory(string idiom)
         {
             var profile = OpenProfile(idiom, "paid.viewer@mail.example", "PROFILE");
             Assert.Equal("paid.viewer@mail.example", Text(profile, "Email"));
@@ -293,7 +293,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void A5_WithoutSubscriptionTheSubscriptionTabOffersSubscribeNow(string idiom)
+        public void WithoutSubscriptionTheSubscriptionTabOffersSubscribeNow(string idiom)
         {
             var profile = OpenProfile(idiom, "free.viewer@mail.example", "MY SUBSCRIPTION");
             Assert.True(Shows(profile, "FavoritesGrid"));
@@ -305,12 +305,12 @@ namespace MileTro.Tests
             AppHost.WaitFor(() => Platform.CurrentPage as Subscription);
         }
 
-        // ---- A6 delete account, log out ----
+        // ---- delete account, log out ----
 
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void A6_DeleteAccountRemovesItAndTheStoredUser(string idiom)
+        public void DeleteAccountRemovesItAndTheStoredUser(string idiom)
         {
             string email = NewUser();
             var profile = OpenProfile(idiom, email, "PROFILE");
@@ -326,7 +326,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void A6_DeleteIsRefusedWhileSubscribed(string idiom)
+        public void DeleteIsRefusedWhileSubscribed(string idiom)
         {
             var profile = OpenProfile(idiom, "paid.viewer@mail.example", "PROFILE");
             Until(() => Text(profile, "Type") == "Monthly Subscription");

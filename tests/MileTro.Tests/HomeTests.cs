@@ -21,10 +21,8 @@ namespace MileTro.Tests
     {
         static readonly BeamApi.Server Api = AppHost.Api;
 
-        // ---- S4 ----
-
         [Fact]
-        public void S4_ResumeRefreshesTheStoredSubscription()
+        public void ResumeRefreshesTheStoredSubscription()
         {
             AppHost.Start("phone", "paid.viewer@mail.example");
             Assert.Equal("0", (string)StoredUser()["IsSubscribed"]);
@@ -33,13 +31,11 @@ namespace MileTro.Tests
             Assert.Empty(MainLoop.Errors);
         }
 
-        // ---- S5 ----
-
         [Theory]
         [InlineData("phone", 25, true)]
         [InlineData("phone", 23, false)]
         [InlineData("tablet", 25, true)]
-        public void S5_AStoredLoginOlderThanADayIsLoggedOut(string idiom, int hoursAgo, bool loggedOut)
+        public void AStoredLoginOlderThanADayIsLoggedOut(string idiom, int hoursAgo, bool loggedOut)
         {
             var home = StartWith(idiom, () => Preferences.Set("UserData", User("paid.viewer@mail.example", dateCache: DateTime.Now.AddHours(-hoursAgo))));
             Assert.Equal(loggedOut, StoredUser() == null);
@@ -52,7 +48,7 @@ namespace MileTro.Tests
         [InlineData("phone", "expiring.viewer@mail.example", "Your subscription expires in 3 day(s). Renew now to keep watching.")]
         [InlineData("tablet", "expiring.viewer@mail.example", "Your subscription expires in 3 day(s). Renew now to keep watching.")]
         [InlineData("phone", "paid.viewer@mail.example", null)]
-        public void S5_TheRemainingDaysMessageShowsOncePerLaunch(string idiom, string email, string message)
+        public void TheRemainingDaysMessageShowsOncePerLaunch(string idiom, string email, string message)
         {
             ClosePopups();
             var home = AppHost.Start(idiom, email);
@@ -76,7 +72,7 @@ namespace MileTro.Tests
         [InlineData("tablet", 1, "open")]
         [InlineData("tablet", 60, "ask")]
         [InlineData("tablet", 200, "drop")]
-        public void S5_ASavedFullVideoOpensAtOnceUnderFiveMinutesAsksUnderThreeHoursAndIsDroppedLater(string idiom, int minutesAgo, string expected)
+        public void ASavedFullVideoOpensAtOnceUnderFiveMinutesAsksUnderThreeHoursAndIsDroppedLater(string idiom, int minutesAgo, string expected)
         {
             int alerts = Platform.Alerts.Count;
             Api.SetSessionHolder("free.viewer@mail.example", null);
@@ -114,7 +110,7 @@ namespace MileTro.Tests
         [InlineData("buyer.viewer@mail.example", "lagoon-nights", "open")]
         [InlineData("paid.viewer@mail.example", "old-town-market", "open")]
         [InlineData("free.viewer@mail.example", "harbor-sunrise", "other device")]
-        public void S5_TheFullVideoRedirectKeepsThePayPerViewAndSingleSessionRules(string email, string title, string expected)
+        public void TheFullVideoRedirectKeepsThePayPerViewAndSingleSessionRules(string email, string title, string expected)
         {
             ClosePopups();
             int alerts = Platform.Alerts.Count;
@@ -152,7 +148,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void S5_TheRateUsPromptShowsWhenAskedForAndStoresTheRating(string idiom)
+        public void TheRateUsPromptShowsWhenAskedForAndStoresTheRating(string idiom)
         {
             ClosePopups();
             StartWith(idiom, () =>
@@ -180,7 +176,7 @@ namespace MileTro.Tests
         [InlineData("channel")]
         [InlineData("search channel")]
         [InlineData("search video")]
-        public void S5_AfterLoginTheGuestsChoiceOpens(string choice)
+        public void AfterLoginTheGuestsChoiceOpens(string choice)
         {
             Api.SetSessionHolder("free.viewer@mail.example", null);
             var home = AppHost.Start("phone");
@@ -211,10 +207,10 @@ namespace MileTro.Tests
             Assert.Empty(MainLoop.Errors);
         }
 
-        // ---- S6 (drawer, phone and tablet) ----
+        // ---- drawer, phone and tablet ----
 
         [Fact]
-        public void S6_DrawerListsTheChannelsAndPartners()
+        public void DrawerListsTheChannelsAndPartners()
         {
             var home = AppHost.Start("phone");
             var live = MainLoop.Invoke(() => home.FindByName<StackLayout>("liveTvChannelExpanderHeight"));
@@ -235,7 +231,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void S6_LoggedInChannelTapPlaysItAndPartnerTapShowsVod()
+        public void LoggedInChannelTapPlaysItAndPartnerTapShowsVod()
         {
             var home = AppHost.Start("phone", "free.viewer@mail.example");
             var live = MainLoop.Invoke(() => home.FindByName<StackLayout>("liveTvChannelExpanderHeight"));
@@ -270,7 +266,7 @@ namespace MileTro.Tests
         [InlineData("tablet", "CONTACT US", typeof(Views.Tablet.ContactUs))]
         [InlineData("tablet", "PRIVACY POLICY", typeof(Views.Tablet.Policy))]
         [InlineData("tablet", "TERMS AND CONDITIONS", typeof(Views.Tablet.Terms))]
-        public void S6_EachMenuItemOpensItsPage(string idiom, string item, Type page)
+        public void EachMenuItemOpensItsPage(string idiom, string item, Type page)
         {
             var home = AppHost.Start(idiom, "free.viewer@mail.example");
             OpenDrawer(home);
@@ -284,7 +280,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void S6_LogoutClearsTheAccount(string idiom)
+        public void LogoutClearsTheAccount(string idiom)
         {
             var home = AppHost.Start(idiom, "free.viewer@mail.example");
             Assert.True(MainLoop.WaitUntil(() => Application.Current.Properties.ContainsKey("PromptRemaining"), AppHost.Wait));
@@ -301,7 +297,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void S6_TheTabsSwitchTheViewAndIcons(string idiom)
+        public void TheTabsSwitchTheViewAndIcons(string idiom)
         {
             var home = AppHost.Start(idiom);
             var tabs = MainLoop.Invoke(() => home.FindByName<SfTabView>("TabViewContent"));
@@ -316,10 +312,10 @@ namespace MileTro.Tests
             Assert.Empty(MainLoop.Errors);
         }
 
-        // ---- S7 (tablet home) ----
+        // ---- tablet home ----
 
         [Fact]
-        public void S7_TabletHomeOpensTheGuestsVideoAfterLogin()
+        public void TabletHomeOpensTheGuestsVideoAfterLogin()
         {
             Api.SetSessionHolder("free.viewer@mail.example", null);
             var home = AppHost.Start("tablet");
@@ -338,7 +334,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void S7_TabletHomeOpensTheSavedChannelAfterLogin()
+        public void TabletHomeOpensTheSavedChannelAfterLogin()
         {
             StartWith("tablet", () =>
             {
@@ -351,7 +347,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void S7_TabletSearchBoxOpensTheSearchWithTheText()
+        public void TabletSearchBoxOpensTheSearchWithTheText()
         {
             var home = AppHost.Start("tablet", "free.viewer@mail.example");
             Assert.True(MainLoop.Invoke(() => home.FindByName<View>("Searcher").IsVisible));
@@ -373,7 +369,7 @@ namespace MileTro.Tests
         [InlineData("free.viewer@mail.example", "LIVE TV CHANNEL", "stay")]
         [InlineData("paid.viewer@mail.example", "LIVE TV CHANNEL", "play")]
         [InlineData("paid.viewer@mail.example", "VIDEO ON DEMAND", "vod")]
-        public void S7_TabletDrawerTapKeepsTheLoginAndSubscriptionGates(string email, string menu, string expected)
+        public void TabletDrawerTapKeepsTheLoginAndSubscriptionGates(string email, string menu, string expected)
         {
             var home = AppHost.Start("tablet", email);
             var live = MainLoop.Invoke(() => home.FindByName<StackLayout>("liveTvChannelExpanderHeight"));
@@ -402,10 +398,10 @@ namespace MileTro.Tests
             Assert.Empty(MainLoop.Errors);
         }
 
-        // ---- S9 (S8: nothing the app starts reaches SideMenu, SideMenuView, MainPageCarousel, MainPage, TalreVan or NavElementView) ----
+        // ---- phone navigation bar (nothing the app starts reaches SideMenu, SideMenuView, MainPageCarousel, MainPage, TalreVan or NavElementView) ----
 
         [Fact]
-        public void S9_PhoneNavigationBarShowsThePageTitleGoesBackAndSearches()
+        public void PhoneNavigationBarShowsThePageTitleGoesBackAndSearches()
         {
             var home = AppHost.Start("phone");
             OpenDrawer(home);
@@ -422,7 +418,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void S9_ModalNavigationBarClosesTheSignupPage()
+        public void ModalNavigationBarClosesTheSignupPage()
         {
             var home = AppHost.Start("phone");
             OpenDrawer(home);
@@ -436,7 +432,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void S9_TabletNavigationBarSwitchesTheHomeTab()
+        public void TabletNavigationBarSwitchesTheHomeTab()
         {
             var home = AppHost.Start("tablet");
             OpenDrawer(home);

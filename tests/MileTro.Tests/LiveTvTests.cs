@@ -31,7 +31,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void L1_ChannelListLoadsAndATapPlaysTheChannel()
+        public void ChannelListLoadsAndATapPlaysTheChannel()
         {
             var page = OpenChannel("free.viewer@mail.example", "harbor-sports");
             var video = Player(page, "videoPlayer");
@@ -42,7 +42,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void L2_FreeViewerGetsBannerAndPrerollThenTheStreamWithViewLogs()
+        public void FreeViewerGetsBannerAndPrerollThenTheStreamWithViewLogs()
         {
             int reports = Api.Reports.Count, logs = Api.ViewLogs.Count;
             var page = OpenChannel("free.viewer@mail.example", "daybreak-news");
@@ -70,7 +70,7 @@ namespace MileTro.Tests
         [InlineData(Gate.Guest)]
         [InlineData(Gate.SecondDevice)]
         [InlineData(Gate.OffAir)]
-        public void L1_TapGatesKeepThePlayerClosed(Gate gate)
+        public void TapGatesKeepThePlayerClosed(Gate gate)
         {
             var list = ChannelList(gate == Gate.Guest ? null : "free.viewer@mail.example");
             int popups = SfPopupLayout.OpenPopups.Count;
@@ -104,7 +104,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void L1_ListComesFromTheCacheUntilStaleAndPullToRefreshReloadsIt()
+        public void ListComesFromTheCacheUntilStaleAndPullToRefreshReloadsIt()
         {
             var list = ChannelList("free.viewer@mail.example");
             string Cache() => MainLoop.Invoke(() => (string)Application.Current.Properties["liveTvBannerCache"]);
@@ -132,7 +132,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void L2_SkippablePrerollShowsSkipAfterFiveSeconds()
+        public void SkippablePrerollShowsSkipAfterFiveSeconds()
         {
             int reports = Api.Reports.Count;
             var page = OpenChannel("free.viewer@mail.example", "daybreak-news");
@@ -154,7 +154,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void L2_MidrollInterruptsTheStreamAtItsTimeAndHandsBack()
+        public void MidrollInterruptsTheStreamAtItsTimeAndHandsBack()
         {
             int reports = Api.Reports.Count;
             var page = OpenChannel("free.viewer@mail.example", "daybreak-news");
@@ -184,7 +184,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void L2_SubscriberWatchesWithoutAdsUnderTheSingleSessionRule(bool anotherDeviceTakesOver)
+        public void SubscriberWatchesWithoutAdsUnderTheSingleSessionRule(bool anotherDeviceTakesOver)
         {
             int reports = Api.Reports.Count, popups = SfPopupLayout.OpenPopups.Count;
             var page = OpenChannel("paid.viewer@mail.example", "daybreak-news", subscribed: true);
@@ -219,7 +219,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData(0, false)]
         [InlineData(119, true)]
-        public void L2_FreeWatchingStopsAtTwoMinutesWithTheSubscribePrompt(int watchedBefore, bool prompt)
+        public void FreeWatchingStopsAtTwoMinutesWithTheSubscribePrompt(int watchedBefore, bool prompt)
         {
             var page = OpenChannel("free.viewer@mail.example", "harbor-sports");
             System.Threading.Thread.Sleep(1100);   // a player left by the run before may still count its last second
@@ -241,7 +241,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void L2_AnotherChannelFromTheDrawerPlaysUnlessOffAir()
+        public void AnotherChannelFromTheDrawerPlaysUnlessOffAir()
         {
             var page = OpenChannel("free.viewer@mail.example", "harbor-sports");
             var video = Player(page, "videoPlayer");
@@ -268,7 +268,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void L2_ShareAndSearchFromThePlayer()
+        public void ShareAndSearchFromThePlayer()
         {
             int shares = Share.Requests.Count;
             var page = OpenChannel("free.viewer@mail.example", "family-hour");
@@ -285,7 +285,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void L2_DrawerShowsTheChannelsDescriptionAndWeeklySchedule()
+        public void DrawerShowsTheChannelsDescriptionAndWeeklySchedule()
         {
             var page = OpenChannel("free.viewer@mail.example", "harbor-sports");
             var channels = MainLoop.Invoke(() => page.FindByName<ListView>("ChannelListView"));
@@ -337,7 +337,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void L2_BannerFollowsTheServiceSwitch()
+        public void BannerFollowsTheServiceSwitch()
         {
             Api.SetBannerAds(false);
             try
@@ -354,7 +354,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void L3_TabletLiveTabLoadsItsRowsRefreshesAndOpensATrailer()
+        public void TabletLiveTabLoadsItsRowsRefreshesAndOpensATrailer()
         {
             var tab = TabletLiveTab("paid.viewer@mail.example");
             int requests = Api.Requests.Count;
@@ -376,7 +376,7 @@ namespace MileTro.Tests
         [InlineData(Gate.None)]
         [InlineData(Gate.Guest)]
         [InlineData(Gate.SecondDevice)]
-        public void L3_TabletChannelTapPlaysTheChannelBehindItsGates(Gate gate)
+        public void TabletChannelTapPlaysTheChannelBehindItsGates(Gate gate)
         {
             var tab = TabletLiveTab(gate == Gate.Guest ? null : "paid.viewer@mail.example", gate != Gate.Guest);
             int popups = SfPopupLayout.OpenPopups.Count;
@@ -418,7 +418,7 @@ namespace MileTro.Tests
         [InlineData(Viewer.Buyer, "Lagoon Nights", typeof(Views.TabletView.PlayVODTabletView))]
         [InlineData(Viewer.Subscriber, "Lagoon Nights", typeof(Views.TabletView.PlayVODTabletView))]
         [InlineData(Viewer.Guest, "Reef Garden", typeof(Views.Tablet.LogInSignUp))]
-        public void L3_MorePopupWatchNowFollowsThePpvRule(Viewer viewer, string title, Type opens)
+        public void MorePopupWatchNowFollowsThePpvRule(Viewer viewer, string title, Type opens)
         {
             string email = viewer == Viewer.Guest ? null : viewer.ToString().ToLower() + ".viewer@mail.example";
             if (viewer == Viewer.Subscriber) email = "paid.viewer@mail.example";
@@ -442,7 +442,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void L3_MorePopupSharesTheTitle()
+        public void MorePopupSharesTheTitle()
         {
             int shares = Share.Requests.Count;
             var tab = TabletLiveTab("free.viewer@mail.example");
@@ -454,7 +454,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void L4_SubscriberPicksAChannelInTheTabletDrawerAndWatchesIt()
+        public void SubscriberPicksAChannelInTheTabletDrawerAndWatchesIt()
         {
             int logs = Api.ViewLogs.Count;
             var page = TabletPlayer("paid.viewer@mail.example", "family-hour", fromDrawer: true);
@@ -474,7 +474,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void L4_FreeViewerGetsThePrerollSkipMidrollAndTheTwoMinuteLimit()
+        public void FreeViewerGetsThePrerollSkipMidrollAndTheTwoMinuteLimit()
         {
             int reports = Api.Reports.Count;
             var page = TabletPlayer("free.viewer@mail.example", "daybreak-news");
@@ -502,7 +502,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void L4_TabletSwitchesChannelsUnlessOffAirAndShares()
+        public void TabletSwitchesChannelsUnlessOffAirAndShares()
         {
             int shares = Share.Requests.Count;
             var page = TabletPlayer("paid.viewer@mail.example", "family-hour", fromDrawer: true);
@@ -528,7 +528,7 @@ namespace MileTro.Tests
 
         // MainPage is reached only through the master-detail shell (TalreVan) and its NavElementView "home" item.
         [Fact]
-        public void L5_LiveTabOfTheTabbedMainPageListsChannelsAndOpensLoginAndSignup()
+        public void LiveTabOfTheTabbedMainPageListsChannelsAndOpensLoginAndSignup()
         {
             AppHost.Start("phone");
             try

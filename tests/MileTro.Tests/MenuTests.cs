@@ -16,7 +16,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void M1_StaticPagesShowTheServedHtml(string idiom)
+        public void StaticPagesShowTheServedHtml(string idiom)
         {
             var home = AppHost.Start(idiom);
             foreach (var (menu, html) in new[]
@@ -33,7 +33,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void M1_StaticPagesOpenWhileTheServiceCannotBeReached()
+        public void StaticPagesOpenWhileTheServiceCannotBeReached()
         {
             var home = AppHost.Start("phone");
             var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -58,7 +58,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void M2_JoinUsShowsTheVacanciesAndTheLabelWhenThereAreNone(string idiom)
+        public void JoinUsShowsTheVacanciesAndTheLabelWhenThereAreNone(string idiom)
         {
             var home = AppHost.Start(idiom);
             var page = OpenMenu(home, "JOIN US");
@@ -82,7 +82,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void M3_UpdatesListTheArticlesAndATapOpensOne(string idiom)
+        public void UpdatesListTheArticlesAndATapOpensOne(string idiom)
         {
             var home = AppHost.Start(idiom);
             var page = OpenMenu(home, "UPDATE");
@@ -102,7 +102,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void M4_ContactUsMovesTheMapAndPinToTheChosenCity(string idiom)
+        public void ContactUsMovesTheMapAndPinToTheChosenCity(string idiom)
         {
             var home = AppHost.Start(idiom);
             var page = OpenMenu(home, "CONTACT US");
@@ -124,7 +124,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void M5_SubscribeListsThePlansAndAPlanOpensItsPaymentPage(string idiom)
+        public void SubscribeListsThePlansAndAPlanOpensItsPaymentPage(string idiom)
         {
             var subscription = OpenSubscription(AppHost.Start(idiom, "free.viewer@mail.example"));
             Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => subscription.FindByName<Label>("subPrice3").Text == "PHP 1499"), AppHost.Wait));
@@ -137,7 +137,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void M5_TheInAppPathAnswersUnpaidAndSavesNoSubscription()
+        public void TheInAppPathAnswersUnpaidAndSavesNoSubscription()
         {
             var subscription = OpenSubscription(AppHost.Start("phone", "free.viewer@mail.example"));
             int before = Api.Requests.Count;
@@ -151,7 +151,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone", typeof(TempSubsUI))]
         [InlineData("tablet", typeof(Views.TabletView.TempSubUITab))]
-        public void M5_TheInAppPlanPagesShowTheThreePlans(string idiom, Type pageType)
+        public void TheInAppPlanPagesShowTheThreePlans(string idiom, Type pageType)
         {
             AppHost.Start(idiom, "free.viewer@mail.example");
             var page = MainLoop.Invoke(() =>
@@ -167,7 +167,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void M5_TabletSubscriptionTypeOpensThePaymentOfThePressedPlan()
+        public void TabletSubscriptionTypeOpensThePaymentOfThePressedPlan()
         {
             AppHost.Start("tablet", "free.viewer@mail.example");
             var page = MainLoop.Invoke(() =>
@@ -187,7 +187,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void M6_TabletWebViewHidesItsBarOnThePortalAndItsSpinnerOnceLoaded()
+        public void TabletWebViewHidesItsBarOnThePortalAndItsSpinnerOnceLoaded()
         {
             AppHost.Start("tablet");
             var page = MainLoop.Invoke(() =>
@@ -211,7 +211,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void M6_PaymentSuccessOpensTheRatingPopupThatStoresTheRating()
+        public void PaymentSuccessOpensTheRatingPopupThatStoresTheRating()
         {
             const string email = "lapsed.viewer@mail.example";
             var home = AppHost.Start("phone", email);
@@ -239,7 +239,7 @@ namespace MileTro.Tests
         [InlineData("https://www.tvportal.example/payment-success?ref_no=R-2", false)]
         [InlineData("https://www.tvportal.example/payment-error?err_desc=Declined", true)]
         [InlineData("https://payment.ipay88.com.ph/epayment/PaymentCancel.asp", true)]
-        public void M6_PaymentEndsBackHomeAfterASuccessByARatedUserAnErrorOrACancel(string url, bool navigated)
+        public void PaymentEndsBackHomeAfterASuccessByARatedUserAnErrorOrACancel(string url, bool navigated)
         {
             var home = AppHost.Start("phone", "free.viewer@mail.example");
             var payment = ChoosePlan(OpenSubscription(home), 1);
@@ -250,7 +250,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void M6_AnErrorAddressIsStoppedAndTheBackButtonLeavesThePayment()
+        public void AnErrorAddressIsStoppedAndTheBackButtonLeavesThePayment()
         {
             var home = AppHost.Start("phone", "free.viewer@mail.example");
             var payment = ChoosePlan(OpenSubscription(home), 3);
@@ -268,7 +268,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void M7_ThePremiumPromptShowsTheAlacartePriceAndBuyOpensThePayment(string idiom)
+        public void ThePremiumPromptShowsTheAlacartePriceAndBuyOpensThePayment(string idiom)
         {
             var view = TapVideo(AppHost.Start(idiom, "free.viewer@mail.example"), "Old Town Market");
             var buy = AppHost.WaitFor(() => view.FindByName<Button>("btnPremium") is Button b && b.IsVisible ? b : null);
@@ -284,7 +284,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void M7_ABoughtTitlePlaysWithoutThePrompt(string idiom)
+        public void ABoughtTitlePlaysWithoutThePrompt(string idiom)
         {
             Api.SetSessionHolder("buyer.viewer@mail.example", null);
             var view = TapVideo(AppHost.Start(idiom, "buyer.viewer@mail.example"), "Lagoon Nights");

@@ -18,7 +18,7 @@ namespace MileTro.Tests
     public class StartTests
     {
         [Fact]
-        public void S1_PhoneStartShowsTheDrawerHomeAndStoresTheTrackingId()
+        public void PhoneStartShowsTheDrawerHomeAndStoresTheTrackingId()
         {
             Assert.IsType<HomeSFNavigationDrawer>(AppHost.Start("phone"));
             Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => Application.Current.Properties.ContainsKey("GATrackingID")), AppHost.Wait));
@@ -26,14 +26,14 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void S2_TabletStartShowsTheTabletHome()
+        public void TabletStartShowsTheTabletHome()
         {
             Assert.IsType<HomeTabletView>(AppHost.Start("tablet"));
             Assert.Equal(TargetIdiom.Tablet, Device.Idiom);
         }
 
         [Fact]
-        public void S3_OfflineStartShowsNoConnectionUntilTheConnectionReturns()
+        public void OfflineStartShowsNoConnectionUntilTheConnectionReturns()
         {
             bool offlineSeen = false;
             EventHandler<Plugin.Connectivity.Abstractions.ConnectivityChangedEventArgs> seen = (s, e) => offlineSeen |= !e.IsConnected;
@@ -63,7 +63,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]
-        public void S3_LosingTheConnectionOnTheHomePushesNoConnectionUntilItReturns(string idiom)
+        public void LosingTheConnectionOnTheHomePushesNoConnectionUntilItReturns(string idiom)
         {
             var home = AppHost.Start(idiom);
             var before = Environment.GetEnvironmentVariable("MILETRO_NETWORK");
@@ -83,7 +83,7 @@ namespace MileTro.Tests
 
         // The returning connection closes the no-connection page alone: the modal page the user had open stays.
         [Fact]
-        public void S3_TheReturningConnectionLeavesTheUsersModalPageOpen()
+        public void TheReturningConnectionLeavesTheUsersModalPageOpen()
         {
             var home = AppHost.Start("phone");
             Press(Named<Grid>(home, "LoginSignupGrid").Children[1] as Button);
@@ -105,7 +105,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void S3_APageShownModallyStaysWhenTheConnectionReturns()
+        public void APageShownModallyStaysWhenTheConnectionReturns()
         {
             AppHost.Start("tablet");
             var before = Environment.GetEnvironmentVariable("MILETRO_NETWORK");
@@ -128,7 +128,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void D2_RenderersGiveTheEntriesTheirBackgroundAndTheUpdatesTheirLines()
+        public void RenderersGiveTheEntriesTheirBackgroundAndTheUpdatesTheirLines()
         {
             var home = AppHost.Start("phone");
             Press(Named<Grid>(home, "LoginSignupGrid").Children[0] as Button);
@@ -156,7 +156,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void D3_OpeningAChannelSendsItsPageAndPlayEventWithTheFetchedTrackingId()
+        public void OpeningAChannelSendsItsPageAndPlayEventWithTheFetchedTrackingId()
         {
             GoogleAnalytics.ClearSentHits();
             OpenChannel();
@@ -169,7 +169,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void D4_TheFullscreenButtonTurnsTheActivityToLandscapeAndBack()
+        public void TheFullscreenButtonTurnsTheActivityToLandscapeAndBack()
         {
             var page = OpenChannel();
             var activity = ActivityThread.Activities.Last();
@@ -182,7 +182,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void D5_TheGoogleRedirectReachesTheLoginsAuthenticatorAndReturnsToTheRunningApp()
+        public void TheGoogleRedirectReachesTheLoginsAuthenticatorAndReturnsToTheRunningApp()
         {
             var home = AppHost.Start("phone");
             var app = MainLoop.Invoke(() => Application.Current);

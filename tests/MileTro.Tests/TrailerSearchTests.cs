@@ -25,7 +25,7 @@ namespace MileTro.Tests
         public void Dispose() => FreeSessions();
 
         [Fact]
-        public void T1_TrailerGridLoadsAndATapOpensTheTrailerPage()
+        public void TrailerGridLoadsAndATapOpensTheTrailerPage()
         {
             var page = OpenTrailer("paid.viewer@mail.example", 0);
             Assert.True(MainLoop.WaitUntil(() => PlayingUrl(page).EndsWith("/media/vod/harbor-sunrise-trailer/480.m3u8"), AppHost.Wait));
@@ -35,7 +35,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void T1_TheGridComesFromTheCacheOnTheNextLaunchAndAPullFetchesItAgain()
+        public void TheGridComesFromTheCacheOnTheNextLaunchAndAPullFetchesItAgain()
         {
             var list = TrailerGrid(AppHost.Start("phone"));
             ActivityThread.FinishAll();
@@ -55,7 +55,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void T1_ATapWhileTheAccountPlaysOnAnotherDeviceShowsTheDrmPromptInstead()
+        public void ATapWhileTheAccountPlaysOnAnotherDeviceShowsTheDrmPromptInstead()
         {
             FreeSessions();
             var home = AppHost.Start("phone", "paid.viewer@mail.example");
@@ -67,7 +67,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void T2_ARelatedTrailerPlaysInPlaceAndPlayingTrailersAreLogged()
+        public void ARelatedTrailerPlaysInPlaceAndPlayingTrailersAreLogged()
         {
             var page = OpenTrailer("free.viewer@mail.example", 0);
             TapRelated(page, "reef-garden-trailer");
@@ -78,7 +78,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void T2_GuestAtTheTrailersEndLearnsMoreAndIsSentToLoginWithTheRedirectSaved()
+        public void GuestAtTheTrailersEndLearnsMoreAndIsSentToLoginWithTheRedirectSaved()
         {
             var saved = LearnMoreAsGuest<Login>(OpenTrailer(null, 0));
             Assert.Equal("cp-pilipinas-hd", (string)saved["PermalinkCP"]);
@@ -90,7 +90,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("paid.viewer@mail.example", 1, "old-town-market")]  // PPV title, subscribed
         [InlineData("free.viewer@mail.example", 0, "harbor-sunrise")]   // free title
-        public void T2_LoggedInLearnMoreOpensTheFullVideo(string email, int index, string fullVideo)
+        public void LoggedInLearnMoreOpensTheFullVideo(string email, int index, string fullVideo)
         {
             var page = OpenTrailer(null, index);
             EndTrailer(page);
@@ -102,7 +102,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void T2_LearnMoreOnAPayPerViewTitleOffersItForSaleToAnUnsubscribedUser()
+        public void LearnMoreOnAPayPerViewTitleOffersItForSaleToAnUnsubscribedUser()
         {
             var page = OpenTrailer(null, 1);
             EndTrailer(page);
@@ -114,7 +114,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void T3_TabletTrailerTabOpensTheTabletPlayerWhichSwitchesTrailersInPlace()
+        public void TabletTrailerTabOpensTheTabletPlayerWhichSwitchesTrailersInPlace()
         {
             var player = OpenTabletTrailer("paid.viewer@mail.example", 0);
             var related = MainLoop.Invoke(() => player.FindByName<SfListView>("TrailerList"));
@@ -126,7 +126,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void T3_TabletGuestAtTheTrailersEndIsSentToLoginWithTheRedirectSaved()
+        public void TabletGuestAtTheTrailersEndIsSentToLoginWithTheRedirectSaved()
         {
             var saved = LearnMoreAsGuest<MileTro.Views.Tablet.LogInSignUp>(OpenTabletTrailer(null, 2));
             Assert.Equal("cp-island-living", (string)saved["PermalinkCP"]);
@@ -134,7 +134,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void T4_AKeywordListsTheMatchesByCategory()
+        public void AKeywordListsTheMatchesByCategory()
         {
             var search = PhoneSearch(null, "harbor");
             var found = MainLoop.Invoke(() => Results(search).Select(r => r.Category + ": " + r.Title).ToList());
@@ -142,7 +142,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void T4_NothingFoundShowsTheAppsAlert()
+        public void NothingFoundShowsTheAppsAlert()
         {
             PhoneSearch(null, "zebra");
             Assert.True(MainLoop.WaitUntil(() => Platform.Alerts.Any(a => a.Message == "We couldn't find anything for zebra"), AppHost.Wait));
@@ -152,7 +152,7 @@ namespace MileTro.Tests
         [InlineData("harbor sports", "live_object_fromsearch")]
         [InlineData("harbor sunrise", "vod_object_fromsearch")]
         [InlineData("old town market", null)]   // pay-per-view: the purchase rule runs once logged in
-        public void T4_AGuestTappingALiveOrVideoResultIsSentToLogin(string title, string saved)
+        public void AGuestTappingALiveOrVideoResultIsSentToLogin(string title, string saved)
         {
             var search = PhoneSearch(null, title);
             TapResult(search, title);
@@ -165,7 +165,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("paid.viewer@mail.example", true, "old town market")]
         [InlineData("free.viewer@mail.example", false, "harbor sunrise")]
-        public void T4_ALoggedInUserTappingAVideoResultWatchesIt(string email, bool subscribed, string title)
+        public void ALoggedInUserTappingAVideoResultWatchesIt(string email, bool subscribed, string title)
         {
             var search = PhoneSearch(email, title, subscribed);
             TapResult(search, title);
@@ -173,7 +173,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void T4_AnUnsubscribedUserTappingAPayPerViewResultIsOfferedToBuyIt()
+        public void AnUnsubscribedUserTappingAPayPerViewResultIsOfferedToBuyIt()
         {
             var search = PhoneSearch("free.viewer@mail.example", "old town market");
             TapResult(search, "old town market");
@@ -182,7 +182,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void T4_TappingALiveOrTrailerResultOpensItsPage()
+        public void TappingALiveOrTrailerResultOpensItsPage()
         {
             var search = PhoneSearch("paid.viewer@mail.example", "harbor", true);
             TapResult(search, "harbor sports");
@@ -195,7 +195,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void T4_AGuestsTrailerFromSearchLearnsMoreAndSwitchesToARelatedTrailer()
+        public void AGuestsTrailerFromSearchLearnsMoreAndSwitchesToARelatedTrailer()
         {
             var search = PhoneSearch(null, "reef");
             TapResult(search, "reef garden trailer");
@@ -212,7 +212,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void T5_TabletSearchListsTheMatchesAndATrailerOpensTheTabletPlayer()
+        public void TabletSearchListsTheMatchesAndATrailerOpensTheTabletPlayer()
         {
             var search = TabletSearch("reef");
             Assert.Equal(new[] { "Video On Demand: Reef Garden", "Trailers: Reef Garden Trailer" },
@@ -226,7 +226,7 @@ namespace MileTro.Tests
         [InlineData("harbor sports", typeof(PlayLiveTvTabletView))]
         [InlineData("beach kitchen", typeof(PlayVODTabletView))]
         [InlineData("coastal living", typeof(VODListTabletView))]   // a content partner
-        public void T5_TabletSearchRoutesLiveAndVideoResultsToTheirPlayers(string title, Type player)
+        public void TabletSearchRoutesLiveAndVideoResultsToTheirPlayers(string title, Type player)
         {
             var search = TabletSearch(title);
             MainLoop.Invoke(() => search.FindByName<SfListView>("SearchResultView").TapItem(TabletResults(search)[0]));
@@ -234,7 +234,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void T5_TabletSearchWithNoMatchShowsTheAppsAlert()
+        public void TabletSearchWithNoMatchShowsTheAppsAlert()
         {
             TabletSearch("walrus");
             Assert.Contains(Platform.Alerts, a => a.Message == "We couldn't find anything for walrus");

@@ -20,7 +20,7 @@ namespace MileTro.Tests
         static readonly BeamApi.Server Api = AppHost.Api;
 
         [Fact]
-        public void V1_GuestTapsATileLogsInAndTheHomeOpensThePlayer()
+        public void GuestTapsATileLogsInAndTheHomeOpensThePlayer()
         {
             Api.SetSessionHolder("free.viewer@mail.example", null);
             var home = AppHost.Start("phone");
@@ -49,7 +49,7 @@ namespace MileTro.Tests
         [InlineData("buyer.viewer@mail.example", false, "Lagoon Nights", "player")]
         [InlineData("paid.viewer@mail.example", true, "Old Town Market", "player")]
         [InlineData("free.viewer@mail.example", false, "Mountain Trail", "drm")]
-        public void V1_TileTapKeepsThePpvAndDrmGates(string email, bool subscribed, string title, string outcome)
+        public void TileTapKeepsThePpvAndDrmGates(string email, bool subscribed, string title, string outcome)
         {
             var home = StartAs("phone", email, subscribed);
             if (outcome == "drm")
@@ -82,7 +82,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V1_MorePopupSharesTheLinkThenWatchesNow()
+        public void MorePopupSharesTheLinkThenWatchesNow()
         {
             var home = StartAs("phone", "free.viewer@mail.example");
             var vod = AppHost.WaitFor(() => Find<ViewVideoOnDemand>(home));
@@ -106,7 +106,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V1_BannerPlayOpensTheBannersVideo()
+        public void BannerPlayOpensTheBannersVideo()
         {
             var home = StartAs("phone", "paid.viewer@mail.example", true);
             var vod = AppHost.WaitFor(() => Find<ViewVideoOnDemand>(home));
@@ -120,7 +120,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V1_PullToRefreshFetchesTheListAgain()
+        public void PullToRefreshFetchesTheListAgain()
         {
             var home = StartAs("phone", null);
             var vod = AppHost.WaitFor(() => Find<ViewVideoOnDemand>(home));
@@ -143,7 +143,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData(1, true)]
         [InlineData(3, false)]
-        public void V1_TheListCacheServesForTwoHours(int hoursOld, bool fromCache)
+        public void TheListCacheServesForTwoHours(int hoursOld, bool fromCache)
         {
             var home = StartAs("phone", null);
             Row(AppHost.WaitFor(() => Find<ViewVideoOnDemand>(home)), "VODLatestRow");
@@ -193,7 +193,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V2_PartnerPageFromSearchListsItsVideosAndATileOpensThePlayer()
+        public void PartnerPageFromSearchListsItsVideosAndATileOpensThePlayer()
         {
             var search = TrailerSearchTests.PhoneSearch("free.viewer@mail.example", "coastal");
             TrailerSearchTests.TapResult(search, "coastal living");
@@ -215,7 +215,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V2_VideoOnDemandPagePartnerListOpensThePartnerPage()
+        public void VideoOnDemandPagePartnerListOpensThePartnerPage()
         {
             var home = StartAs("phone", "free.viewer@mail.example");
             MainLoop.Invoke(() => home.Navigation.PushAsync(new VideoOnDemandPage()));
@@ -232,7 +232,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V3_PlayerShowsTheDetailsAndRunsTheAdsTheSettingsList()
+        public void PlayerShowsTheDetailsAndRunsTheAdsTheSettingsList()
         {
             var home = StartAs("phone", "free.viewer@mail.example");
             var vod = AppHost.WaitFor(() => Find<ViewVideoOnDemand>(home));
@@ -279,7 +279,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V3_SubscriberGetsNoAdsPlaysOnAndPicksAQuality()
+        public void SubscriberGetsNoAdsPlaysOnAndPicksAQuality()
         {
             var home = StartAs("phone", "paid.viewer@mail.example", true);
             var vod = AppHost.WaitFor(() => Find<ViewVideoOnDemand>(home));
@@ -306,7 +306,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V3_AnotherDeviceOnTheAccountStopsPlayback()
+        public void AnotherDeviceOnTheAccountStopsPlayback()
         {
             var home = StartAs("phone", "paid.viewer@mail.example", true);
             var vod = AppHost.WaitFor(() => Find<ViewVideoOnDemand>(home));
@@ -325,7 +325,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V3_RelatedVideosShareSeeMoreAndThePartnerDrawer()
+        public void RelatedVideosShareSeeMoreAndThePartnerDrawer()
         {
             var home = StartAs("phone", "free.viewer@mail.example");
             var vod = AppHost.WaitFor(() => Find<ViewVideoOnDemand>(home));
@@ -371,7 +371,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V3_FreeWatchLimitPausesAndOffersTheSubscription()
+        public void FreeWatchLimitPausesAndOffersTheSubscription()
         {
             var home = StartAs("phone", "free.viewer@mail.example");
             var vod = AppHost.WaitFor(() => Find<ViewVideoOnDemand>(home));
@@ -391,7 +391,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V3_PartnerGridPageOpensThePlayer()
+        public void PartnerGridPageOpensThePlayer()
         {
             var home = StartAs("phone", "free.viewer@mail.example");
             var vod = AppHost.WaitFor(() => Find<ViewVideoOnDemand>(home));
@@ -408,7 +408,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V4_TabletGuestTapsATileLogsInAndTheHomeOpensThePlayer()
+        public void TabletGuestTapsATileLogsInAndTheHomeOpensThePlayer()
         {
             Api.SetSessionHolder("free.viewer@mail.example", null);
             var home = StartAs("tablet", null);
@@ -433,7 +433,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V4_TabletPlayerRunsTheAdsAndTheFreeWatchLimit()
+        public void TabletPlayerRunsTheAdsAndTheFreeWatchLimit()
         {
             var home = StartAs("tablet", "free.viewer@mail.example");
             var rows = TabletRows(AppHost.WaitFor(() => Find<Views.TabletView.VODTabletView>(home)));
@@ -472,7 +472,7 @@ namespace MileTro.Tests
         [Theory]
         [InlineData("grid")]
         [InlineData("list")]
-        public void V4_TabletPartnerGridAndListOpenThePlayerWhoseRelatedRowSwitchesTheVideo(string from)
+        public void TabletPartnerGridAndListOpenThePlayerWhoseRelatedRowSwitchesTheVideo(string from)
         {
             var home = StartAs("tablet", "free.viewer@mail.example");
             var vod = AppHost.WaitFor(() => Find<Views.TabletView.VODTabletView>(home));
@@ -505,7 +505,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V4_TabletPayPerViewTileAsksToBuyIt()
+        public void TabletPayPerViewTileAsksToBuyIt()
         {
             var home = StartAs("tablet", "free.viewer@mail.example");
             var vod = AppHost.WaitFor(() => Find<Views.TabletView.VODTabletView>(home));
@@ -519,7 +519,7 @@ namespace MileTro.Tests
         }
 
         [Fact]
-        public void V4_TabletPayPerViewBannerAsksToBuyItAndClosingThePromptLeavesTheRowsUsable()
+        public void TabletPayPerViewBannerAsksToBuyItAndClosingThePromptLeavesTheRowsUsable()
         {
             var home = StartAs("tablet", "free.viewer@mail.example");
             var vod = AppHost.WaitFor(() => Find<Views.TabletView.VODTabletView>(home));

@@ -27,7 +27,7 @@ namespace MileTro.Views.TabletView
 {
     public partial class PlayLiveTvTabletView : ContentPage, IAnimationPage
     {
-        // The share / watch now popup (CreatePopupContent, piece 3).
+        // The share / watch now popup (CreatePopupContent).
         Label shareLabel = new Label(), watchLabel = new Label();
         TapGestureRecognizer tapGestureRecognizer = new TapGestureRecognizer(), watchNowPopup_Tapped = new TapGestureRecognizer();
         bool watchTimerOn;

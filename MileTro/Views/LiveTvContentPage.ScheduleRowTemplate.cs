@@ -7,7 +7,7 @@ namespace MileTro.Views
 {
     public partial class LiveTvContentPage : ContentPage, FormsControls.Base.IAnimationPage
     {
-        // The channel rows (piece 14) and the seven schedule lists get their item templates here.
+        // The channel rows (LoadDataTemplate) and the seven schedule lists get their item templates here.
         private void SetItemTemplates()
         {
             ChannelListView.ItemTemplate = LoadDataTemplate();

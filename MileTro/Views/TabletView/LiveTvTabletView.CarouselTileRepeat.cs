@@ -6,9 +6,9 @@ namespace MileTro.Views.TabletView
     public partial class LiveTvTabletView : ContentView
     {
 
-        #region Nested type: ta
+        #region Nested type: CarouselItemTemplateLoader
 
-        private sealed partial class ta
+        private sealed partial class CarouselItemTemplateLoader
         {
             internal object LoadDataTemplate()
             {

@@ -66,7 +66,7 @@ namespace MileTro.Views.TabletView
                     TextColor = Color.White,
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                    FontSize = (double)new OnIdiom<double>
+                    FontSize = new OnIdiom<double>
                     {
                         Phone = 16,
                         Tablet = 18

@@ -67,7 +67,7 @@ namespace MileTro.Views.TabletView
                 Text = "PREMIUM",
                 TextColor = Color.Red,
                 VerticalOptions = LayoutOptions.Start,
-                FontSize = (double)new OnIdiom<double> { Phone = 12, Tablet = 13 }
+                FontSize = new OnIdiom<double> { Phone = 12, Tablet = 13 }
             };
             Grid.SetRow(premiumLabel, 0);
             Grid.SetColumn(premiumLabel, 0);

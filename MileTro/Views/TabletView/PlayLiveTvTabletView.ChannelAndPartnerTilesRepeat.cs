@@ -122,7 +122,7 @@ namespace MileTro.Views.TabletView
                 TextColor = Color.White,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 VerticalTextAlignment = TextAlignment.Center,
-                FontSize = (double)new OnIdiom<double> { Phone = 16, Tablet = 18 }
+                FontSize = new OnIdiom<double> { Phone = 16, Tablet = 18 }
             };
             label.SetBinding(Label.TextProperty, textPath);
             return label;

@@ -228,7 +228,7 @@ namespace MileTro.Views.TabletView
             
                 await Share.RequestAsync(new ShareTextRequest
                 {
-                    PresentationSourceBounds = new System.Drawing.Rectangle((int)Application.Current.MainPage.Width / 2 - 200, (int)Application.Current.MainPage.Height / 2, (int)0, (int)0),
+                    PresentationSourceBounds = new System.Drawing.Rectangle((int)Application.Current.MainPage.Width / 2 - 200, (int)Application.Current.MainPage.Height / 2, 0, 0),
                     Text = "You should check out our Mobile App in Google Playstore and Appstore!",
                     Uri = "" + App.beamlink + "/vod/" + ContentPartner + "/" + PopupPermalink + "",
                     Title = "MileTro"

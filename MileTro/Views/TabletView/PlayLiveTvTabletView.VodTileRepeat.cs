@@ -68,7 +68,7 @@ namespace MileTro.Views.TabletView
                     Text = "PREMIUM",
                     TextColor = Color.Red,
                     VerticalOptions = LayoutOptions.Start,
-                    FontSize = (double)new OnIdiom<double> { Phone = 12d, Tablet = 13d }
+                    FontSize = new OnIdiom<double> { Phone = 12d, Tablet = 13d }
                 };
                 premiumLabel.SetBinding(IsVisibleProperty, "IsPpv");
                 Grid.SetRow(premiumLabel, 0);

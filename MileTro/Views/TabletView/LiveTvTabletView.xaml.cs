@@ -176,15 +176,15 @@ namespace MileTro.Views.TabletView
                 {
                     // Picks the web view's next page from its current URL; a URL matching neither
                     // prefix leaves the source unchanged.
-                    var asd = (webview.Source as UrlWebViewSource);
-                    var exo = asd.Url.Contains("https://www.tvportal.example/tv");
-                    var exo2 = asd.Url.Contains("https://www.tvportal.example/bltvse");
+                    var webSource = (webview.Source as UrlWebViewSource);
+                    var onTvPage = webSource.Url.Contains("https://www.tvportal.example/tv");
+                    var onBltvsePage = webSource.Url.Contains("https://www.tvportal.example/bltvse");
 
-                    if (exo == true)
+                    if (onTvPage == true)
                     {
                         webview.Source = "https://www.tvportal.example/tvphone";
                     }
-                    else if (exo2 == true)
+                    else if (onBltvsePage == true)
                     {
                         webview.Source = "https://www.tvportal.example/bltvse";
                     }
@@ -258,9 +258,9 @@ namespace MileTro.Views.TabletView
                     this.IsLoading = true;
                     // If the web view is on the portal's tv page, it goes back first and waits two
                     // seconds before the access check.
-                    var asd = (webview.Source as UrlWebViewSource);
-                    var exo = asd.Url.Contains("https://www.tvportal.example/tv");
-                    if (exo == true)
+                    var webSource = (webview.Source as UrlWebViewSource);
+                    var onTvPage = webSource.Url.Contains("https://www.tvportal.example/tv");
+                    if (onTvPage == true)
                     {
                         webview.GoBack();
                         await Task.Delay(2000);
@@ -319,15 +319,15 @@ namespace MileTro.Views.TabletView
 
                 if (hasAccess == true)
                 {
-                    var asd = (webview.Source as UrlWebViewSource);
-                    var exo = asd.Url.Contains("https://www.tvportal.example/tv");
-                    var exo2 = asd.Url.Contains("https://www.tvportal.example/bltvse");
+                    var webSource = (webview.Source as UrlWebViewSource);
+                    var onTvPage = webSource.Url.Contains("https://www.tvportal.example/tv");
+                    var onBltvsePage = webSource.Url.Contains("https://www.tvportal.example/bltvse");
 
-                    if (exo == true)
+                    if (onTvPage == true)
                     {
                         webview.Source = "https://www.tvportal.example/tvphone";
                     }
-                    else if (exo2 == true)
+                    else if (onBltvsePage == true)
                     {
                         webview.Source = "https://www.tvportal.example/bltvse";
                     }
@@ -417,17 +417,17 @@ namespace MileTro.Views.TabletView
 
                     if (getBLASync.IsSuccessStatusCode)
                     {
-                        var ei = await getBLASync.Content.ReadAsStringAsync();
+                        var bannerListJson = await getBLASync.Content.ReadAsStringAsync();
 
                         // The cache entry wraps the untouched response text, so the cached path
                         // can parse it the same way the network path does.
                         var thisBLACache = new CacheObject();
-                        thisBLACache.Content = ei;
+                        thisBLACache.Content = bannerListJson;
                         thisBLACache.Timestamp = DateTime.Now.ToString();
 
 
-                        var sv = JObject.Parse(ei);
-                        JContainer result = (JContainer)JsonConvert.DeserializeObject(ei);
+                        var bannerListObject = JObject.Parse(bannerListJson);
+                        JContainer result = (JContainer)JsonConvert.DeserializeObject(bannerListJson);
                         carouselItems.Clear();
 
                         foreach (JToken child in result["data"])

@@ -571,7 +571,7 @@ namespace MileTro.Views
             try
             {
                 string Name = permalink;
-                var response = await (App.hTTPClient as HttpClient).GetAsync(new Uri(App.apiLink + "/content/get-content-details?permalink=" + Name));
+                var response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-content-details?permalink=" + Name));
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -592,7 +592,7 @@ namespace MileTro.Views
         public async Task GetUserBandwidth()
         {
 
-            var response = await (App.hTTPClient as HttpClient).GetAsync(new Uri(App.apiLink + "/content/get-image-download"));
+            var response = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-image-download"));
 
             if (response.IsSuccessStatusCode)
             {

@@ -63,7 +63,7 @@ namespace MileTro.Views {
 		}
 
 		async void Login_Pressed (System.Object sender, System.EventArgs e) {
-			await ((FlyoutPage)App.MasterDetail).Detail.Navigation.PushAsync (new Account.Login ());
+			await App.MasterDetail.Detail.Navigation.PushAsync (new Account.Login ());
 		}
 
 		async void Login_Clicked (System.Object sender, System.EventArgs e) {
@@ -71,7 +71,7 @@ namespace MileTro.Views {
 		}
 
 		async void Signup_Pressed (System.Object sender, System.EventArgs e) {
-			await ((FlyoutPage)App.MasterDetail).Detail.Navigation.PushAsync (new Account.Signup ());
+			await App.MasterDetail.Detail.Navigation.PushAsync (new Account.Signup ());
 		}
 
 		async void Signup_Clicked (System.Object sender, System.EventArgs e) {

@@ -166,11 +166,11 @@ namespace MileTro.Views
         #region Login Signup
         private async void Login_Pressed(object sender, EventArgs e)
         {
-            var modalStack = ((FlyoutPage)App.MasterDetail).Detail.Navigation.ModalStack;
+            var modalStack = App.MasterDetail.Detail.Navigation.ModalStack;
 
             if (modalStack.Count == 0 || modalStack.Last().GetType() != typeof(Login))
             {
-                await ((FlyoutPage)App.MasterDetail).Detail.Navigation.PushModalAsync(new Login());
+                await App.MasterDetail.Detail.Navigation.PushModalAsync(new Login());
             }
         }
 
@@ -179,10 +179,10 @@ namespace MileTro.Views
         }
         private async void Signup_Pressed(object sender, EventArgs e)
         {
-            var modalStack = ((FlyoutPage)App.MasterDetail).Detail.Navigation.ModalStack;
+            var modalStack = App.MasterDetail.Detail.Navigation.ModalStack;
             if (modalStack.Count == 0 || modalStack.Last().GetType() != typeof(Signup))
             {
-                await ((FlyoutPage)App.MasterDetail).Detail.Navigation.PushModalAsync(new Signup());
+                await App.MasterDetail.Detail.Navigation.PushModalAsync(new Signup());
             }
         }
 

@@ -333,19 +333,19 @@ namespace MileTro.Views
 
                     LiveTvContentPage liveTvContentPage = new LiveTvContentPage(chosenContent, liveChannels);
                     
-                    (App.MasterDetail as MasterDetailPage).IsPresented = false;                    
-                    await (App.MasterDetail as MasterDetailPage).Detail.Navigation.PushAsync(liveTvContentPage);
+                    App.MasterDetail.IsPresented = false;                    
+                    await App.MasterDetail.Detail.Navigation.PushAsync(liveTvContentPage);
                 }
                 else
                 {
-                    (App.MasterDetail as MasterDetailPage).IsPresented = false;                    
-                    await (App.MasterDetail as MasterDetailPage).Detail.Navigation.PushAsync(new Views.Account.Login());
+                    App.MasterDetail.IsPresented = false;                    
+                    await App.MasterDetail.Detail.Navigation.PushAsync(new Views.Account.Login());
                 }
             }
             else
             {
-                (App.MasterDetail as MasterDetailPage).IsPresented = false;
-                await (App.MasterDetail as MasterDetailPage).Detail.Navigation.PushAsync(new Views.Account.Login());
+                App.MasterDetail.IsPresented = false;
+                await App.MasterDetail.Detail.Navigation.PushAsync(new Views.Account.Login());
             }
         }
 
@@ -367,19 +367,19 @@ namespace MileTro.Views
                         Permalink = GetVODPermalink
                     };
                     
-                    (App.MasterDetail as MasterDetailPage).IsPresented = false;
-                    await (App.MasterDetail as MasterDetailPage).Detail.Navigation.PushAsync(new VideoOnDemandContentPage(chosenVOD));
+                    App.MasterDetail.IsPresented = false;
+                    await App.MasterDetail.Detail.Navigation.PushAsync(new VideoOnDemandContentPage(chosenVOD));
                 }
                 else
                 {
-                    (App.MasterDetail as MasterDetailPage).IsPresented = false;
-                    await (App.MasterDetail as MasterDetailPage).Detail.Navigation.PushAsync(new Views.Account.Login());
+                    App.MasterDetail.IsPresented = false;
+                    await App.MasterDetail.Detail.Navigation.PushAsync(new Views.Account.Login());
                 }
             }
             else
             {
-                (App.MasterDetail as MasterDetailPage).IsPresented = false;
-                await (App.MasterDetail as MasterDetailPage).Detail.Navigation.PushAsync(new Views.Account.Login());
+                App.MasterDetail.IsPresented = false;
+                await App.MasterDetail.Detail.Navigation.PushAsync(new Views.Account.Login());
             }
         }
 
@@ -450,7 +450,7 @@ namespace MileTro.Views
                     switch (p.ToString())
                     {
                         case "home":
-                            (App.MasterDetail as MasterDetailPage).IsPresented = false;
+                            App.MasterDetail.IsPresented = false;
                             (App.MasterDetail).Master = new SideMenu();
                             (App.MasterDetail).Detail = new NavigationPage(new MainPageCarousel());
                             break;                        
@@ -497,39 +497,39 @@ namespace MileTro.Views
 
                             await Application.Current.MainPage.Navigation.PopToRootAsync();
   
-                            (App.MasterDetail as MasterDetailPage).IsPresented = false;
+                            App.MasterDetail.IsPresented = false;
                             (App.MasterDetail).Master = new SideMenu();
                             (App.MasterDetail).Detail = new NavigationPage(new MainPageCarousel());
                             break;
                         case "whoWeAre":
                             var whoWeArePage = new Menus.WhoWeArePage();
 
-                            (App.MasterDetail as MasterDetailPage).IsPresented = false;
-                            (App.MasterDetail as MasterDetailPage).Detail.Navigation.PushAsync(whoWeArePage);
+                            App.MasterDetail.IsPresented = false;
+                            App.MasterDetail.Detail.Navigation.PushAsync(whoWeArePage);
                             break;
                         case "ourNetwork":
                             var ourNetworkPage = new Menus.OurNetworkPage();
 
-                            (App.MasterDetail as MasterDetailPage).IsPresented = false;
-                            (App.MasterDetail as MasterDetailPage).Detail.Navigation.PushAsync(ourNetworkPage);
+                            App.MasterDetail.IsPresented = false;
+                            App.MasterDetail.Detail.Navigation.PushAsync(ourNetworkPage);
                             break;
                         case "update":
                             var updatePage = new Menus.UpdatePage();
 
-                            (App.MasterDetail as MasterDetailPage).IsPresented = false;
-                            (App.MasterDetail as MasterDetailPage).Detail.Navigation.PushAsync(updatePage);
+                            App.MasterDetail.IsPresented = false;
+                            App.MasterDetail.Detail.Navigation.PushAsync(updatePage);
                             break;
                         case "joinUs":
                             var joinUsPage = new Menus.JoinUsPage();
 
-                            (App.MasterDetail as MasterDetailPage).IsPresented = false;
-                            (App.MasterDetail as MasterDetailPage).Detail.Navigation.PushAsync(joinUsPage);
+                            App.MasterDetail.IsPresented = false;
+                            App.MasterDetail.Detail.Navigation.PushAsync(joinUsPage);
                             break;
                         case "contactUs":
                             var contactUsPage = new Menus.ContactUsPage();
 
-                            (App.MasterDetail as MasterDetailPage).IsPresented = false;
-                            (App.MasterDetail as MasterDetailPage).Detail.Navigation.PushAsync(contactUsPage);
+                            App.MasterDetail.IsPresented = false;
+                            App.MasterDetail.Detail.Navigation.PushAsync(contactUsPage);
                             break;
                     }
                 });

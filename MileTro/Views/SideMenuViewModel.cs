@@ -82,43 +82,43 @@ namespace MileTro.Views
                 
                 case "home":
                     {
-                        ((FlyoutPage)App.MasterDetail).IsPresented = false;
-                        ((FlyoutPage)App.MasterDetail).Flyout = new SideMenu();
-                        ((FlyoutPage)App.MasterDetail).Detail = new NavigationPage((Page)Activator.CreateInstance(typeof(MainPageCarousel)));
+                        App.MasterDetail.IsPresented = false;
+                        App.MasterDetail.Flyout = new SideMenu();
+                        App.MasterDetail.Detail = new NavigationPage((Page)Activator.CreateInstance(typeof(MainPageCarousel)));
                         break;
                     };
                     case "whoWeAre":
                     {
-                        ((FlyoutPage)App.MasterDetail).IsPresented = false;
-                        ((FlyoutPage)App.MasterDetail).Detail.Navigation.PushAsync(new WhoWeArePage());
+                        App.MasterDetail.IsPresented = false;
+                        App.MasterDetail.Detail.Navigation.PushAsync(new WhoWeArePage());
                         break;
                        
                     };
                 case "ourNetwork":
                     {
-                        ((FlyoutPage)App.MasterDetail).IsPresented = false;
-                        ((FlyoutPage)App.MasterDetail).Detail.Navigation.PushAsync(new OurNetworkPage());
+                        App.MasterDetail.IsPresented = false;
+                        App.MasterDetail.Detail.Navigation.PushAsync(new OurNetworkPage());
                         break;
 
                     };
                 case "update":
                     {
-                        ((FlyoutPage)App.MasterDetail).IsPresented = false;
-                        ((FlyoutPage)App.MasterDetail).Detail.Navigation.PushAsync(new UpdatePage());
+                        App.MasterDetail.IsPresented = false;
+                        App.MasterDetail.Detail.Navigation.PushAsync(new UpdatePage());
                         break;
 
                     };
                 case "joinUs":
                     {
-                        ((FlyoutPage)App.MasterDetail).IsPresented = false;
-                        ((FlyoutPage)App.MasterDetail).Detail.Navigation.PushAsync(new JoinUsPage());
+                        App.MasterDetail.IsPresented = false;
+                        App.MasterDetail.Detail.Navigation.PushAsync(new JoinUsPage());
                         break;
 
                     };
                   case "contactUs":
                     {
-                        ((FlyoutPage)App.MasterDetail).IsPresented = false;
-                        ((FlyoutPage)App.MasterDetail).Detail.Navigation.PushAsync(new ContactUsPage());
+                        App.MasterDetail.IsPresented = false;
+                        App.MasterDetail.Detail.Navigation.PushAsync(new ContactUsPage());
                         break;
 
                     };

@@ -388,7 +388,7 @@ namespace MileTro.Views
 
             Application.Current.Properties.Add("VODGATrackingID", GATrackingID);
 
-            var userIsLoggedIn = (bool)authServices.CheckIfUserLoggedIn();
+            var userIsLoggedIn = authServices.CheckIfUserLoggedIn();
 
             switch(ContentCategoryValue)
             {

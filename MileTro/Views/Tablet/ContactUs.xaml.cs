@@ -128,12 +128,12 @@ namespace MileTro.Views.Tablet
 
 
                 this.MyMap.MoveToRegion(MapSpan.FromCenterAndRadius(
-            new Position((double)latitude, (double)longitude), Distance.FromMiles(1.0)));
+            new Position(latitude, longitude), Distance.FromMiles(1.0)));
 
                 var LoginWindow = new Pin
                 {
                     Type = PinType.Place,
-                    Position = new Position((double)latitude, (double)longitude),
+                    Position = new Position(latitude, longitude),
                     Label = label,
                     Address = address
 

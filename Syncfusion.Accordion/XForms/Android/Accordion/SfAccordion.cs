@@ -696,7 +696,7 @@ namespace Syncfusion.XForms.Android.Accordion
             for (int i = 0; i < this.Items.Count; i++)
             {
                 this.UpdateAccordionProperties(this.Items[i]);
-                (itemContainer as ViewGroup).AddChildInView(this.Items[i].AccordionItemView, i);
+                itemContainer.AddChildInView(this.Items[i].AccordionItemView, i);
             }
         }
 

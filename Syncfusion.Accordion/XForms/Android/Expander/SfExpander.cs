@@ -158,7 +158,7 @@ namespace Syncfusion.XForms.Android.Expander
         {
             int inner = right - left - this.PaddingRight;
             View first = this.ExpandDirection == ExpandDirection.Up ? this.expanderContent : this.expanderHeader;
-            View second = first == this.expanderHeader ? (View)this.expanderContent : this.expanderHeader;
+            View second = first == this.expanderHeader ? this.expanderContent : this.expanderHeader;
             int y = this.PaddingTop;
             first.Layout(this.PaddingLeft, y, inner, y + first.MeasuredHeight);
             y += first.MeasuredHeight;

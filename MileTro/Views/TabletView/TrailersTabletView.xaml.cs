@@ -39,13 +39,13 @@ using MileTro.Views.TabletView;
 
 namespace MileTro.Views.TabletView
 {
-#if ORIGINAL_DUPLICATE // the attribute stands once, in TrailersTabletView.4.xaml.cs
+#if ORIGINAL_DUPLICATE // the attribute stands once, in TrailersTabletView.ItemTapsAndObjects.cs
     [XamlCompilation(XamlCompilationOptions.Compile)]
 #endif
 
      public partial class TrailersTabletView : ContentView
     {
-#if ORIGINAL_DUPLICATE // ImageUrl stands in TrailersTabletView.2.xaml.cs
+#if ORIGINAL_DUPLICATE // ImageUrl stands in TrailersTabletView.VODRowsPopupAndPremium.cs
         public string ImageUrl { get; set; }
 #endif
         /// <summary>

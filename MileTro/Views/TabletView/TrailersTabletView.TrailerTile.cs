@@ -4,7 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace MileTro.Views.TabletView
 {
-#if ORIGINAL_DUPLICATE // the attribute stands once, in TrailersTabletView.4.xaml.cs
+#if ORIGINAL_DUPLICATE // the attribute stands once, in TrailersTabletView.ItemTapsAndObjects.cs
     [XamlCompilation(XamlCompilationOptions.Compile)]
 #endif
     public partial class TrailersTabletView : ContentView

@@ -14,7 +14,7 @@ namespace MileTro.Views.TabletView {
             return new DataTemplate(() => CreateTileCell("LiveChannelName", 300.0));
         }
 
-        // the item loaders InitializeComponent (VODListTabletView.3) gives the partner, channel and trailer lists
+        // the item loaders InitializeComponent (VODListTabletView.Layout.cs) gives the partner, channel and trailer lists
         private sealed class VideoOnDemandItemTemplate {
             internal object[] parentValues;
             internal VODListTabletView root;

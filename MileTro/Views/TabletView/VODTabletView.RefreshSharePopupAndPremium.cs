@@ -190,7 +190,7 @@ namespace MileTro.Views.TabletView
             popupLayout.PopupView.BackgroundColor = Color.Transparent;
             popupLayout.VerticalOptions = LayoutOptions.FillAndExpand;
             popupLayout.HorizontalOptions = LayoutOptions.FillAndExpand;
-#if OTHER_PROGRAM // another program's popup (VODTabletPlayerView, App_* preferences); this page's is VODTabletView.6's
+#if OTHER_PROGRAM // another program's popup (VODTabletPlayerView, App_* preferences); this page's is in VODTabletView.SharePopupActions.cs
             popupLayout.PopupView.ContentTemplate = new DataTemplate(() =>
             {
 

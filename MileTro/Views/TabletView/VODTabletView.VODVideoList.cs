@@ -19,7 +19,7 @@ namespace MileTro.Views.TabletView
 {
     public partial class VODTabletView : ContentView
     {
-#if ORIGINAL_DUPLICATE // VODTabletView.xaml.cs holds these properties (ImageUrl: VODTabletView.3)
+#if ORIGINAL_DUPLICATE // VODTabletView.xaml.cs holds these properties (ImageUrl: VODTabletView.RefreshSharePopupAndPremium.cs)
         public ObservableCollection<NewVideoOnDemandObject> VODContentCollection { get; set; }
 
         public ObservableCollection<NewVideoOnDemandObject> VODPilipinasHDObjects { get; set; }

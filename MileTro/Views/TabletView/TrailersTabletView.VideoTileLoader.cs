@@ -6,7 +6,7 @@ namespace MileTro.Views.TabletView
 {
     public partial class TrailersTabletView : ContentView
     {
-        private sealed partial class abi
+        private sealed partial class VideoItemTemplateLoader
         {
             internal object LoadDataTemplate()
             {
@@ -118,7 +118,7 @@ namespace MileTro.Views.TabletView
             }
         }
 
-        private sealed partial class abi
+        private sealed partial class VideoItemTemplateLoader
         {
             internal object[] parentValues;
 

@@ -160,7 +160,7 @@ namespace MileTro.Views.TabletView
             TrailerList.ItemTemplate = new DataTemplate(CreateTrailerItem);
             TrailerList2.ItemTemplate = new DataTemplate(CreateTrailerItem);
             ChannelListView1.ItemTemplate = CreateTrailerItemTemplate();
-            VODPilipinasHDRow.ItemTemplate = new DataTemplate(() => new abi { root = this }.LoadDataTemplate());
+            VODPilipinasHDRow.ItemTemplate = new DataTemplate(() => new VideoItemTemplateLoader { root = this }.LoadDataTemplate());
             VODIslandLivingRow.ItemTemplate = VODPilipinasHDRow.ItemTemplate;
             LoadAsync();
             GeneratePopupLayout();

@@ -5,7 +5,7 @@ namespace MileTro.Views.TabletView
 {
     public partial class PlayTrailersTabletView : ContentPage,IAnimationPage
     {
-        private sealed partial class xi
+        private sealed partial class VideoItemTemplateLoader
         {
             internal object LoadDataTemplate()
             {

@@ -64,8 +64,8 @@ namespace MileTro.Views.TabletView
         {
             TrailerList.ItemTemplate = CreateTrailerItemTemplate();
             TrailerList2.ItemTemplate = CreateTrailerItemTemplate();
-            VODPilipinasHDRow.ItemTemplate = new DataTemplate(LoadTrailerItemTemplate);
-            VODIslandLivingRow.ItemTemplate = new DataTemplate(LoadTrailerItemTemplate);
+            VODPilipinasHDRow.ItemTemplate = new DataTemplate(LoadVideoItemTemplate);
+            VODIslandLivingRow.ItemTemplate = new DataTemplate(LoadVideoItemTemplate);
         }
 
         bool CheckIfUserLoggedIn()

@@ -11,7 +11,7 @@ namespace MileTro.Views.TabletView
 #endif
 	public partial class PlayTrailersTabletView : ContentPage, IAnimationPage
 	{
-		private Grid LoadTrailerItemTemplate()
+		private Grid LoadVideoItemTemplate()
 		{
 			var grid = new Grid
 			{

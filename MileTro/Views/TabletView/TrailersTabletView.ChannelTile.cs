@@ -57,7 +57,7 @@ namespace MileTro.Views.TabletView
 #endif
 
         // Live channel tile (ChannelListView1's item template).
-        private DataTemplate CreateTrailerItemTemplate()
+        private DataTemplate CreateChannelItemTemplate()
         {
             return new DataTemplate(() =>
             {

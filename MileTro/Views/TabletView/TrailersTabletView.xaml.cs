@@ -159,7 +159,7 @@ namespace MileTro.Views.TabletView
             // The XAML lists' item templates are empty: the tiles are built by the pieces' code.
             TrailerList.ItemTemplate = new DataTemplate(CreateTrailerItem);
             TrailerList2.ItemTemplate = new DataTemplate(CreateTrailerItem);
-            ChannelListView1.ItemTemplate = CreateTrailerItemTemplate();
+            ChannelListView1.ItemTemplate = CreateChannelItemTemplate();
             VODPilipinasHDRow.ItemTemplate = new DataTemplate(() => new VideoItemTemplateLoader { root = this }.LoadDataTemplate());
             VODIslandLivingRow.ItemTemplate = VODPilipinasHDRow.ItemTemplate;
             LoadAsync();

@@ -272,7 +272,7 @@ namespace MileTro.Views.TabletView
                 popupLayout.Hide();
             };
 #endif
-            popupLayout.PopupView.ContentTemplate = new DataTemplate(DataTemplate);
+            popupLayout.PopupView.ContentTemplate = new DataTemplate(CreatePopupContent);
             this.tapGestureRecognizer.Tapped += OnPopupImageClick;
             this.watchNowPopup_Tapped.Tapped += OnImageClick;
         }

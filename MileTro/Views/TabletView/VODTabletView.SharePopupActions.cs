@@ -189,7 +189,7 @@ namespace MileTro.Views.TabletView
 		Label shareLabel = new Label();
 		Label watchLabel = new Label();
 
-		object DataTemplate()
+		object CreatePopupContent()
 		{
 			var popupCustomLayout = new Frame
 			{

@@ -384,7 +384,7 @@ public partial class VODListTabletView : ContentPage
 
                 VODListView.ItemsSource = ContentPartnersVOD;
 
-                double getMathGridHeight = (double)ContentPartnersVOD.Count / (double)4;
+                double getMathGridHeight = (double)ContentPartnersVOD.Count / 4;
 
                 VODListView.HeightRequest = Math.Ceiling(getMathGridHeight) * 260;
 
@@ -472,7 +472,7 @@ public partial class VODListTabletView : ContentPage
                 Application.Current.Properties.Add("trailerListCache", trailerListCache);
 
                 TrailerList.ItemsSource = ContentPartnersTrailer;
-                double getMathGridHeight = (double)ContentPartnersTrailer.Count / (double)4;
+                double getMathGridHeight = (double)ContentPartnersTrailer.Count / 4;
                 TrailerList.HeightRequest = Math.Ceiling(getMathGridHeight) * 260;
 
                 BindingContext = this;
@@ -481,7 +481,7 @@ public partial class VODListTabletView : ContentPage
         catch (Exception e)
         {
             TrailerList.ItemsSource = ContentPartnersTrailer;
-            TrailerList.HeightRequest = Math.Ceiling((double)ContentPartnersTrailer.Count / (double)4) * 260;
+            TrailerList.HeightRequest = Math.Ceiling((double)ContentPartnersTrailer.Count / 4) * 260;
             BindingContext = this;
             await Application.Current.MainPage.DisplayAlert("Oppss", "Connection Error", "OK");
         }

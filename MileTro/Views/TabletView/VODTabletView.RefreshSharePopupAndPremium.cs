@@ -152,7 +152,7 @@ namespace MileTro.Views.TabletView
         //Share Event
         private void ContentPartnersVideoShare_Tapped(object sender, EventArgs e)
         {
-            var tap = (TapGestureRecognizer)((View)(Image)sender).GestureRecognizers[0];
+            var tap = (TapGestureRecognizer)((Image)sender).GestureRecognizers[0];
 
 
             PopupPermalink = ((NewVideoOnDemandObject)tap.CommandParameter).Permalink;

@@ -50,7 +50,7 @@ namespace MileTro.Views
         public bool isPortrait { get; set; }
         public bool isUpdated { get; set; }
         public string videoName { get; set; }
-#if ORIGINAL_DUPLICATE // declared with their initialisers in VODVideoPage.2
+#if ORIGINAL_DUPLICATE // declared with their initialisers in VODVideoPage.Constructors
         private AuthServices authServices;
         private SfPopupLayout popupLayout;
 #endif
@@ -71,7 +71,7 @@ namespace MileTro.Views
         private bool fromSearch;
 
 
-#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.Constructors
         ObservableCollection<NewVideoOnDemandObject> _VODContentCollection;
 #endif
         public ObservableCollection<NewVideoOnDemandObject> VODContentCollection
@@ -86,7 +86,7 @@ namespace MileTro.Views
 
         }
 
-#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.Constructors
         ObservableCollection<NewVideoOnDemandObject> _vodLatest;
 #endif
         public ObservableCollection<NewVideoOnDemandObject> VODLatest
@@ -101,7 +101,7 @@ namespace MileTro.Views
 
         }
 
-#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.Constructors
         ObservableCollection<NewVideoOnDemandObject> _vodMostWatched;
 #endif
         public ObservableCollection<NewVideoOnDemandObject> VODMostWatched
@@ -116,7 +116,7 @@ namespace MileTro.Views
 
         }
 
-#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.Constructors
         ObservableCollection<NewVideoOnDemandObject> _vodRecommended;
 #endif
         public ObservableCollection<NewVideoOnDemandObject> VODRecommended
@@ -131,7 +131,7 @@ namespace MileTro.Views
 
         }
 
-#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.Constructors
         ObservableCollection<NewVideoOnDemandObject> _vodPilipinasHDObjects;
 #endif
 
@@ -147,7 +147,7 @@ namespace MileTro.Views
         }
 
 
-#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.Constructors
         ObservableCollection<NewVideoOnDemandObject> _vodPilipinasHDLatest;
 #endif
         public ObservableCollection<NewVideoOnDemandObject> VODPilipinasHDLatest
@@ -162,7 +162,7 @@ namespace MileTro.Views
 
         }
 
-#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.Constructors
         ObservableCollection<NewVideoOnDemandObject> _vodPilipinasHDMostWatched;
 #endif
         public ObservableCollection<NewVideoOnDemandObject> VODPilipinasHDMostWatched
@@ -177,7 +177,7 @@ namespace MileTro.Views
 
         }
 
-#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.Constructors
         ObservableCollection<NewVideoOnDemandObject> _vodPilipinasHDRecommended;
 #endif
         public ObservableCollection<NewVideoOnDemandObject> VODPilipinasHDRecommended
@@ -192,7 +192,7 @@ namespace MileTro.Views
 
         }
 
-#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.Constructors
         ObservableCollection<NewVideoOnDemandObject> _vodIslandLivingObjects;
 #endif
         public ObservableCollection<NewVideoOnDemandObject> VODIslandLivingObjects
@@ -207,7 +207,7 @@ namespace MileTro.Views
 
         }
 
-#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.Constructors
         ObservableCollection<NewVideoOnDemandObject> _vodIslandLivingLatest;
 #endif
         public ObservableCollection<NewVideoOnDemandObject> VODIslandLivingLatest
@@ -222,7 +222,7 @@ namespace MileTro.Views
 
         }
 
-#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.Constructors
         ObservableCollection<NewVideoOnDemandObject> _vodIslandLivingMostWatched;
 #endif
         public ObservableCollection<NewVideoOnDemandObject> VODIslandLivingMostWatched
@@ -237,7 +237,7 @@ namespace MileTro.Views
 
         }
 
-#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.2
+#if ORIGINAL_DUPLICATE // declared with its initialiser in VODVideoPage.Constructors
         ObservableCollection<NewVideoOnDemandObject> _vodIslandLivingRecommended;
 #endif
         public ObservableCollection<NewVideoOnDemandObject> VODIslandLivingRecommended
@@ -257,7 +257,7 @@ namespace MileTro.Views
         public string ContentPermalink { get; set; }
 
 
-#if ORIGINAL_DUPLICATE // NavTitleProperty is VODVideoPage.9's; these collections are VODVideoPage.2's, with initialisers
+#if ORIGINAL_DUPLICATE // NavTitleProperty stands in VODVideoPage.VideoObjects; these collections stand, with initialisers, in VODVideoPage.Constructors
         public static readonly BindableProperty NavTitleProperty = BindableProperty.Create(nameof(NavTitle), typeof(FormattedString), typeof(VODVideoPage), default(FormattedString), propertyChanged: (bindable, oldValue, newValue) =>
         {
         });
@@ -362,7 +362,7 @@ namespace MileTro.Views
         bool AdLinkIsClicked;
         bool toSubscription;
 
-#if ORIGINAL_DUPLICATE // the same properties stand in VODVideoPage.2
+#if ORIGINAL_DUPLICATE // the same properties stand in VODVideoPage.Constructors
         //for more or less button
         public bool SeeMoreIsClicked
         {

@@ -206,7 +206,7 @@ namespace MileTro.Views
         public ViewVideoOnDemand()
         {
             InitializeComponent();
-            // the banner item and the row tile are built in code (ViewVideoOnDemand.7 and .11)
+            // the banner item and the row tile are built in code (ViewVideoOnDemand.BannerItemTemplate and .VideoItemTemplate)
             VODCarouselList.ItemTemplate = new DataTemplate(CreateBannerItemView);
             foreach (var row in new[] { VODLatestRow, VODMostWatchedRow, VODRecommendedRow, VODPilipinasHDRow, VODIslandLivingRow })
                 row.ItemTemplate = new DataTemplate(CreateVideoItemView);

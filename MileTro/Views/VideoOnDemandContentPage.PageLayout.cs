@@ -384,7 +384,7 @@ namespace MileTro.Views
             view.GestureRecognizers.Add(tapGesture);
         }
 
-#if OTHER_PROGRAM // these handlers belong to another program (PartnerVideoDetails, MediaContentPage, AddLicensePage); this page's own stand in VideoOnDemandContentPage.xaml.cs and .2
+#if OTHER_PROGRAM // these handlers belong to another program (PartnerVideoDetails, MediaContentPage, AddLicensePage); this page's own stand in VideoOnDemandContentPage.xaml.cs and .TileTapAndSharePopup.cs
         private async void ContentPartnersVideoGridView_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
 

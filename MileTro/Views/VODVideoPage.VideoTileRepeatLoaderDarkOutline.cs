@@ -13,7 +13,7 @@ namespace MileTro.Views
 {
 	public partial class VODVideoPage : ContentPage, IAnimationPage, INotifyPropertyChanged
 	{
-        private sealed partial class rf
+        private sealed partial class VideoItemTemplateLoader
         {
             internal object LoadDataTemplate()
             {

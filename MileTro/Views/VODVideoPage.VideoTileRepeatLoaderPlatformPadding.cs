@@ -6,7 +6,7 @@ namespace MileTro.Views
 {
     public partial class VODVideoPage : ContentPage, global::FormsControls.Base.IAnimationPage, global::System.ComponentModel.INotifyPropertyChanged
     {
-        private sealed partial class qu
+        private sealed partial class VideoItemTemplateLoader
         {
             internal object LoadDataTemplate()
             {

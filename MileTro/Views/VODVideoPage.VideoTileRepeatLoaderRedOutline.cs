@@ -8,7 +8,7 @@ namespace MileTro.Views {
     [XamlFilePath("Views/VODVideoPage.xaml")]
     public partial class VODVideoPage : ContentPage, System.ComponentModel.INotifyPropertyChanged, FormsControls.Base.IAnimationPage {
 
-        private sealed partial class qt
+        private sealed partial class VideoItemTemplateLoader
         {
             internal object LoadDataTemplate()
             {

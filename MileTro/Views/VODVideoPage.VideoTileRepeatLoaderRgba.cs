@@ -8,7 +8,7 @@ namespace MileTro.Views
 {
     public partial class VODVideoPage : ContentPage, INotifyPropertyChanged, FormsControls.Base.IAnimationPage
     {
-        private sealed partial class qz
+        private sealed partial class VideoItemTemplateLoader
         {
             internal object LoadDataTemplate()
             {

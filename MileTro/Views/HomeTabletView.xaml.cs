@@ -414,7 +414,7 @@ namespace MileTro.Views
                             return;
                         }
 
-                        m(title, PermalinkCP, imgUrl, title, Permalink);
+                        openVODVideoPage(title, PermalinkCP, imgUrl, title, Permalink);
                         return;
                     }
                     else
@@ -429,7 +429,7 @@ namespace MileTro.Views
                                 return;
                             }
 
-                            m(title, PermalinkCP, imgUrl, title, Permalink);
+                            openVODVideoPage(title, PermalinkCP, imgUrl, title, Permalink);
                             return;
                         }
                         else
@@ -459,7 +459,7 @@ namespace MileTro.Views
                         return;
                     }
 
-                    m(title, PermalinkCP, imgUrl, title, Permalink);
+                    openVODVideoPage(title, PermalinkCP, imgUrl, title, Permalink);
                     return;
                 }
             } catch (Exception e) {
@@ -571,7 +571,7 @@ namespace MileTro.Views
             }
         }
 
-        async void m(String title, String Permalink, String img, String VODGATrackingID, String cpName)
+        async void openVODVideoPage(String title, String Permalink, String img, String VODGATrackingID, String cpName)
         {
             if (Application.Current.Properties.ContainsKey("VODGAVideoTitle"))
             {

@@ -147,7 +147,7 @@ namespace MileTro.Views
                                                         {
                                                             title = title.ToLower().Replace(" ", "-");
                                                             ViewModel.VODListInfo.IndexOf(ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault());
-                                                            m(title, Permalink, PermalinkCP, VODGATrackingID);
+                                                            openVODVideoPage(title, Permalink, PermalinkCP, VODGATrackingID);
                                                             return false;
                                                         }
                                                         return true;
@@ -187,7 +187,7 @@ namespace MileTro.Views
                                                     {
                                                         title = title.ToLower().Replace(" ", "-");
                                                         ViewModel.VODListInfo.IndexOf(ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault());
-                                                        m(title, Permalink, PermalinkCP, VODGATrackingID);
+                                                        openVODVideoPage(title, Permalink, PermalinkCP, VODGATrackingID);
                                                         return false;
                                                     }
                                                     return true;
@@ -205,7 +205,7 @@ namespace MileTro.Views
                                                 {
                                                     title = title.ToLower().Replace(" ", "-");
                                                     ViewModel.VODListInfo.IndexOf(ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault());
-                                                    m(title, Permalink, PermalinkCP, VODGATrackingID);
+                                                    openVODVideoPage(title, Permalink, PermalinkCP, VODGATrackingID);
                                                     return false;
                                                 }
                                                 return true;

@@ -463,7 +463,7 @@ namespace MileTro.Views
             else
                 return false;
         }
-        async void m(string title, string Permalink, string PermalinkCP, string VODGATrackingID)
+        async void openVODVideoPage(string title, string Permalink, string PermalinkCP, string VODGATrackingID)
         {
             if (Application.Current.Properties.ContainsKey("VODGAVideoTitle"))
             {

@@ -11,7 +11,7 @@ namespace MileTro.Views.Tablet
 {
     public partial class OurNetwork : ContentPage, IAnimationPage
     {
-        async void gfk()
+        async void LoadPageDetails()
         {
             await GetPageDetails();
         }

@@ -75,7 +75,7 @@ namespace MileTro {
                 global::Xamarin.Forms.Grid.SetRowSpan(boxView, 2);
                 global::Xamarin.Forms.Grid.SetColumn(boxView, 0);
                 global::Xamarin.Forms.Grid.SetColumnSpan(boxView, 6);
-                boxView.BackgroundColor = new global::Xamarin.Forms.Color(((double)(0.06274510174989700)), ((double)(0.1450980454683304)), ((double)(0.2549019753932953)), 1D);
+                boxView.BackgroundColor = new global::Xamarin.Forms.Color(0.06274510174989700, 0.1450980454683304, 0.2549019753932953, 1D);
                 NaviBar.Children.Add(boxView);
                 global::Xamarin.Forms.Grid.SetRow(backbutton, 0);
                 global::Xamarin.Forms.Grid.SetRowSpan(backbutton, 2);
@@ -94,7 +94,7 @@ namespace MileTro {
                 global::Xamarin.Forms.Grid.SetRowSpan(boxView1, 2);
                 global::Xamarin.Forms.Grid.SetColumn(boxView1, 1);
                 global::Xamarin.Forms.Grid.SetColumnSpan(boxView1, 2);
-                boxView1.BackgroundColor = new global::Xamarin.Forms.Color(((double)(0.06274510174989700)), ((double)(0.1450980454683304)), ((double)(0.2549019753932953)), 1D);
+                boxView1.BackgroundColor = new global::Xamarin.Forms.Color(0.06274510174989700, 0.1450980454683304, 0.2549019753932953, 1D);
                 boxView1.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.FillAndExpand;
                 boxView1.VerticalOptions = global::Xamarin.Forms.LayoutOptions.CenterAndExpand;
                 NaviBar.Children.Add(boxView1);

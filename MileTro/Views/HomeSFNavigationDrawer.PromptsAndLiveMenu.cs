@@ -203,7 +203,7 @@ namespace MileTro.Views
                     Label.FontSize = 18;
                     Label.HorizontalTextAlignment = TextAlignment.Center;
                     Label.VerticalOptions = LayoutOptions.Start;
-                    Label.FontFamily = ((object)Xamarin.Forms.Application.Current.Resources["NormalFont"]).ToString();
+                    Label.FontFamily = Xamarin.Forms.Application.Current.Resources["NormalFont"].ToString();
                     
 
                     stacksLayout.Children.Add(Label);
@@ -223,7 +223,7 @@ namespace MileTro.Views
                     Rate.HorizontalTextAlignment = TextAlignment.Center;
                     Rate.VerticalTextAlignment = TextAlignment.Center;
                     Rate.Margin = new Thickness(0, 10, 0, 10);
-                    Rate.FontFamily = ((object)Xamarin.Forms.Application.Current.Resources["NormalFont"]).ToString();
+                    Rate.FontFamily = Xamarin.Forms.Application.Current.Resources["NormalFont"].ToString();
 
                     Rate.GestureRecognizers.Add(Rate_Tapped);
 

@@ -52,7 +52,7 @@ namespace MileTro.Views
 
                     });
                     var user_details = JsonConvert.DeserializeObject<JContainer>(Xamarin.Essentials.Preferences.Get("UserData", "Empty"));
-                    DependencyService.Get<IGAService>().Track_App_Event("Share", videoName, ((JToken)user_details["Email"]).ToString());
+                    DependencyService.Get<IGAService>().Track_App_Event("Share", videoName, user_details["Email"].ToString());
                 }
                 catch (Exception ex)
                 {
@@ -209,8 +209,8 @@ namespace MileTro.Views
                 string VODGATrackingID = Application.Current.Properties["VODGATrackingID"] as string;
                 var user_details = JsonConvert.DeserializeObject<JContainer>(Xamarin.Essentials.Preferences.Get("UserData","Empty"));
                 var text = Application.Current.Properties["GATrackingID"];
-                DependencyService.Get<IGAService>().Track_Multi_App_Event("Play Video On Demand", VODGAVideoTitle, ((JToken)user_details["Email"]).ToString(), text.ToString());
-                DependencyService.Get<IGAService>().Track_Multi_App_Event("Play Video On Demand", VODGAVideoTitle, ((JToken)user_details["Email"]).ToString(), VODGATrackingID);
+                DependencyService.Get<IGAService>().Track_Multi_App_Event("Play Video On Demand", VODGAVideoTitle, user_details["Email"].ToString(), text.ToString());
+                DependencyService.Get<IGAService>().Track_Multi_App_Event("Play Video On Demand", VODGAVideoTitle, user_details["Email"].ToString(), VODGATrackingID);
                 videoViewIsActive = true;
             }
             bool BannerAdIsClicked { get; set; }

@@ -109,8 +109,7 @@ namespace MileTro.Views
                     if (json != "None")
                     {
                         var redirectData = (JContainer)JsonConvert.DeserializeObject(json);
-                        var timediff = DateTime.Now - DateTime.Parse(redirectData["SaveDateTime"].ToString());
-                        var timeTaken = timediff;
+                        var timeTaken = DateTime.Now - DateTime.Parse(redirectData["SaveDateTime"].ToString());
                         
                         headerText.Text = "to the full video of " + redirectData["TrailerTitle"] + "?";
 

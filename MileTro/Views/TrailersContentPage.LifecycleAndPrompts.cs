@@ -648,11 +648,10 @@ namespace MileTro.Views
         {
             try
             {
-                var app_link = App.beamlink;
                 ShareTextRequest st_request = new ShareTextRequest
                 {
                     Text = "You should check out our Mobile App in Google Playstore and Appstore!",
-                    Uri = app_link + "/trailer/" + SharedContentPermalink,
+                    Uri = App.beamlink + "/trailer/" + SharedContentPermalink,
                     Title = "Video Channel App"
                 };
                 await Share.RequestAsync(st_request);

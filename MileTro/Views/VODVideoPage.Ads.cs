@@ -531,9 +531,8 @@ namespace MileTro.Views
                     if (ad_detail.ad_server_type == "Muvi")
                     {
                         Uri url = new Uri(ad_detail.ad_tag_url);
-                        HttpClient hc = adTagClient;
                         string xml;
-                        using (var response = await hc.GetAsync(url))
+                        using (var response = await adTagClient.GetAsync(url))
                         {
                             xml = await response.Content.ReadAsStringAsync();
                         }
@@ -587,8 +586,7 @@ namespace MileTro.Views
                     if (ad_detail.ad_server_type == "Muvi")
                     {
                         Uri url = new Uri(ad_detail.ad_tag_url);
-                        HttpClient hc = adTagClient;
-                        HttpResponseMessage response = await hc.GetAsync(url);
+                        HttpResponseMessage response = await adTagClient.GetAsync(url);
 
                         if (response.IsSuccessStatusCode)
                         {

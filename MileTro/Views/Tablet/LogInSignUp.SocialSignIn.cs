@@ -74,9 +74,8 @@ namespace MileTro.Views.Tablet
                                 string rating_status = "";
 
                                 HttpResponseMessage ratingResponse = await hTTPClient.GetAsync(new Uri(App.apiLink + "/auth/check_user_rating?email=" + Uri.EscapeDataString(res["email"].ToString())));
-                                HttpResponseMessage chkRating = ratingResponse;
-                                var resrate = (JContainer)JsonConvert.DeserializeObject(await chkRating.Content.ReadAsStringAsync());
-                                if (chkRating.IsSuccessStatusCode)
+                                var resrate = (JContainer)JsonConvert.DeserializeObject(await ratingResponse.Content.ReadAsStringAsync());
+                                if (ratingResponse.IsSuccessStatusCode)
                                 {
                                     rating_status = "1";
                                 }

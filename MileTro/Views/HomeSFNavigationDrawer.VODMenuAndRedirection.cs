@@ -723,7 +723,7 @@ namespace MileTro.Views
                         // Go to the vod page
                         Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                         {
-                            if (ViewModel.VODListInfo.Count > 0)
+                            if (!ViewModel.IsBusy)
                             {
                                 var movieIndex = ViewModel.VODListInfo.IndexOf(ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault());
                                 openVODVideoPage(title, Permalink.ToUpper(), PermalinkCP, title);
@@ -756,7 +756,7 @@ namespace MileTro.Views
                             // Go to the vod page
                             Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                             {
-                                if (ViewModel.VODListInfo.Count > 0)
+                                if (!ViewModel.IsBusy)
                                 {
                                     var movieIndex = ViewModel.VODListInfo.IndexOf(ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault());
                                     openVODVideoPage(title, Permalink.ToUpper(), PermalinkCP, title);
@@ -806,7 +806,7 @@ namespace MileTro.Views
                     // Go to the vod page
                     Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                     {
-                        if (ViewModel.VODListInfo.Count > 0)
+                        if (!ViewModel.IsBusy)
                         {
                             var movieIndex = ViewModel.VODListInfo.IndexOf(ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault());
                             openVODVideoPage(title, Permalink.ToUpper(), PermalinkCP, title);

@@ -145,6 +145,19 @@ namespace MileTro.Tests
             Assert.Empty(MainLoop.Errors);
         }
 
+        [Fact]
+        public void AFullVideoWhosePartnerListComesBackEmptyStillOpens()
+        {
+            Api.SetSessionHolder("free.viewer@mail.example", null);
+            StartWith("phone", () =>
+            {
+                Preferences.Set("UserData", User("free.viewer@mail.example"));
+                Preferences.Set("Full Video", FullVideo("mountain-trail", "cp-no-such-partner", DateTime.Now));
+            });
+            AppHost.WaitFor(() => Platform.CurrentPage as VODVideoPage);
+            Assert.Empty(MainLoop.Errors);
+        }
+
         [Theory]
         [InlineData("phone")]
         [InlineData("tablet")]

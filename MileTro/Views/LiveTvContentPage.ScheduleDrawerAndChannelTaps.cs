@@ -88,6 +88,9 @@ namespace MileTro.Views
             var style = "<html><style type=\"text/css\">@font-face {font-family: CenturyGothic;src: url('CenturyGothic.ttf')}body {font-family: CenturyGothic;font-size: medium;text-align: justify;color: white;background-color: #212121;padding-left: 20;padding-right: 20;margin: 0;}</style>";
             var l = meta + style + $"<body>" + $"<p>{customItem["desc"].ToString()}</p>" + "</body></html>";
             htmlSource.Html = l;
+            ContentTitle.Text = test.LiveChannelName;
+            ContentDescription.Text = customItem["desc"].ToString();
+            ShowMoreOrLessButton = customItem["desc"].ToString() == "" ? false : true;
             monSchedList.Clear();
             tueSchedList.Clear();
             wedSchedList.Clear();

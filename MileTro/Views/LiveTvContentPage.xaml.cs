@@ -280,6 +280,8 @@ namespace MileTro.Views
             SetItemTemplates();
             SeeMoreCommand = new Command(SeeMoreClicked);
             ChannelListView.ItemsSource = liveChannels;
+            liveChannelsItems = liveChannels;
+            OnLoadingContent(chosenContent, liveChannelsItems);
             BindingContext = this;
         }
         public LiveTvContentPage(ViewLiveTv.LiveNowObject chosenContent, ObservableCollection<ViewLiveTv.LiveNowObject> liveChannels)

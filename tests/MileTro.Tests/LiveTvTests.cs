@@ -303,6 +303,7 @@ namespace MileTro.Tests
                 ((TapGestureRecognizer)icon.GestureRecognizers[0]).SendTapped(icon);
             });
             Assert.True(MainLoop.Invoke(() => page.FindByName<Syncfusion.SfNavigationDrawer.XForms.SfNavigationDrawer>("navigationDrawer").IsOpen));
+            Assert.Equal(("Family Hour", (string)story["desc"]), MainLoop.Invoke(() => (page.FindByName<Label>("ContentTitle").Text, page.FindByName<Label>("ContentDescription").Text)));
             Assert.True(MainLoop.Invoke(() => Day(today).IsVisible));
             Assert.Equal(story[today.ToLower()].Select(x => x.ToString().Split('|')[1]), MainLoop.Invoke(() => ((IEnumerable<LiveTvContentPage.ScheduleObject>)Day(today).ItemsSource).Select(x => x.ProgramName).ToList()));
 

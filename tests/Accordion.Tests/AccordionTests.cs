@@ -100,6 +100,17 @@ namespace Accordion.Tests
         }
 
         [Fact]
+        public void ClearingTheItemsEmptiesTheAccordionAndOldItemsNoLongerReachIt()
+        {
+            var (activity, page) = Show();
+            var old = page.Accordion.Items[1];
+            Set(() => page.Accordion.Items.Clear());
+            Set(() => old.IsExpanded = true);
+            Assert.Empty(MainLoop.Invoke(() => Screen.ItemViews(page.Accordion)));
+            MainLoop.Invoke(activity.Finish);
+        }
+
+        [Fact]
         public void ExpandingAndCollapsingEventsCanCancelATap()
         {
             var (activity, page) = Show();

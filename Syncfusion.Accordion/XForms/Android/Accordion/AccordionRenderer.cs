@@ -203,11 +203,12 @@ namespace Syncfusion.XForms.Android.Accordion
 
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    // Handlers are removed from whatever items the shared collection holds when
-                    // the event is handled, and then every native item is cleared.
-                    foreach (var accitem in this.Element.Items)
+                    // Clear raises Reset after the shared items are gone, so handlers are removed
+                    // from the shared items the native items still hold, and then every native
+                    // item is cleared.
+                    foreach (var accitem in this.Control.Items)
                     {
-                        accitem.PropertyChanged -= this.AccordionItem_PropertyChanged;
+                        accitem.FormsAccordionItem.PropertyChanged -= this.AccordionItem_PropertyChanged;
                     }
 
                     this.Control.Items.Clear();

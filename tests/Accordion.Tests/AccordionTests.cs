@@ -89,6 +89,8 @@ namespace Accordion.Tests
         public void RendererFollowsANewItemsCollectionAndSingleModeKeepsOneOpen()
         {
             var (activity, page) = Show();
+            Set(() => page.Accordion.Items = new ObservableCollection<Syncfusion.XForms.Accordion.AccordionItem>());
+            Assert.Empty(MainLoop.Invoke(() => Screen.ItemViews(page.Accordion)));
             Set(() => page.Accordion.Items = new ObservableCollection<Syncfusion.XForms.Accordion.AccordionItem> { AccordionPage.MakeItem("Kettle") });
             Set(() => page.Accordion.Items.Add(AccordionPage.MakeItem("Samovar")));
 

@@ -805,8 +805,8 @@ namespace Syncfusion.XForms.Android.Accordion
 
         /// <summary>
         /// Old items are disposed and their collection is cleared after the handler is detached, so
-        /// the Reset raised by Clear does not reach this view. The new collection is hooked, and a
-        /// non-empty one rebuilds the container; before load only the old views are removed.
+        /// the Reset raised by Clear does not reach this view. The new collection is hooked, the old
+        /// views are removed, and a non-empty one rebuilds the container once the view is loaded.
         /// </summary>
         private void OnItemsPropertyChanged(ObservableCollection<AccordionItem> oldValue, ObservableCollection<AccordionItem> newValue)
         {
@@ -826,9 +826,9 @@ namespace Syncfusion.XForms.Android.Accordion
                 newValue.CollectionChanged += this.AccordionItems_CollectionChanged;
             }
 
+            this.itemContainer.RemoveAllViews();
             if (newValue != null && newValue.Count > 0)
             {
-                this.itemContainer.RemoveAllViews();
                 this.AddItemsIntoItemContainer();
                 this.UpdateAccordionItemsBasedOnExpandModes(true);
             }

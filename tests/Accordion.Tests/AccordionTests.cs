@@ -89,7 +89,9 @@ namespace Accordion.Tests
         public void RendererFollowsANewItemsCollectionAndSingleModeKeepsOneOpen()
         {
             var (activity, page) = Show();
+            var old = page.Accordion.Items[1];
             Set(() => page.Accordion.Items = new ObservableCollection<Syncfusion.XForms.Accordion.AccordionItem>());
+            Set(() => old.IsExpanded = true);
             Assert.Empty(MainLoop.Invoke(() => Screen.ItemViews(page.Accordion)));
             Set(() => page.Accordion.Items = new ObservableCollection<Syncfusion.XForms.Accordion.AccordionItem> { AccordionPage.MakeItem("Kettle") });
             Set(() => page.Accordion.Items.Add(AccordionPage.MakeItem("Samovar")));

@@ -249,6 +249,13 @@ namespace Syncfusion.XForms.Android.Accordion
             // copies one value, and unknown names do nothing.
             if (propertyName == "Items")
             {
+                // The old shared items stop forwarding their changes before the new ones are
+                // converted.
+                foreach (var accitem in this.Control.Items)
+                {
+                    accitem.FormsAccordionItem.PropertyChanged -= this.AccordionItem_PropertyChanged;
+                }
+
                 this.Control.Items = this.ConvertFormsToNativeAccordionItems(this.Element.Items);
                 // The collection handler moves from the old collection to the new one.
                 this.items.CollectionChanged -= this.AccordionItems_CollectionChanged;
@@ -306,7 +313,7 @@ namespace Syncfusion.XForms.Android.Accordion
                     item.FormsAccordionItem = itemtoAdd;
                     this.UpdateNativeAccordionItemProperties(item, itemtoAdd);
                     // Each shared item now forwards its changes to AccordionItem_PropertyChanged
-                    // until a collection event detaches it.
+                    // until a collection event or a new Items collection detaches it.
                     itemtoAdd.PropertyChanged += this.AccordionItem_PropertyChanged;
                     nativeItems.Add(item);
                 }

@@ -89,6 +89,10 @@ namespace Accordion.Tests
         public void RendererFollowsANewItemsCollectionAndSingleModeKeepsOneOpen()
         {
             var (activity, page) = Show();
+            var old = page.Accordion.Items[1];
+            Set(() => page.Accordion.Items = new ObservableCollection<Syncfusion.XForms.Accordion.AccordionItem>());
+            Set(() => old.IsExpanded = true);
+            Assert.Empty(MainLoop.Invoke(() => Screen.ItemViews(page.Accordion)));
             Set(() => page.Accordion.Items = new ObservableCollection<Syncfusion.XForms.Accordion.AccordionItem> { AccordionPage.MakeItem("Kettle") });
             Set(() => page.Accordion.Items.Add(AccordionPage.MakeItem("Samovar")));
 
@@ -96,6 +100,17 @@ namespace Accordion.Tests
             Assert.Equal("0", Open(page));
             Tap(activity, page, 1);
             Assert.Equal("1", Open(page));
+            MainLoop.Invoke(activity.Finish);
+        }
+
+        [Fact]
+        public void ClearingTheItemsEmptiesTheAccordionAndOldItemsNoLongerReachIt()
+        {
+            var (activity, page) = Show();
+            var old = page.Accordion.Items[1];
+            Set(() => page.Accordion.Items.Clear());
+            Set(() => old.IsExpanded = true);
+            Assert.Empty(MainLoop.Invoke(() => Screen.ItemViews(page.Accordion)));
             MainLoop.Invoke(activity.Finish);
         }
 

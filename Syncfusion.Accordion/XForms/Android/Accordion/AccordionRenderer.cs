@@ -203,11 +203,12 @@ namespace Syncfusion.XForms.Android.Accordion
 
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    // Handlers are removed from whatever items the shared collection holds when
-                    // the event is handled, and then every native item is cleared.
-                    foreach (var accitem in this.Element.Items)
+                    // Clear raises Reset after the shared items are gone, so handlers are removed
+                    // from the shared items the native items still hold, and then every native
+                    // item is cleared.
+                    foreach (var accitem in this.Control.Items)
                     {
-                        accitem.PropertyChanged -= this.AccordionItem_PropertyChanged;
+                        accitem.FormsAccordionItem.PropertyChanged -= this.AccordionItem_PropertyChanged;
                     }
 
                     this.Control.Items.Clear();
@@ -248,6 +249,13 @@ namespace Syncfusion.XForms.Android.Accordion
             // copies one value, and unknown names do nothing.
             if (propertyName == "Items")
             {
+                // The old shared items stop forwarding their changes before the new ones are
+                // converted.
+                foreach (var accitem in this.Control.Items)
+                {
+                    accitem.FormsAccordionItem.PropertyChanged -= this.AccordionItem_PropertyChanged;
+                }
+
                 this.Control.Items = this.ConvertFormsToNativeAccordionItems(this.Element.Items);
                 // The collection handler moves from the old collection to the new one.
                 this.items.CollectionChanged -= this.AccordionItems_CollectionChanged;
@@ -305,7 +313,7 @@ namespace Syncfusion.XForms.Android.Accordion
                     item.FormsAccordionItem = itemtoAdd;
                     this.UpdateNativeAccordionItemProperties(item, itemtoAdd);
                     // Each shared item now forwards its changes to AccordionItem_PropertyChanged
-                    // until a collection event detaches it.
+                    // until a collection event or a new Items collection detaches it.
                     itemtoAdd.PropertyChanged += this.AccordionItem_PropertyChanged;
                     nativeItems.Add(item);
                 }

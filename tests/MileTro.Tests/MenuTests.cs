@@ -119,6 +119,13 @@ namespace MileTro.Tests
             Assert.Equal(10.336831, MainLoop.Invoke(() => map.VisibleRegion.Center.Latitude), 6);
             Assert.Equal("CEBU", MainLoop.Invoke(() => map.Pins.Last().Label));
             Assert.Equal("Sample Heights, Cebu City", MainLoop.Invoke(() => page.FindByName<Label>("selectedAddress").Text));
+
+            MainLoop.Invoke(() =>
+            {
+                var zamboanga = page.FindByName<Label>("btn_zamboanga");
+                ((TapGestureRecognizer)zamboanga.GestureRecognizers[0]).SendTapped(zamboanga);
+            });
+            Assert.InRange(MainLoop.Invoke(() => map.VisibleRegion.Center.Longitude), 116.0, 127.0);   // within the country
         }
 
         [Theory]

@@ -191,7 +191,7 @@ namespace MileTro.Views.Menus
                         break;
                     case "ZAMBOANGA":
                         latitude = 5.946944;
-                        longitude = 23.519722;
+                        longitude = 123.519722;
                         label = "ZAMBOANGA";
                         address = "Sample Peak, Zamboanga City";
                         textlatitude = "need to verify";

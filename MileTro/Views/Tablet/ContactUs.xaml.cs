@@ -118,7 +118,7 @@ namespace MileTro.Views.Tablet
                         break;
                     case "ZAMBOANGA":
                         latitude = 5.9469440;
-                        longitude = 23.5197220;
+                        longitude = 123.5197220;
                         label = "ZAMBOANGA";
                         address = "Mt. Sample, Zamboanga City";
                         textlatitude = "need to verify";

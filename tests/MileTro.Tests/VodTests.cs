@@ -505,6 +505,28 @@ namespace MileTro.Tests
         }
 
         [Fact]
+        public void TabletPlayerRefetchesAStaleListAndAGuestSharesTheVideo()
+        {
+            var home = StartAs("tablet", null);
+            TabletRows(AppHost.WaitFor(() => Find<Views.TabletView.VODTabletView>(home)));
+            MainLoop.Invoke(() => Application.Current.Properties["VODCache"] = new JObject
+                { ["Content"] = (string)JObject.Parse((string)Application.Current.Properties["VODCache"])["Content"], ["Timestamp"] = DateTime.Now.AddHours(-3).ToString() }.ToString());
+            // what the trailers tab's Watch Now does, for a guest too
+            MainLoop.Invoke(() => home.Navigation.PushAsync(new Views.TabletView.PlayVODTabletView("mountain-trail", "Cp-pilipinas-hd", "", "PILIPINAS HD")));
+            var page = AppHost.WaitFor(() => Platform.CurrentPage as Views.TabletView.PlayVODTabletView);
+            var latest = MainLoop.Invoke(() => page.FindByName<SfListView>("VODLatestRow"));
+            Assert.True(MainLoop.WaitUntil(() => Titles(latest).Length == 6, AppHost.Wait));
+
+            int shared = Share.Requests.Count;
+            TapImage(page, "share_default.png");
+            Assert.True(MainLoop.WaitUntil(() => Share.Requests.Count > shared, AppHost.Wait));
+            Assert.Equal(App.beamlink + "/vod/pilipinas-hd/mountain-trail", Share.Requests.Last().Uri);
+            MainLoop.Drain();
+            Assert.True(MainLoop.Invoke(() => page.Content.IsEnabled));
+            NoErrors();
+        }
+
+        [Fact]
         public void TabletPayPerViewTileAsksToBuyIt()
         {
             var home = StartAs("tablet", "free.viewer@mail.example");

@@ -100,23 +100,23 @@ namespace MileTro.Views.TabletView
                         var ilRow = new ObservableCollection<NewVideoOnDemandObject>(VODContentCollection.Where(VOD => VOD.Genre.Contains("Cp-island-living")));
 
                         //LATEST
-                        var LatestPH = new ObservableCollection<NewVideoOnDemandObject>(VODPilipinasHDObjects.OrderByDescending(i => i.DateUpload).Take(7));
-                        var LatestIL = new ObservableCollection<NewVideoOnDemandObject>(VODIslandLivingObjects.OrderByDescending(i => i.DateUpload).Take(7));
+                        var LatestPH = new ObservableCollection<NewVideoOnDemandObject>(cpRow.OrderByDescending(i => i.DateUpload).Take(7));
+                        var LatestIL = new ObservableCollection<NewVideoOnDemandObject>(ilRow.OrderByDescending(i => i.DateUpload).Take(7));
                         var LatestUnion = new ObservableCollection<NewVideoOnDemandObject>(LatestPH.Union(LatestIL).OrderByDescending(i => i.DateUpload));
                         VODLatestRow.ItemsSource = LatestUnion;
 
 
                         //MOSTVIEWED
-                        var tenVODPH = new ObservableCollection<NewVideoOnDemandObject>(VODPilipinasHDObjects.OrderByDescending(i => i.ViewCount).Take(10));
-                        var tenVODIL = new ObservableCollection<NewVideoOnDemandObject>(VODIslandLivingObjects.OrderByDescending(i => i.ViewCount).Take(10));
+                        var tenVODPH = new ObservableCollection<NewVideoOnDemandObject>(cpRow.OrderByDescending(i => i.ViewCount).Take(10));
+                        var tenVODIL = new ObservableCollection<NewVideoOnDemandObject>(ilRow.OrderByDescending(i => i.ViewCount).Take(10));
                         var tenVODUnion = new ObservableCollection<NewVideoOnDemandObject>(tenVODPH.Union(tenVODIL).OrderByDescending(i => i.ViewCount));
                         VODMostWatchedRow.ItemsSource = tenVODUnion;
 
 
 
                         //RECOMMENDED
-                        var tenVODPH2 = new ObservableCollection<NewVideoOnDemandObject>(VODPilipinasHDObjects.OrderBy(i => i.ViewCount).Take(10));
-                        var tenVODIL2 = new ObservableCollection<NewVideoOnDemandObject>(VODIslandLivingObjects.OrderBy(i => i.ViewCount).Take(10));
+                        var tenVODPH2 = new ObservableCollection<NewVideoOnDemandObject>(cpRow.OrderBy(i => i.ViewCount).Take(10));
+                        var tenVODIL2 = new ObservableCollection<NewVideoOnDemandObject>(ilRow.OrderBy(i => i.ViewCount).Take(10));
                         var tenVODUnion2 = new ObservableCollection<NewVideoOnDemandObject>(tenVODPH2.Union(tenVODIL2).OrderBy(i => i.ViewCount));
 
                         VODRecommendedRow.ItemsSource = tenVODUnion2;

@@ -522,7 +522,7 @@ namespace MileTro.Tests
             Assert.True(MainLoop.WaitUntil(() => Share.Requests.Count > shared, AppHost.Wait));
             Assert.Equal(App.beamlink + "/vod/pilipinas-hd/mountain-trail", Share.Requests.Last().Uri);
             MainLoop.Drain();
-            Assert.True(MainLoop.Invoke(() => page.Content.IsEnabled));
+            Assert.True(MainLoop.Invoke(() => page.FindByName<ScrollView>("Content").IsEnabled));
             NoErrors();
         }
 

@@ -304,8 +304,8 @@ namespace MileTro.Views.TabletView
             await Share.RequestAsync(click);
 
 
-            var checkperma = JsonConvert.DeserializeObject(Preferences.Get("UserData", "Empty")) as Newtonsoft.Json.Linq.JContainer;
-            DependencyService.Get<App.IGAService>().Track_App_Event("Share", videoName, ((Newtonsoft.Json.Linq.JValue)checkperma["Email"]).ToString());
+            var checkperma = JsonConvert.DeserializeObject(Preferences.Get("UserData", "{}")) as Newtonsoft.Json.Linq.JContainer;
+            DependencyService.Get<App.IGAService>().Track_App_Event("Share", videoName, checkperma["Email"]?.ToString() ?? string.Empty);
             IsBusy.IsRunning = false;
             IsBusy.IsVisible = false;
             this.Content.IsEnabled = true;

@@ -483,6 +483,10 @@ namespace MileTro.Tests
                 TapImage(vod, "grid_white.png");
                 var grid = AppHost.WaitFor(() => Platform.CurrentPage as Views.TabletView.VODTabletGridView);
                 tiles = MainLoop.Invoke(() => Descendants(grid).OfType<SfListView>().First());
+                int shared = Share.Requests.Count;
+                TapPopupEntry(tiles, "Mountain Trail", "Share");
+                Assert.True(MainLoop.WaitUntil(() => Share.Requests.Count > shared, AppHost.Wait));
+                Assert.Equal(App.beamlink + "/vod/pilipinas-hd/mountain-trail", Share.Requests.Last().Uri);
             }
             else
             {

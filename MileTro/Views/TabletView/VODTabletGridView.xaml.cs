@@ -384,6 +384,7 @@ namespace MileTro.Views.TabletView
 
             string beforeRemove1 = (tapGestureRecognizer.CommandParameter as NewVideoOnDemandObject).Genre.Replace("Cp-", "");
             Selected_ContentPartnerName = beforeRemove1.Replace("-", " ").ToUpper();
+            videoOnDemandObject = new VODTabletView.VideoOnDemandObject { Permalink = Selected_CPPermalink.ToLower() };
 
             // For GA Checker
             VODDetail vODDetail = new VODDetail();

@@ -483,6 +483,10 @@ namespace MileTro.Tests
                 TapImage(vod, "grid_white.png");
                 var grid = AppHost.WaitFor(() => Platform.CurrentPage as Views.TabletView.VODTabletGridView);
                 tiles = MainLoop.Invoke(() => Descendants(grid).OfType<SfListView>().First());
+                int shared = Share.Requests.Count;
+                TapPopupEntry(tiles, "Mountain Trail", "Share");
+                Assert.True(MainLoop.WaitUntil(() => Share.Requests.Count > shared, AppHost.Wait));
+                Assert.Equal(App.beamlink + "/vod/pilipinas-hd/mountain-trail", Share.Requests.Last().Uri);
             }
             else
             {
@@ -501,6 +505,28 @@ namespace MileTro.Tests
             MainLoop.Invoke(() => latest.TapItem(((IEnumerable<NewVideoOnDemandObject>)latest.ItemsSource).First(v => v.VideoTitle == "Reef Garden")));
             Assert.True(MainLoop.WaitUntil(() => PlayerUrl(page)?.EndsWith("/reef-garden/480.m3u8") == true, AppHost.Wait));
             Assert.Equal("REEF GARDEN", MainLoop.Invoke(() => page.FindByName<Label>("title").Text));
+            NoErrors();
+        }
+
+        [Fact]
+        public void TabletPlayerRefetchesAStaleListAndAGuestSharesTheVideo()
+        {
+            var home = StartAs("tablet", null);
+            TabletRows(AppHost.WaitFor(() => Find<Views.TabletView.VODTabletView>(home)));
+            MainLoop.Invoke(() => Application.Current.Properties["VODCache"] = new JObject
+                { ["Content"] = (string)JObject.Parse((string)Application.Current.Properties["VODCache"])["Content"], ["Timestamp"] = DateTime.Now.AddHours(-3).ToString() }.ToString());
+            // what the trailers tab's Watch Now does, for a guest too
+            MainLoop.Invoke(() => home.Navigation.PushAsync(new Views.TabletView.PlayVODTabletView("mountain-trail", "Cp-pilipinas-hd", "", "PILIPINAS HD")));
+            var page = AppHost.WaitFor(() => Platform.CurrentPage as Views.TabletView.PlayVODTabletView);
+            var latest = MainLoop.Invoke(() => page.FindByName<SfListView>("VODLatestRow"));
+            Assert.True(MainLoop.WaitUntil(() => Titles(latest).Length == 6, AppHost.Wait));
+
+            int shared = Share.Requests.Count;
+            TapImage(page, "share_default.png");
+            Assert.True(MainLoop.WaitUntil(() => Share.Requests.Count > shared, AppHost.Wait));
+            Assert.Equal(App.beamlink + "/vod/pilipinas-hd/mountain-trail", Share.Requests.Last().Uri);
+            MainLoop.Drain();
+            Assert.True(MainLoop.Invoke(() => page.FindByName<ScrollView>("Content").IsEnabled));
             NoErrors();
         }
 

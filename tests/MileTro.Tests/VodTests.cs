@@ -515,8 +515,11 @@ namespace MileTro.Tests
             TabletRows(AppHost.WaitFor(() => Find<Views.TabletView.VODTabletView>(home)));
             MainLoop.Invoke(() => Application.Current.Properties["VODCache"] = new JObject
                 { ["Content"] = (string)JObject.Parse((string)Application.Current.Properties["VODCache"])["Content"], ["Timestamp"] = DateTime.Now.AddHours(-3).ToString() }.ToString());
-            // what the trailers tab's Watch Now does, for a guest too
-            MainLoop.Invoke(() => home.Navigation.PushAsync(new Views.TabletView.PlayVODTabletView("mountain-trail", "Cp-pilipinas-hd", "", "PILIPINAS HD")));
+            // the trailers tab's SHOWCASE, for a guest too
+            var tab = AppHost.WaitFor(() => Find<Views.TabletView.TrailersTabletView>(home));
+            var row = MainLoop.Invoke(() => tab.FindByName<SfListView>("VODPilipinasHDRow"));
+            Assert.True(MainLoop.WaitUntil(() => Titles(row).Contains("Mountain Trail"), AppHost.Wait));
+            TapPopupEntry(row, "Mountain Trail", "SHOWCASE");
             var page = AppHost.WaitFor(() => Platform.CurrentPage as Views.TabletView.PlayVODTabletView);
             var latest = MainLoop.Invoke(() => page.FindByName<SfListView>("VODLatestRow"));
             Assert.True(MainLoop.WaitUntil(() => Titles(latest).Length == 6, AppHost.Wait));

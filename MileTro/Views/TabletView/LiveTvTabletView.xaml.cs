@@ -788,8 +788,8 @@ namespace MileTro.Views.TabletView
                  
                     JContainer result = (JContainer)JsonConvert.DeserializeObject(content);
 
-                    // Advances only when a detail request succeeds, so numbered keys stay
-                    // consecutive from 1 even when a trailer is skipped.
+                    // Advances for every trailer, so the nth trailer's URL sits under
+                    // "trailerListCacheN"; a trailer whose detail request fails has its key removed.
                     int counter = 1;
                     ContentPartnersTrailer.Clear();
                     foreach (JToken child in contentListObject["data"])
@@ -839,6 +839,10 @@ namespace MileTro.Views.TabletView
 
                             }
                             Application.Current.Properties.Add("trailerListCache" + (counter++), (contentVideoListObject["videoUrl"].ToString()));
+                        }
+                        else
+                        {
+                            Application.Current.Properties.Remove("trailerListCache" + (counter++));
                         }
 
                     }

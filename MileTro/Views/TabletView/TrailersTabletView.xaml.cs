@@ -401,8 +401,8 @@ namespace MileTro.Views.TabletView
         /// <summary>
         /// Fetches the trailer list and stores it raw under "trailerListCache". For each trailer it
         /// then requests the video details, one request at a time, to get its videoUrl. Each URL is
-        /// stored under "trailerListCache" plus a counter that starts at 1 and goes up only when a
-        /// detail request succeeds. Example: if all three detail requests succeed for three
+        /// stored under "trailerListCache" plus a counter that starts at 1 and goes up for every
+        /// trailer; a trailer whose detail request fails has its key removed. Example: for three
         /// trailers, the URLs land in trailerListCache1, trailerListCache2 and trailerListCache3,
         /// in list order.
         /// </summary>
@@ -468,6 +468,10 @@ namespace MileTro.Views.TabletView
 
                             Application.Current.Properties.Add("trailerListCache" + (counter++).ToString(), resultObject["videoUrl"].ToString());
 
+                        }
+                        else
+                        {
+                            Application.Current.Properties.Remove("trailerListCache" + (counter++).ToString());
                         }
                     }
 

@@ -756,6 +756,7 @@ namespace MileTro.Views.TabletView
                         var feed = await App.hTTPClient.GetAsync(new Uri(App.apiLink + "/content/get-video-details?content_uniq_id=" + child["muvi_uniq_id"] + "&stream_uniq_id=" + child["movie_stream_uniq_id"]));
                         if (!feed.IsSuccessStatusCode)
                         {
+                            Application.Current.Properties.Remove("trailerListCache" + counter++);
                             continue;
                         }
                         Application.Current.Properties[key] = JObject.Parse(await feed.Content.ReadAsStringAsync())["videoUrl"].ToString();

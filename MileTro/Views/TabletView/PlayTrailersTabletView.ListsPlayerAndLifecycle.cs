@@ -268,6 +268,10 @@ namespace MileTro.Views.TabletView
                             Application.Current.Properties.Add("trailerListCache" + counter.ToString(), brand2["videoUrl"].ToString());
                             counter++;
                         }
+                        else
+                        {
+                            Application.Current.Properties.Remove("trailerListCache" + counter++.ToString());
+                        }
                     }
 
                     TrailerList2.ItemsSource = ContentPartnersTrailer;

@@ -192,7 +192,7 @@ namespace MileTro.Views
                             }
                             catch(Exception e)
                             {
-                                return;
+                                await RequestTrailersContentDetails();
                             }
                         }
                         else
@@ -288,6 +288,10 @@ namespace MileTro.Views
 
                             Application.Current.Properties.Add("trailerListCache" + counter++.ToString(), result_json1["videoUrl"].ToString());
 
+                        }
+                        else
+                        {
+                            Application.Current.Properties.Remove("trailerListCache" + counter++.ToString());
                         }
                     }
 

@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using FFImageLoading.Forms;
 using FormsVideoLibrary;
 using MileTro.Views;
@@ -131,6 +135,63 @@ namespace MileTro.Tests
             var saved = LearnMoreAsGuest<MileTro.Views.Tablet.LogInSignUp>(OpenTabletTrailer(null, 2));
             Assert.Equal("cp-island-living", (string)saved["PermalinkCP"]);
             Assert.Equal("reef-garden", (string)saved["RedirectTitle"]);
+        }
+
+        // A tablet tab's pull, or a player opened from it on a stale list, fetches the trailers while the second
+        // trailer's details fail; on the next launch the trailers come from the cache, each with its own video.
+        [Theory]
+        [InlineData(typeof(LiveTvTabletView), false)]
+        [InlineData(typeof(TrailersTabletView), false)]
+        [InlineData(typeof(LiveTvTabletView), true)]    // a channel opens the live player
+        [InlineData(typeof(TrailersTabletView), true)]  // a trailer opens the trailer player
+        public void TabletTrailersFromTheCacheKeepTheirOwnVideosAfterADetailRequestFailed(Type tab, bool player)
+        {
+            FreeSessions();
+            var home = AppHost.Start("tablet", "paid.viewer@mail.example");
+            Preferences.Set("UserData", AppHost.UserData("paid.viewer@mail.example", true));
+            var view = AppHost.WaitFor(() => Find<ContentView>(home, v => v.GetType() == tab));
+            Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => Items<object>(view.FindByName<SfListView>("TrailerList")).Count) == 3, AppHost.Wait));
+            WithSecondTrailersDetailsFailing(() =>
+            {
+                if (player)
+                {
+                    StaleTrailerList();
+                    var list = MainLoop.Invoke(() => view.FindByName<SfListView>(tab == typeof(LiveTvTabletView) ? "ChannelListView1" : "TrailerList"));
+                    MainLoop.Invoke(() => list.TapItem(Items<object>(list)[0]));
+                    var page = AppHost.WaitFor(() => Platform.CurrentPage as PlayLiveTvTabletView ?? (Page)(Platform.CurrentPage as PlayTrailersTabletView));
+                    Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => Items<object>(page.FindByName<SfListView>("TrailerList")).Count) == 2, AppHost.Wait));
+                    return;
+                }
+                var pull = MainLoop.Invoke(() => view.FindByName<SfPullToRefresh>("pullToRefresh"));
+                MainLoop.Invoke(() => pull.Pull());
+                Assert.True(MainLoop.WaitUntil(() => !MainLoop.Invoke(() => pull.IsRefreshing), AppHost.Wait));
+            });
+            ActivityThread.FinishAll();
+            MainLoop.Drain();
+            ActivityThread.Launch(typeof(MileTro.Droid.MainActivity));
+            var trailers = AppHost.WaitFor(() => Find<TrailersTabletView>(Platform.CurrentPage)?.FindByName<SfListView>("TrailerList"));
+            Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => Items<TrailersTabletView.TrailersObject>(trailers).Select(t => t.VideoUrl).ElementAtOrDefault(1) ?? "").EndsWith("/media/vod/old-town-market-trailer/480.m3u8"), AppHost.Wait));
+            Assert.Empty(MainLoop.Errors);
+        }
+
+        // The trailer page from search fetches a stale list while the second trailer's details fail; opened again,
+        // its related list comes from the cache with each trailer's own video.
+        [Fact]
+        public void TheTrailerPagesCachedListKeepsEachTrailersVideoAfterADetailRequestFailed()
+        {
+            var search = PhoneSearch(null, "harbor sunrise trailer");
+            StaleTrailerList();
+            WithSecondTrailersDetailsFailing(() =>
+            {
+                TapResult(search, "harbor sunrise trailer");
+                var first = AppHost.WaitFor(() => Platform.CurrentPage as TrailersContentPage);
+                Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => Items<ViewTrailers.TrailersObject>(first.FindByName<SfListView>("TESTTEST")).Count) == 2, AppHost.Wait));
+            });
+            MainLoop.Invoke(() => search.Navigation.PopAsync(false));
+            TapResult(search, "harbor sunrise trailer");
+            var page = AppHost.WaitFor(() => Platform.CurrentPage as TrailersContentPage);
+            Assert.True(MainLoop.WaitUntil(() => MainLoop.Invoke(() => Items<ViewTrailers.TrailersObject>(page.FindByName<SfListView>("TESTTEST")).Select(t => t.VideoUrl).ElementAtOrDefault(1) ?? "").EndsWith("/media/vod/old-town-market-trailer/480.m3u8"), AppHost.Wait));
+            Assert.Empty(MainLoop.Errors);
         }
 
         [Fact]
@@ -372,6 +433,31 @@ namespace MileTro.Tests
         {
             foreach (var email in new[] { "paid.viewer@mail.example", "free.viewer@mail.example" })
                 Api.SetSessionHolder(email, null);
+        }
+
+        // Dates the cached trailer list three hours back, past its two-hour life.
+        static void StaleTrailerList() => MainLoop.Invoke(() =>
+        {
+            var cache = JObject.Parse((string)Xamarin.Forms.Application.Current.Properties["trailerListCache"]);
+            cache["Timestamp"] = DateTime.Now.AddHours(-3).ToString();
+            Xamarin.Forms.Application.Current.Properties["trailerListCache"] = cache.ToString();
+        });
+
+        // Runs step while the API answers the second trailer's (Old Town Market Trailer's) detail request with an error.
+        static void WithSecondTrailersDetailsFailing(Action step)
+        {
+            var client = App.hTTPClient;
+            App.hTTPClient = new HttpClient(new FailingDetails());
+            try { step(); }
+            finally { App.hTTPClient = client; }
+        }
+
+        sealed class FailingDetails : DelegatingHandler
+        {
+            public FailingDetails() : base(new HttpClientHandler()) { }
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken token) =>
+                request.RequestUri.Query.Contains("content_uniq_id=mu2002") ? Task.FromResult(new HttpResponseMessage(HttpStatusCode.InternalServerError)) : base.SendAsync(request, token);
         }
 
         static List<T> Items<T>(SfListView list) => (list.ItemsSource as IEnumerable<T>)?.ToList() ?? new List<T>();

@@ -115,6 +115,18 @@ namespace Accordion.Tests
         }
 
         [Fact]
+        public void ClosingThePageReleasesTheNativeAccordionAndOldItemsNoLongerReachIt()
+        {
+            var (activity, page) = Show();
+            var native = MainLoop.Invoke(() => (NativeAccordion)page.Accordion.NativeObject);
+            var old = page.Accordion.Items[1];
+            Set(activity.Finish);
+            Assert.Null(MainLoop.Invoke(() => native.Items));
+            Set(() => old.IsExpanded = true);
+            Assert.Empty(MainLoop.Errors);
+        }
+
+        [Fact]
         public void ExpandingAndCollapsingEventsCanCancelATap()
         {
             var (activity, page) = Show();

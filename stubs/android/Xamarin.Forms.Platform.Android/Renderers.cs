@@ -181,6 +181,18 @@ namespace Xamarin.Forms.Platform.Android
                 Control.Layout(0, 0, r - l, b - t);
             }
         }
+
+        /// <summary>A disposed renderer releases its native control with itself.</summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && Control != null)
+            {
+                RemoveView(Control);
+                Control.Dispose();
+                Control = null;
+            }
+            base.Dispose(disposing);
+        }
     }
 
     /// <summary>The renderer of a view that has no renderer of its own (layouts and most controls).</summary>

@@ -115,10 +115,11 @@ namespace Syncfusion.XForms.Android.Accordion
         [SecurityCritical]
         protected override void Dispose(bool disposing)
         {
-            // Only a managed dispose detaches the collection handler; the finalizer path does
-            // nothing here.
+            // Only a managed dispose detaches the handlers; the finalizer path goes straight to
+            // the base.
             if (!disposing)
             {
+                base.Dispose(disposing);
                 return;
             }
 
@@ -128,6 +129,17 @@ namespace Syncfusion.XForms.Android.Accordion
             {
                 ((INotifyCollectionChanged)this.Element.Items).CollectionChanged -= this.AccordionItems_CollectionChanged;
             }
+
+            // The shared items stop forwarding their changes to the released native items.
+            if (this.Control != null)
+            {
+                foreach (var accitem in this.Control.Items)
+                {
+                    accitem.FormsAccordionItem.PropertyChanged -= this.AccordionItem_PropertyChanged;
+                }
+            }
+
+            base.Dispose(disposing);
         }
 
         #endregion

@@ -292,7 +292,7 @@ namespace MileTro.Views
                             {
                                 Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                                 {
-                                    if (ViewModel.VODListInfo.Count > 0)
+                                    if (!ViewModel.IsBusy)
                                     {
                                         int vod_index_settings = ViewModel.VODListInfo.IndexOf((ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault()));
                                         openVideoPage(title, Permalink.ToUpper(), PermalinkCP, title);
@@ -315,7 +315,7 @@ namespace MileTro.Views
                                 {
                                     Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                                     {
-                                        if (ViewModel.VODListInfo.Count > 0)
+                                        if (!ViewModel.IsBusy)
                                         {
                                             int vod_index_settings = ViewModel.VODListInfo.IndexOf((ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault()));
                                             openVideoPage(title, Permalink.ToUpper(), PermalinkCP, title);
@@ -341,7 +341,7 @@ namespace MileTro.Views
                         {
                             Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                             {
-                                if (ViewModel.VODListInfo.Count > 0)
+                                if (!ViewModel.IsBusy)
                                 {
                                     int vod_index_settings = ViewModel.VODListInfo.IndexOf((ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault()));
                                     openVideoPage(title, Permalink.ToUpper(), PermalinkCP, title);

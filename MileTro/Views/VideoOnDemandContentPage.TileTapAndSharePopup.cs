@@ -90,7 +90,7 @@ namespace MileTro.Views
                                         var permalink = thisObject.Permalink;
                                         Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                                         {
-                                            if (this.ViewModel.VODListInfo.Count > 0)
+                                            if (!this.ViewModel.IsBusy)
                                             {
                                                 this.IsBusy.IsRunning = false;
                                                 this.IsBusy.IsVisible = false;
@@ -136,7 +136,7 @@ namespace MileTro.Views
                                     var permalink = thisObject.Permalink;
                                     Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                                     {
-                                        if (this.ViewModel.VODListInfo.Count > 0)
+                                        if (!this.ViewModel.IsBusy)
                                         {
                                             this.IsBusy.IsRunning = false;
                                             this.IsBusy.IsVisible = false;
@@ -173,7 +173,7 @@ namespace MileTro.Views
                                 var permalink = thisObject.Permalink;
                                 Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                                 {
-                                    if (this.ViewModel.VODListInfo.Count > 0)
+                                    if (!this.ViewModel.IsBusy)
                                     {
                                         this.IsBusy.IsRunning = false;
                                         this.IsBusy.IsVisible = false;

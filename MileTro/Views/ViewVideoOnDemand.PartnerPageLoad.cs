@@ -143,7 +143,7 @@ namespace MileTro.Views
                                                     ViewModel = new VODListViewModel(PermalinkCP);
                                                     Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                                                     {
-                                                        if (ViewModel.VODListInfo.Count > 0)
+                                                        if (!ViewModel.IsBusy)
                                                         {
                                                             title = title.ToLower().Replace(" ", "-");
                                                             ViewModel.VODListInfo.IndexOf(ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault());
@@ -183,7 +183,7 @@ namespace MileTro.Views
                                                 ViewModel = new VODListViewModel(PermalinkCP);
                                                 Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                                                 {
-                                                    if (ViewModel.VODListInfo.Count > 0)
+                                                    if (!ViewModel.IsBusy)
                                                     {
                                                         title = title.ToLower().Replace(" ", "-");
                                                         ViewModel.VODListInfo.IndexOf(ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault());
@@ -201,7 +201,7 @@ namespace MileTro.Views
                                             ViewModel = new VODListViewModel(PermalinkCP);
                                             Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                                             {
-                                                if (ViewModel.VODListInfo.Count > 0)
+                                                if (!ViewModel.IsBusy)
                                                 {
                                                     title = title.ToLower().Replace(" ", "-");
                                                     ViewModel.VODListInfo.IndexOf(ViewModel.VODListInfo.Where(p => p.Permalink == title).FirstOrDefault());

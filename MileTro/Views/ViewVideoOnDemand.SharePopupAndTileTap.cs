@@ -242,7 +242,7 @@ namespace MileTro.Views
                     if (IsConnected)
                     {
                         // A new view model for the partner permalink replaces the field. The
-                        // timers below poll its VODListInfo, and Stream passes it on to
+                        // timers below wait for its load to end, and Stream passes it on to
                         // VODVideoPage.
                         ViewModel = new VODListViewModel(PermalinkContentPartner);
 
@@ -311,13 +311,13 @@ namespace MileTro.Views
                                                 Application.Current.Properties.Add("VODGAVideoTitle", PopupVideoTitle);
                                                 // The timer fires on the UI thread once a second.
                                                 // Returning true keeps it running while
-                                                // ViewModel.VODListInfo is empty. Once the list has
-                                                // items, it unlocks the grid, calls Stream, and
-                                                // returns false to stop. The spinner stays until the
-                                                // list fills.
+                                                // ViewModel is still loading. Once the load ends,
+                                                // with items or none, it unlocks the grid, calls
+                                                // Stream, and returns false to stop. The spinner
+                                                // stays until the load ends.
                                                 Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                                                 {
-                                                    if (ViewModel.VODListInfo.Count > 0)
+                                                    if (!ViewModel.IsBusy)
                                                     {
                                                         IsBusyLoading.IsRunning = false;
                                                         IsBusyLoading.IsVisible = false;
@@ -376,7 +376,7 @@ namespace MileTro.Views
                                             Application.Current.Properties.Add("VODGAVideoTitle", PopupVideoTitle);
                                             Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                                             {
-                                                if (ViewModel.VODListInfo.Count > 0)
+                                                if (!ViewModel.IsBusy)
                                                 {
                                                     IsBusyLoading.IsRunning = false;
                                                     IsBusyLoading.IsVisible = false;
@@ -421,7 +421,7 @@ namespace MileTro.Views
                                         Application.Current.Properties.Add("VODGAVideoTitle", PopupVideoTitle);
                                         Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                                         {
-                                            if (ViewModel.VODListInfo.Count > 0)
+                                            if (!ViewModel.IsBusy)
                                             {
                                                 IsBusyLoading.IsRunning = false;
                                                 IsBusyLoading.IsVisible = false;

@@ -102,6 +102,14 @@ namespace MileTro.Tests
             TapPopupEntry(row, "Harbor Sunrise", "Watch Now");
             page = AppHost.WaitFor(() => Platform.CurrentPage as VODVideoPage);
             Assert.True(MainLoop.WaitUntil(() => PlayerUrl(page)?.EndsWith("/harbor-sunrise/480.m3u8") == true, AppHost.Wait));
+
+            // a video whose partner list comes back empty plays too
+            TapImage(page, "back2.png");
+            Assert.True(MainLoop.WaitUntil(() => Platform.CurrentPage is HomeSFNavigationDrawer, AppHost.Wait));
+            MainLoop.Invoke(() => ((IEnumerable<NewVideoOnDemandObject>)row.ItemsSource).Single(v => v.VideoTitle == "Mountain Trail").Genre = "Cp-no-such-partner");
+            TapPopupEntry(row, "Mountain Trail", "Watch Now");
+            page = AppHost.WaitFor(() => Platform.CurrentPage as VODVideoPage);
+            Assert.True(MainLoop.WaitUntil(() => PlayerUrl(page)?.EndsWith("/mountain-trail/480.m3u8") == true, AppHost.Wait));
             NoErrors();
         }
 
